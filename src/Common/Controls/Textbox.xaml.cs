@@ -83,11 +83,11 @@ public partial class Textbox : UserControl
     }
 
     public static readonly DependencyProperty MaxLengthProperty =
-        DependencyProperty.Register(nameof(MaxLength), typeof(int), typeof(Textbox), new PropertyMetadata(null));
+        DependencyProperty.Register(nameof(MaxLength), typeof(int?), typeof(Textbox), new PropertyMetadata(null));
 
     public int? MaxLength
     {
-        get => (int)GetValue(MaxLengthProperty);
+        get => (int?)GetValue(MaxLengthProperty);
         set => SetValue(MaxLengthProperty, value);
     }
 

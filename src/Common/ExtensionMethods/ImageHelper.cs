@@ -9,7 +9,7 @@ namespace DDTool.UI.Common.ExtensionMethods
         /// <summary>
         /// Returns null on any failure, such as a missing file or an unreadable image.
         /// </summary>
-        public static BitmapImage? GetBitmapImage(string filePath)
+        public static BitmapImage? GetBitmapImage(this string filePath)
         {
             try
             {

@@ -12,7 +12,7 @@ namespace DDTool.UI.Common.PageView
            DependencyProperty.Register(nameof(Title), typeof(string), typeof(PageView), new(string.Empty));
 
         public static readonly DependencyProperty VisibilityHintProperty =
-          DependencyProperty.Register(nameof(VisibilityHint), typeof(string), typeof(PageView), new(string.Empty));
+          DependencyProperty.Register(nameof(VisibilityHint), typeof(Visibility), typeof(PageView), new(Visibility.Visible));
 
         public static readonly DependencyProperty TitleInfoProperty =
            DependencyProperty.Register(nameof(TitleInfo), typeof(string), typeof(PageView), new(string.Empty));

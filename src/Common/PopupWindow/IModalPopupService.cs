@@ -13,6 +13,6 @@ namespace DDTool.UI.Common.PopupWindow
         /// <summary>
         /// ダイアログを開く処理
         /// </summary>
-        void ShowModalPopup(object sender, PopupViewModelBase viewModel);
+        void ShowModalPopup(object parent, PopupViewModelBase viewModel);
     }
 }

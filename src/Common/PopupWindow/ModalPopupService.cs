@@ -8,9 +8,9 @@ namespace DDTool.UI.Common.PopupWindow
     {
         public event PopupWindowShowRequestedEventHandler? PopupWindowShowRequested;
 
-        void IModalPopupService.ShowModalPopup(object sender, PopupViewModelBase viewModel)
+        void IModalPopupService.ShowModalPopup(object parent, PopupViewModelBase viewModel)
         {
-            PopupWindowShowRequested?.Invoke(sender, new PopupWindowShowEventArgs(viewModel));
+            PopupWindowShowRequested?.Invoke(parent, new PopupWindowShowEventArgs(viewModel));
         }
     }
 }

@@ -136,7 +136,7 @@ namespace DDTool.UI.Startup.ModalPopup
         {
             // Create comes before Created fires, so the tutorial appears only after the project
             // exists.
-            projectService.CreateNewProject(ProjectFolderLocation, ProjectName);
+            if (!projectService.CreateNewProject(ProjectFolderLocation, ProjectName)) { return; }
 
             DisposeFileSystemWatcher();
 

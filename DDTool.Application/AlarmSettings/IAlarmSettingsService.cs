@@ -1,0 +1,6 @@
+namespace DDTool.Application.AlarmSettings
+{
+    public interface IAlarmSettingsService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DDTool.Application.DataFile
+{
+    public interface IDataFileService
+    {
+    }
+}

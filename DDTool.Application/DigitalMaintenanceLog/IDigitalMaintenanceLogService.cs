@@ -1,0 +1,6 @@
+namespace DDTool.Application.DigitalMaintenanceLog
+{
+    public interface IDigitalMaintenanceLogService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DDTool.Application.FeaturesAnalysis
+{
+    public interface IFeaturesAnalysisService
+    {
+    }
+}

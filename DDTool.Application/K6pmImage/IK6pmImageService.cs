@@ -1,0 +1,6 @@
+namespace DDTool.Application.K6pmImage
+{
+    public interface IK6pmImageService
+    {
+    }
+}

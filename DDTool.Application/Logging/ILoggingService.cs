@@ -1,0 +1,6 @@
+namespace DDTool.Application.Logging
+{
+    public interface ILoggingService
+    {
+    }
+}

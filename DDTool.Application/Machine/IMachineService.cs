@@ -1,0 +1,6 @@
+namespace DDTool.Application.Machine
+{
+    public interface IMachineService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DDTool.Application.MachineAndMonitoringDevices
+{
+    public interface IMachineAndMonitoringDevicesService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DDTool.Application.MachineConditionData
+{
+    public interface IMachineConditionDataService
+    {
+    }
+}

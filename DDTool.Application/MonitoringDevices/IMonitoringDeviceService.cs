@@ -1,0 +1,6 @@
+namespace DDTool.Application.MonitoringDevices
+{
+    public interface IMonitoringDeviceService
+    {
+    }
+}

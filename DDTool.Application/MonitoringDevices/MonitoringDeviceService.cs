@@ -1,0 +1,14 @@
+using DDTool.Application.Project;
+
+namespace DDTool.Application.MonitoringDevices
+{
+    public class MonitoringDeviceService : IMonitoringDeviceService
+    {
+        private readonly IProjectService projectService;
+
+        public MonitoringDeviceService(IProjectService projectService)
+        {
+            this.projectService = projectService;
+        }
+    }
+}

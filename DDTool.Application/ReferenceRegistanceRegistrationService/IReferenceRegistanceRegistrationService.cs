@@ -1,0 +1,6 @@
+namespace DDTool.Application.ReferenceRegistanceRegistrationService
+{
+    public interface IReferenceRegistanceRegistrationService
+    {
+    }
+}

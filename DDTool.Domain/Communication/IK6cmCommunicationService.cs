@@ -1,0 +1,6 @@
+namespace DDTool.Domain.Communication
+{
+    public interface IK6cmCommunicationService
+    {
+    }
+}

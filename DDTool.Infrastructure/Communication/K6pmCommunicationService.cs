@@ -1,0 +1,14 @@
+using DDTool.Domain.Communication;
+
+namespace DDTool.Infrastructure.Communication
+{
+    public class K6pmCommunicationService : IK6pmCommunicationService
+    {
+        private readonly IModbusCommunicationService modbus;
+
+        public K6pmCommunicationService(IModbusCommunicationService modbus)
+        {
+            this.modbus = modbus;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using DDTool.Domain.Communication;
+
+namespace DDTool.Infrastructure.Communication
+{
+    public class K7tmCommunicationService : IK7tmCommunicationService
+    {
+        private readonly IModbusCommunicationService modbus;
+
+        public K7tmCommunicationService(IModbusCommunicationService modbus)
+        {
+            this.modbus = modbus;
+        }
+    }
+}
