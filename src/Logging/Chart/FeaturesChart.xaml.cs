@@ -258,7 +258,7 @@ namespace DDTool.UI.Logging.Chart
             if (position == null)
                 return;
 
-            HorizontalLine line = wpfPlot.Plot.AddHorizontalLine((double)position, color, 1f);
+            HLine line = wpfPlot.Plot.AddHorizontalLine((double)position, color, 1f);
             line.PositionLabel = false;
         }
         private void DrawData(bool isSelectionUpdate = false)

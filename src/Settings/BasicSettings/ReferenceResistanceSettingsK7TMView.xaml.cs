@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ScottPlot.WPF;
 
 namespace DDTool.UI.Settings.BasicSettings
 {

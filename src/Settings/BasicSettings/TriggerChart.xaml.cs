@@ -1,7 +1,6 @@
 using DDTool.Domain.MonitoringDevice;
 using ScottPlot;
 using ScottPlot.Plottable;
-using ScottPlot.Renderable;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -22,7 +22,6 @@ using DDTool.UI.Controls.Images.RoundLevelMeter;
 using DDTool.UI.Controls.Inputs.RangeTextBox;
 using DDTool.UI.Resources.Texts;
 using ScottPlot;
-using ScottPlot.Plottables;
 using System.Diagnostics.Metrics;
 using System.IO;
 using System.Runtime.InteropServices;
