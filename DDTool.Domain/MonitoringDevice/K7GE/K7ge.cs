@@ -1,0 +1,26 @@
+namespace DDTool.Domain.MonitoringDevice.K7GE
+{
+    public partial class K7ge : MonitoringDeviceBase, IModbusRtuSlave
+    {
+        /// <summary>
+        /// For the project file.
+        /// </summary>
+        public K7ge()
+        {
+        }
+
+        public K7ge(K7geModels model)
+        {
+            Model = model;
+        }
+
+        public K7geModels Model { get; set; }
+
+        public override string ModelName => "K7GE-MG";
+
+        /// <summary>
+        /// The Modbus unit id of the device.
+        /// </summary>
+        public QuantityParameter SlaveAddress { get; set; } = new(1, 247, 0, 1);
+    }
+}

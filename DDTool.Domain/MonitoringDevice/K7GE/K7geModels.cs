@@ -1,0 +1,7 @@
+namespace DDTool.Domain.MonitoringDevice.K7GE
+{
+    public enum K7geModels
+    {
+        Model01,
+    }
+}

@@ -1,0 +1,26 @@
+namespace DDTool.Domain.MonitoringDevice.K7TM
+{
+    public partial class K7tm : MonitoringDeviceBase, IModbusRtuSlave
+    {
+        /// <summary>
+        /// For the project file.
+        /// </summary>
+        public K7tm()
+        {
+        }
+
+        public K7tm(K7tmModels model)
+        {
+            Model = model;
+        }
+
+        public K7tmModels Model { get; set; }
+
+        public override string ModelName => "K7TM-A2";
+
+        /// <summary>
+        /// The Modbus unit id of the device.
+        /// </summary>
+        public QuantityParameter SlaveAddress { get; set; } = new(1, 247, 0, 1);
+    }
+}
