@@ -1,4 +1,5 @@
 using System.Xml.Serialization;
+using DDTool.Application.MachineAndMonitoringDevices;
 
 namespace DDTool.Application.Project
 {
@@ -6,7 +7,7 @@ namespace DDTool.Application.Project
     /// The project: kept as an XML file named after the project, in the project folder
     /// FolderName under FolderLocation.
     /// </summary>
-    public class Project
+    public partial class Project
     {
         public static string DefaultProjectFolderLocation { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "DDTool");
 
@@ -38,5 +39,17 @@ namespace DDTool.Application.Project
 
         [XmlIgnore]
         public string FilePath => Path.Combine(FolderPath, Name + "." + Extension);
+
+        public MachineAndMonitoringDeviceCollection MachineAndMonitoringDevices { get; set; } = new();
+
+        /// <summary>
+        /// The folder that holds the data of one abnormal condition: the folder named after the
+        /// condition Id in the folder named after the machine Id, in the project folder. Built from
+        /// the ids alone, so it is found after the condition is deleted.
+        /// </summary>
+        public string GetAbnormalFolderPath(Guid machineId, Guid abnormalConditionId)
+        {
+            return Path.Combine(FolderPath, machineId.ToString(), abnormalConditionId.ToString());
+        }
     }
 }
