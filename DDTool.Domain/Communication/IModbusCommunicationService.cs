@@ -10,7 +10,8 @@ namespace DDTool.Domain.Communication
     {
         /// <summary>
         /// Sends one request made of the function code and the data bytes; Option is the reply
-        /// (unit id first) as upper-case hex text.
+        /// (unit id first) as upper-case hex text, empty when no reply came. An exception reply is
+        /// an invalid response.
         /// </summary>
         Task<CommunicationResults<string>> SendAsync(IPAddress ipAddress, byte unitId, byte functionCode, byte[] data, Guid cancelId);
 
@@ -30,12 +31,16 @@ namespace DDTool.Domain.Communication
         Task<CommunicationResults> WriteMultipleRegistersAsync(IPAddress ipAddress, byte unitId, ushort address, ushort[] values, Guid cancelId);
 
         /// <summary>
-        /// Opens a connection that stays open for the calls under the cancel id until Disconnect.
+        /// Opens the connection to the device and keeps it open between calls until Disconnect with
+        /// the same id; true when connected.
         /// </summary>
         Task<bool> ConnectAsync(IPAddress ipAddress, Guid cancelId);
 
         void Disconnect(IPAddress ipAddress, Guid cancelId);
 
+        /// <summary>
+        /// Stops the calls running under the id; does nothing when none runs.
+        /// </summary>
         void Cancel(Guid cancelId);
     }
 }
