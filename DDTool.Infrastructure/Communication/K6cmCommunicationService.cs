@@ -2,13 +2,11 @@ using DDTool.Domain.Communication;
 
 namespace DDTool.Infrastructure.Communication
 {
-    public class K6cmCommunicationService : IK6cmCommunicationService
+    public partial class K6cmCommunicationService : CommunicationServiceBase, IK6cmCommunicationService
     {
-        private readonly IModbusCommunicationService modbus;
-
         public K6cmCommunicationService(IModbusCommunicationService modbus)
+            : base(modbus)
         {
-            this.modbus = modbus;
         }
     }
 }

@@ -2,13 +2,11 @@ using DDTool.Domain.Communication;
 
 namespace DDTool.Infrastructure.Communication
 {
-    public class K6pmCommunicationService : IK6pmCommunicationService
+    public partial class K6pmCommunicationService : CommunicationServiceBase, IK6pmCommunicationService
     {
-        private readonly IModbusCommunicationService modbus;
-
         public K6pmCommunicationService(IModbusCommunicationService modbus)
+            : base(modbus)
         {
-            this.modbus = modbus;
         }
     }
 }

@@ -1,14 +1,28 @@
+using System.Net;
 using DDTool.Domain.Communication;
 
 namespace DDTool.Infrastructure.Communication
 {
-    public class K7tmCommunicationService : IK7tmCommunicationService
+    /// <summary>
+    /// The K7TM unit: unit id = slave address.
+    /// </summary>
+    public partial class K7tmCommunicationService : CommunicationServiceBase, IK7tmCommunicationService
     {
-        private readonly IModbusCommunicationService modbus;
+        /// <summary>
+        /// Identification, three registers: model code, firmware version major, minor.
+        /// </summary>
+        public const ushort IdentificationAddress = 0x0000;
+
+        public const ushort ModelCode = 0x0703;
 
         public K7tmCommunicationService(IModbusCommunicationService modbus)
+            : base(modbus)
         {
-            this.modbus = modbus;
+        }
+
+        public Task<CommunicationResults<(ushort? ModelCode, uint? VersionMajor, uint? VersionMinor)>> CommunicationTest(IPAddress ipAddress, byte slaveAddress, Guid cancelId)
+        {
+            return ReadIdentificationAsync(ipAddress, slaveAddress, IdentificationAddress, ModelCode, cancelId);
         }
     }
 }
