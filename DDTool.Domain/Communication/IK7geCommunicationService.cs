@@ -2,11 +2,7 @@ using System.Net;
 
 namespace DDTool.Domain.Communication
 {
-<<<<<<< HEAD
     public partial interface IK7geCommunicationService : ICommunicationService
-=======
-    public partial interface IK7geCommunicationService
->>>>>>> issue8
     {
         /// <summary>
         /// Reads the unit's identification. ModelCode is null when the unit answers with a

@@ -3,14 +3,10 @@ using DDTool.Domain.Communication;
 
 namespace DDTool.Infrastructure.Communication
 {
-<<<<<<< HEAD
     /// <summary>
     /// The K7GE unit: unit id = slave address.
     /// </summary>
     public partial class K7geCommunicationService : CommunicationServiceBase, IK7geCommunicationService
-=======
-    public partial class K7geCommunicationService : IK7geCommunicationService
->>>>>>> issue8
     {
         /// <summary>
         /// Identification, three registers: model code, firmware version major, minor.

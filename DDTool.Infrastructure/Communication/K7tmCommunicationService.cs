@@ -3,14 +3,10 @@ using DDTool.Domain.Communication;
 
 namespace DDTool.Infrastructure.Communication
 {
-<<<<<<< HEAD
     /// <summary>
     /// The K7TM unit: unit id = slave address.
     /// </summary>
     public partial class K7tmCommunicationService : CommunicationServiceBase, IK7tmCommunicationService
-=======
-    public partial class K7tmCommunicationService : IK7tmCommunicationService
->>>>>>> issue8
     {
         /// <summary>
         /// Identification, three registers: model code, firmware version major, minor.
