@@ -1,6 +1,6 @@
 namespace DDTool.Domain.Communication
 {
-    public interface IK6cmCommunicationService
+    public partial interface IK6cmCommunicationService
     {
     }
 }

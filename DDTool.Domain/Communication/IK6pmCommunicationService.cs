@@ -1,6 +1,6 @@
 namespace DDTool.Domain.Communication
 {
-    public interface IK6pmCommunicationService
+    public partial interface IK6pmCommunicationService
     {
     }
 }

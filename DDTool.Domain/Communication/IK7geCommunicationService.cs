@@ -1,6 +1,6 @@
 namespace DDTool.Domain.Communication
 {
-    public interface IK7geCommunicationService
+    public partial interface IK7geCommunicationService
     {
     }
 }

@@ -1,6 +1,6 @@
 namespace DDTool.Domain.Communication
 {
-    public interface IK7tmCommunicationService
+    public partial interface IK7tmCommunicationService
     {
     }
 }
