@@ -2,7 +2,7 @@ using DDTool.Domain.Communication;
 
 namespace DDTool.Infrastructure.Communication
 {
-    public class K6cmCommunicationService : IK6cmCommunicationService
+    public partial class K6cmCommunicationService : IK6cmCommunicationService
     {
         private readonly IModbusCommunicationService modbus;
 

@@ -2,7 +2,7 @@ using DDTool.Domain.Communication;
 
 namespace DDTool.Infrastructure.Communication
 {
-    public class K6pmCommunicationService : IK6pmCommunicationService
+    public partial class K6pmCommunicationService : IK6pmCommunicationService
     {
         private readonly IModbusCommunicationService modbus;
 

@@ -2,7 +2,7 @@ using DDTool.Domain.Communication;
 
 namespace DDTool.Infrastructure.Communication
 {
-    public class K7geCommunicationService : IK7geCommunicationService
+    public partial class K7geCommunicationService : IK7geCommunicationService
     {
         private readonly IModbusCommunicationService modbus;
 

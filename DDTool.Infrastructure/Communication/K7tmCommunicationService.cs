@@ -2,7 +2,7 @@ using DDTool.Domain.Communication;
 
 namespace DDTool.Infrastructure.Communication
 {
-    public class K7tmCommunicationService : IK7tmCommunicationService
+    public partial class K7tmCommunicationService : IK7tmCommunicationService
     {
         private readonly IModbusCommunicationService modbus;
 

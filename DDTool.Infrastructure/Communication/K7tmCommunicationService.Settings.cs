@@ -1,0 +1,62 @@
+using System.Net;
+using DDTool.Domain.Communication;
+using DDTool.Domain.MonitoringDevice;
+using DDTool.Domain.MonitoringDevice.K7TM;
+
+namespace DDTool.Infrastructure.Communication
+{
+    /// <summary>
+    /// The initial settings and the reference resistances. An enum setting is its member number;
+    /// a quantity is its raw value.
+    /// </summary>
+    public partial class K7tmCommunicationService
+    {
+        /// <summary>
+        /// One register: maximum CH.
+        /// </summary>
+        public const ushort InitialSettingsAddress = 0x2000;
+
+        public const ushort InitialSettingsCount = 1;
+
+        /// <summary>
+        /// From here, one register each: reference resistance of CH1, of CH2.
+        /// </summary>
+        public const ushort ReferenceResistanceAddress = 0x2100;
+
+        public const ushort ReferenceResistanceCount = 2;
+
+        public Task<CommunicationResults> ReadInitialSettings(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId)
+        {
+            return SettingsRegisters.ReadAsync(modbus, ip, slaveAddress, InitialSettingsAddress, InitialSettingsCount, cancelId, r =>
+            {
+                k7tm.MaximumCH = (MaximumCH)r[0];
+            });
+        }
+
+        public Task<CommunicationResults> WriteInitialSettings(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId)
+        {
+            return modbus.WriteMultipleRegistersAsync(ip, slaveAddress, InitialSettingsAddress, new[]
+            {
+                (ushort)k7tm.MaximumCH,
+            }, cancelId);
+        }
+
+        public Task<CommunicationResults> ReadReferenceResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId)
+        {
+            return SettingsRegisters.ReadAsync(modbus, ip, slaveAddress, ReferenceResistanceAddress, ReferenceResistanceCount, cancelId, r =>
+            {
+                k7tm.ReferenceResistanceCH1.SetValue(r[0]);
+                k7tm.ReferenceResistanceCH2.SetValue(r[1]);
+            });
+        }
+
+        public Task<CommunicationResults> WriteReferenceResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId)
+        {
+            return modbus.WriteMultipleRegistersAsync(ip, slaveAddress, ReferenceResistanceAddress, new[]
+            {
+                (ushort)k7tm.ReferenceResistanceCH1.Value,
+                (ushort)k7tm.ReferenceResistanceCH2.Value,
+            }, cancelId);
+        }
+    }
+}
