@@ -1,6 +1,6 @@
 namespace DDTool.Application.MonitoringDevices
 {
-    public interface IMonitoringDeviceService
+    public partial interface IMonitoringDeviceService
     {
     }
 }

@@ -2,7 +2,7 @@ using DDTool.Application.Project;
 
 namespace DDTool.Application.MonitoringDevices
 {
-    public class MonitoringDeviceService : IMonitoringDeviceService
+    public partial class MonitoringDeviceService : IMonitoringDeviceService
     {
         private readonly IProjectService projectService;
 

@@ -1,5 +1,6 @@
 using DDTool.Application.DataFile;
 using DDTool.Application.Project;
+using DDTool.Domain.MonitoringDevice.K7TM;
 
 namespace DDTool.Application.ReferenceRegistanceRegistrationService
 {
@@ -13,6 +14,17 @@ namespace DDTool.Application.ReferenceRegistanceRegistrationService
         {
             this.projectService = projectService;
             this.dataFileService = dataFileService;
+        }
+
+        public bool RegisterReferenceResistance(K7tm k7tm, int channelIndex, IEnumerable<double> resistances)
+        {
+            var values = resistances.ToList();
+            if (values.Count == 0)
+            {
+                return false;
+            }
+            k7tm.GetReferenceResistance(channelIndex).SetValue(values.Average());
+            return true;
         }
     }
 }
