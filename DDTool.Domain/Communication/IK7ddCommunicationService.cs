@@ -1,6 +1,6 @@
 namespace DDTool.Domain.Communication
 {
-    public interface IK7ddCommunicationService
+    public partial interface IK7ddCommunicationService
     {
     }
 }

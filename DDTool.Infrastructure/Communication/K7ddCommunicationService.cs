@@ -2,7 +2,7 @@ using DDTool.Domain.Communication;
 
 namespace DDTool.Infrastructure.Communication
 {
-    public class K7ddCommunicationService : IK7ddCommunicationService
+    public partial class K7ddCommunicationService : IK7ddCommunicationService
     {
         private readonly IModbusCommunicationService modbus;
 
