@@ -1,4 +1,8 @@
+using System.Diagnostics;
+using System.Globalization;
 using DDTool.Application.Common.Interface;
+using DDTool.Application.MachineConditionData;
+using DDTool.Domain.MonitoringDevice.K7DD;
 
 namespace DDTool.Application.DataFile
 {
@@ -18,5 +22,84 @@ namespace DDTool.Application.DataFile
             this.csvReader = csvReader;
             this.csvWriter = csvWriter;
         }
+
+        #region Features analysis: data files and their location
+
+        private const string CapturedAtHeader = "CapturedAt";
+
+        private static readonly string[] MaxMinValuesHeader = ["Features", "Min", "Max"];
+
+        public void OpenFileOnWindowsExplorer(string path, bool selectFile)
+        {
+            var arguments = selectFile ? $"/select,\"{path}\"" : $"\"{path}\"";
+            Process.Start(new ProcessStartInfo("explorer.exe", arguments) { UseShellExecute = true });
+        }
+
+        /// <summary>
+        /// The file holds a line "CapturedAt,time" (round-trip format), a line of the symbol bodies of
+        /// the features, then one line per sample with the value of each feature (invariant culture).
+        /// </summary>
+        public void WriteMachineConditionDataFile(string filePath, MachineConditionDataSet dataSet)
+        {
+            var sampleCount = dataSet.Items.Count == 0 ? 0 : dataSet.Items.Max(i => i.Values.Count);
+            var rows = new List<IEnumerable<string>>
+            {
+                new[] { CapturedAtHeader, dataSet.CapturedAt.ToString("o", CultureInfo.InvariantCulture) },
+                dataSet.Items.Select(i => i.Features.Symbol.Body),
+            };
+            for (var s = 0; s < sampleCount; s++)
+            {
+                rows.Add(dataSet.Items.Select(i => s < i.Values.Count ? ToText(i.Values[s]) : string.Empty).ToArray());
+            }
+            csvWriter.Write(filePath, rows);
+        }
+
+        public MachineConditionDataSet ReadMachineConditionDataFile(string filePath)
+        {
+            var rows = csvReader.Read(filePath);
+            if (rows.Count < 2 || rows[0][0] != CapturedAtHeader) { throw new InvalidDataException("Not a machine-condition data file: " + filePath); }
+            var items = rows[1].Select(body => new FeaturesData(GetFeatures(body), [])).ToList();
+            foreach (var row in rows.Skip(2))
+            {
+                for (var i = 0; i < items.Count; i++)
+                {
+                    if (i < row.Length && row[i] != string.Empty) { items[i].Values.Add(ToValue(row[i])); }
+                }
+            }
+            return new MachineConditionDataSet
+            {
+                CapturedAt = DateTime.Parse(rows[0][1], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind),
+                Items = items,
+            };
+        }
+
+        /// <summary>
+        /// The file holds a line "Features,Min,Max", then one line per feature: its symbol body, its
+        /// minimum and its maximum.
+        /// </summary>
+        public void WriteMaxMinValuesFile(string filePath, List<FeaturesData> items)
+        {
+            var rows = new List<IEnumerable<string>> { MaxMinValuesHeader };
+            rows.AddRange(items.Select(i => new[] { i.Features.Symbol.Body, ToText(i.Values[0]), ToText(i.Values[1]) }));
+            csvWriter.Write(filePath, rows);
+        }
+
+        public List<FeaturesData> ReadMaxMinValuesFile(string filePath)
+        {
+            var rows = csvReader.Read(filePath);
+            if (rows.Count == 0 || !rows[0].SequenceEqual(MaxMinValuesHeader)) { throw new InvalidDataException("Not a file of minimum and maximum values: " + filePath); }
+            return rows.Skip(1).Select(r => new FeaturesData(GetFeatures(r[0]), [ToValue(r[1]), ToValue(r[2])])).ToList();
+        }
+
+        private static K7ddFeatures GetFeatures(string body)
+        {
+            return K7ddFeaturesSource.GetFeatures(body) ?? throw new InvalidDataException("Unknown feature: " + body);
+        }
+
+        private static string ToText(double value) => value.ToString("R", CultureInfo.InvariantCulture);
+
+        private static double ToValue(string text) => double.Parse(text, CultureInfo.InvariantCulture);
+
+        #endregion
     }
 }

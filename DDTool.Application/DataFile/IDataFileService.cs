@@ -1,6 +1,38 @@
+using DDTool.Application.MachineConditionData;
+
 namespace DDTool.Application.DataFile
 {
     public interface IDataFileService
     {
+        #region Features analysis: data files and their location
+
+        /// <summary>
+        /// Opens Windows Explorer on the path: with the file selected when selectFile, else on the
+        /// folder the path names.
+        /// </summary>
+        void OpenFileOnWindowsExplorer(string path, bool selectFile);
+
+        /// <summary>
+        /// Writes a machine-condition data file (see DataFileService), creating its folder.
+        /// </summary>
+        void WriteMachineConditionDataFile(string filePath, MachineConditionDataSet dataSet);
+
+        /// <summary>
+        /// Reads a machine-condition data file; throws when it is not one.
+        /// </summary>
+        MachineConditionDataSet ReadMachineConditionDataFile(string filePath);
+
+        /// <summary>
+        /// Writes a file of minimum and maximum values (see DataFileService); the Values of each item
+        /// are its minimum and its maximum.
+        /// </summary>
+        void WriteMaxMinValuesFile(string filePath, List<FeaturesData> items);
+
+        /// <summary>
+        /// Reads a file of minimum and maximum values; throws when it is not one.
+        /// </summary>
+        List<FeaturesData> ReadMaxMinValuesFile(string filePath);
+
+        #endregion
     }
 }
