@@ -212,7 +212,7 @@ internal class FeaturesAnalysisViewModel : PropertyChangeNotifier
         => new()
         {
             new NamePlate(this.dataRegistrationName, abnormalCondition.FeaturesAnalysisResults.IsDataRegistrationCompleted, this.ShownPage == AnalysisPages.DataRegistration, false),
-            new NamePlate(this.featuresSelectionName, abnormalCondition.FeaturesAnalysisResults.IsFeaturesSelectionCompleted, this.ShownPage == AnalysisPages.FeaturesSelection, this.IsOnlyDataRegistration || this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.機械状態), // 機械状態の場合は折りたたみ
+            new NamePlate(this.featuresSelectionName, abnormalCondition.FeaturesAnalysisResults.IsFeaturesSelectionCompleted, this.ShownPage == AnalysisPages.FeaturesSelection, this.IsOnlyDataRegistration || this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.MachineCondition), // 機械状態の場合は折りたたみ
             new NamePlate(this.thresholdCalculationName, abnormalCondition.FeaturesAnalysisResults.IsAlarmThresholdCalculationCompleted, this.ShownPage == AnalysisPages.ThresholdCalculation, this.IsOnlyDataRegistration)
         };
 
@@ -237,7 +237,7 @@ internal class FeaturesAnalysisViewModel : PropertyChangeNotifier
         featuresSelectionItem.IsHighlighted = this.ShownPage == AnalysisPages.FeaturesSelection;
         // Must agree with the collapse rule in GetNamePlates, or the navigation changes after the
         // first refresh.
-        featuresSelectionItem.IsCollapsed = this.IsOnlyDataRegistration || this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.機械状態; // 機械状態の場合は折りたたみ
+        featuresSelectionItem.IsCollapsed = this.IsOnlyDataRegistration || this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.MachineCondition; // 機械状態の場合は折りたたみ
 
         var thresholdCalculationItem = this.namePlates.First(n => n.Name == this.thresholdCalculationName);
         thresholdCalculationItem.IsCompleted = abnormalCondition.FeaturesAnalysisResults.IsAlarmThresholdCalculationCompleted;
@@ -282,7 +282,7 @@ internal class FeaturesAnalysisViewModel : PropertyChangeNotifier
         var switchedPage = (int)this.ShownPage - 1;
 
         // 機械状態は折りたたむ
-        if (this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.機械状態)
+        if (this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.MachineCondition)
         {
             // For machine-condition data the features selection page is skipped, so one extra step
             // back is taken.
@@ -312,14 +312,6 @@ internal class FeaturesAnalysisViewModel : PropertyChangeNotifier
             // The step is marked complete before moving on, so the navigation refresh shows it as
             // done.
             this.featuresAnalysisService.CompleteFeaturesSelection(this.machine, this.abnormalCondition.Id);
-
-            // 機械状態は閾値算出を折りたたむ
-            if (this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.機械状態)
-            {
-                // For machine-condition data the threshold page is not shown, so its step is
-                // marked complete here as well.
-                this.featuresAnalysisService.CompleteAlarmThresholdCalculation(this.machine, this.abnormalCondition.Id);
-            }
         }
         else if (this.ShownPage == AnalysisPages.ThresholdCalculation)
         {
@@ -331,18 +323,16 @@ internal class FeaturesAnalysisViewModel : PropertyChangeNotifier
 
         var switchedPage = (int)this.ShownPage + 1;
 
-        // 機械状態は閾値算出を折りたたむ
-        if (this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.機械状態)
+        // 機械状態は特徴量選択を折りたたむ
+        if (this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.MachineCondition)
         {
             // For machine-condition data one extra page is skipped going forward, matching the
             // extra step in OnBackClicked.
             switchedPage++;
         }
 
-        // The check uses greater than the number of names, so with three pages a value of 3 still
-        // passes and is cast to a value no name matches, after which SetPageViewModel leaves the
-        // page unchanged.
-        if (switchedPage > Enum.GetNames(typeof(AnalysisPages)).Length)
+        // Going past the last page leaves the wizard rather than showing a page.
+        if (switchedPage >= Enum.GetNames(typeof(AnalysisPages)).Length)
         {
             // 異常ごとの影響度解析画面へ戻る
             this.Finished?.Invoke(this, EventArgs.Empty);

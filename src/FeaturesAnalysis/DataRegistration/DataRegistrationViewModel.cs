@@ -34,8 +34,8 @@ internal class DataRegistrationViewModel : PropertyChangeNotifier
     private readonly Guid machineAndDeviceId;
     private readonly Guid abnormalConditionId;
 
-    private readonly Machine.Machine machine;
-    private readonly Machine.AbnormalCondition abnormalCondition;
+    private readonly Application.Machine.Machine machine;
+    private readonly Application.Machine.AbnormalCondition abnormalCondition;
     private readonly IMonitoringDevice monitoringDevice;
 
     private readonly CommunicationViewModel communicationViewModel;
@@ -237,8 +237,8 @@ internal class DataRegistrationViewModel : PropertyChangeNotifier
         this.machineAndDeviceId = machineAndDeviceId;
         this.abnormalConditionId = abnormalConditionId;
         MachineAndMonitoringDevice? machineAndDevice = this.projectService.Project.MachineAndMonitoringDevices.GetItem(this.machineAndDeviceId);
-        Machine.Machine? machine = machineAndDevice?.Machine;
-        Machine.AbnormalCondition? abnormalCondition = machine?.AbnormalConditions.GetItem(abnormalConditionId);
+        Application.Machine.Machine? machine = machineAndDevice?.Machine;
+        Application.Machine.AbnormalCondition? abnormalCondition = machine?.AbnormalConditions.GetItem(abnormalConditionId);
         IMonitoringDevice? device = machineAndDevice?.MonitoringDevice;
 
         // The machine, the abnormal condition and the device must all exist in the project for the
@@ -380,7 +380,7 @@ internal class DataRegistrationViewModel : PropertyChangeNotifier
     {
         // A cancelled popup leaves the data unchanged; any other close reason, or null args,
         // continues the operation.
-        if (args != null && args.CloseReason == CloseReason.Canceled)
+        if (args != null && args.CloseReason == CloseReasons.Cancel)
         {
             return;
         }
@@ -532,14 +532,12 @@ internal class DataRegistrationViewModel : PropertyChangeNotifier
         {
             if (forNormalData)
             {
-                // If registering the file fails after the unregister, the old data is already gone
-                // and the exception is swallowed, so the view just shows no file.
-                this.machineConditionDataService.UnregisterNormalData(this.machineAndDeviceId);
+                // Registering replaces the data only once the file has been read, so a file that
+                // cannot be read leaves the registered data as it was.
                 this.machineConditionDataService.RegisterNormalDataFromFile(this.machineAndDeviceId, filePath);
             }
             else if (this.SelectedAbnormalDataClassification == AbnormalDataClassifications.MachineCondition)
             {
-                this.machineConditionDataService.UnregisterAbnormalData(this.machineAndDeviceId, this.abnormalConditionId);
                 this.machineConditionDataService.RegisterAbnormalDataFromFile(this.machineAndDeviceId, this.abnormalConditionId, filePath);
             }
             else if (this.SelectedAbnormalDataClassification == AbnormalDataClassifications.ApplicationSetting)
@@ -565,7 +563,7 @@ internal class DataRegistrationViewModel : PropertyChangeNotifier
         PopupWindowCloseEvnetArgs args,
         AbnormalDataClassifications abnormalDataClassification)
     {
-        if (args != null && args.CloseReason == CloseReason.Canceled)
+        if (args != null && args.CloseReason == CloseReasons.Cancel)
         {
             // The view is told to re-read the property, so the selector goes back to the stored
             // classification.
@@ -583,6 +581,7 @@ internal class DataRegistrationViewModel : PropertyChangeNotifier
         // normal data.
         if (this.NormalDataFileName == string.Empty)
         {
+            this.RaisePropertyChanged(null);
             return;
         }
 

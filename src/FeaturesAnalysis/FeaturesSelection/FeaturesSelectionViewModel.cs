@@ -65,7 +65,7 @@ namespace DDTool.UI.FeaturesAnalysis.FeaturesSelection
         }
 
         /// <summary>正常データの登録ボタンを有効にするかのフラグ</summary>
-        public bool IsFromMachineConditionData => abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.MachineConditionData;
+        public bool IsFromMachineConditionData => abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.MachineCondition;
 
         public ObservableCollection<FeaturesAnalysisResult> SelectableFeaturesAnalysisResults
         {
@@ -157,6 +157,7 @@ namespace DDTool.UI.FeaturesAnalysis.FeaturesSelection
             // complete, forcing those later steps to be redone.
             featuresAnalysisService.DiscompleteFeaturesSelection(machine, abnormalCondition.Id);
             featuresAnalysisService.DiscompleteAlarmThresholdCalculation(machine, abnormalCondition.Id);
+            SelectedItemChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private string GetSelectedCounterText()
@@ -184,6 +185,7 @@ namespace DDTool.UI.FeaturesAnalysis.FeaturesSelection
                 // their flag.
                 item.IsSelected = false;
             }
+            OnSelectionCheckBoxClicked();
         }
 
         private int previousSelectedCount;

@@ -70,11 +70,11 @@ namespace DDTool.UI.FeaturesAnalysis.ThresholdCalculation
         /// </summary>
         public bool IsFromMachineConditionData
         {
-            get { return this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.MachineConditionData; }
+            get { return this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.MachineCondition; }
         }
         public bool IsFromApplicationSettingFile
         {
-            get { return this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.ApplicationSettingFile; }
+            get { return this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.ApplicationSetting; }
         }
 
         public DelegateCommand AlarmCountUpDownExecutedCommand
