@@ -1,12 +1,14 @@
 namespace DDTool.Domain.Analysis
 {
     /// <summary>
-    /// A measured feature of a device. The instances are shared, so one feature is one object.
+    /// A feature: a quantity a monitoring device computes from its measurements.
     /// </summary>
     public interface IFeatures
     {
+        Symbol Symbol { get; }
+
         /// <summary>
-        /// The localized name.
+        /// The name shown to the user.
         /// </summary>
         string Name { get; }
     }

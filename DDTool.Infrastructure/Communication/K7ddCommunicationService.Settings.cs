@@ -4,6 +4,7 @@ using DDTool.Domain.Communication;
 using DDTool.Domain.MonitoringDevice;
 using DDTool.Domain.MonitoringDevice.K7DD;
 using DDTool.Domain.MonitoringDevice.K7DD.Settings;
+using DDTool.Domain.Measurement;
 
 namespace DDTool.Infrastructure.Communication
 {

@@ -19,6 +19,7 @@ using DDTool.Domain.MonitoringDevice.K7GE.Settings;
 using DDTool.Domain.MonitoringDevice.K7TM;
 using DDTool.Infrastructure.Communication;
 using DDTool.Infrastructure.Utilities;
+using DDTool.Domain.Measurement;
 
 namespace DDTool.Tests
 {

@@ -2,6 +2,7 @@ using System.Xml.Serialization;
 using DDTool.Domain.Analysis;
 using DDTool.Domain.Common;
 using DDTool.Domain.MonitoringDevice.K7DD.Settings;
+using DDTool.Domain.Measurement;
 
 namespace DDTool.Domain.MonitoringDevice.K7DD
 {

@@ -3,10 +3,11 @@ using System.ComponentModel.DataAnnotations;
 using DDTool.Domain.Common;
 using DDTool.Domain.Properties;
 
-namespace DDTool.Domain.MonitoringDevice.K7DD
+namespace DDTool.Domain.Measurement
 {
     /// <summary>
-    /// How the device is wired to the power line.
+    /// How the voltage and current inputs of a K7DD are wired to the power line. With Delta no
+    /// voltage is measured.
     /// </summary>
     [TypeConverter(typeof(EnumDisplayTypeConverter))]
     public enum WiringMethods
@@ -19,5 +20,11 @@ namespace DDTool.Domain.MonitoringDevice.K7DD
 
         [Display(Name = nameof(Resources.Delta), ResourceType = typeof(Resources))]
         Delta,
+
+        [Display(Name = nameof(Resources.SinglePhaseTwoWire), ResourceType = typeof(Resources))]
+        SinglePhaseTwoWire,
+
+        [Display(Name = nameof(Resources.SinglePhaseThreeWire), ResourceType = typeof(Resources))]
+        SinglePhaseThreeWire,
     }
 }
