@@ -167,6 +167,17 @@ namespace DDTool.Tests
         }
 
         [Fact]
+        public void DefaultCommunicationSettingsReportWhetherTheyChangedAnything()
+        {
+            var device = new K7dd(K7ddModels.Model01);
+            device.SlaveAddress.SetValue(5);
+
+            Assert.True(device.SetDefaultValuesToCommunicationSettings());
+            Assert.Equal(1, device.SlaveAddress.Value);
+            Assert.False(device.SetDefaultValuesToCommunicationSettings());
+        }
+
+        [Fact]
         public async Task ExceptionReplyIsAnInvalidResponse()
         {
             var results = await modbus.SendAsync(Device, 1, 0x41, [0x00], cancelId);
