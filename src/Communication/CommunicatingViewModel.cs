@@ -13,6 +13,10 @@ namespace DDTool.UI.Communication
 
         public SequentialReadModel SequentialReadModel { get; }
         /// <summary>
+        /// Shows the remaining-time line.
+        /// </summary>
+        public bool HasSequentialReadModel => SequentialReadModel != null;
+        /// <summary>
         /// Formats as hours, minutes and seconds. For example, 1 h 2 min 5 s shows as 01:02:05. It
         /// is null when no model is given.
         /// </summary>

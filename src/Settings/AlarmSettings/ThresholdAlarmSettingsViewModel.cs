@@ -315,7 +315,7 @@ internal class ThresholdAlarmSettingsViewModel : PropertyChangeNotifier
 		}
 		data.SensorThreshold.Warning = K6pmConstants.CnvDispValueToTemp(TempThresHoldWarning);
 		data.SensorThreshold.Caution = K6pmConstants.CnvDispValueToTemp(TempThresHoldCaution);
-		communicationViewModel.ShowCommunicatingWith(async (Guid cancelId) => await k6pmCommunicationService.WriteThreshold(data, k6pm, cancelId), null, isShowResultPopup: true).ContinueWith(delegate(Task<CommunicationResults> x)
+		communicationViewModel.ShowCommunicatingWith(async (Guid cancelId) => await k6pmCommunicationService.WriteThreshold(data, k6pm, cancelId), null, confirmCompleted: true).ContinueWith(delegate(Task<CommunicationResults> x)
 		{
 			_ = x.Result.IsAnyErrorOccured;
 			// ThresholdInfo is replaced with what was sent even when the write reported an error.

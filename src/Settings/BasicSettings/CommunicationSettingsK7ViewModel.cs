@@ -301,7 +301,7 @@ namespace DDTool.UI.Settings.BasicSettings
             var modalPopupContent = new ModbusOptionalCommandViewModel(
                 modbusCommunicationService,
                 MonitoringDevice,
-                Models.K7Dd
+                Models.K7DD
                 );
             // The optional commands can change device values, so every binding is refreshed when
             // the popup closes.

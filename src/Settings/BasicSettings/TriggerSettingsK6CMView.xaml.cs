@@ -298,7 +298,7 @@ namespace DDTool.UI.Settings.BasicSettings
         /// </summary>
         async void ISettingsPageViewModel.OnReadClicked()
         {
-            var result = await this.communicationViewModel.ShowCommunicatingWith(readCancelId => this.k6cmCommunicationService.ReadTriggerSettings(this.MonitoringDevice.IpAddress, (K6cm)this.MonitoringDevice, readCancelId), retryModel: null);
+            var result = await this.communicationViewModel.ShowCommunicatingWith(readCancelId => this.k6cmCommunicationService.ReadTriggerSettings(this.MonitoringDevice.IpAddress, (K6cm)this.MonitoringDevice, readCancelId), sequentialReadModel: null);
 
             // On failure the completed flag is cleared as well, so CanForward becomes false even
             // if the settings were completed before.

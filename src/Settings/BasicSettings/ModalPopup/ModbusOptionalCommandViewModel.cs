@@ -326,7 +326,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                     this.Data = 0x0000.ToString("X4") + 0x0600.ToString("X4");
                     break;
                 case Models.K6CM:
-                    this.Data = 0xD000.ToString("X4") + K6pmDataRange.SoftwareReset.ToString("X4");
+                    this.Data = 0xD000.ToString("X4") + K6cmDataRange.SoftwareReset.ToString("X4");
                     break;
                 case Models.K6CM_Pro:
                     this.Data = 0xD000.ToString("X4") + K6cmDataRange.SoftwareReset.ToString("X4");
