@@ -1,8 +1,6 @@
-using DDTool.Application.Machines;
 using DDTool.Application.MachineAndMonitoringDevices;
 using DDTool.Domain.Common;
 using DDTool.Domain.Communication;
-using DDTool.Domain.Device;
 using DDTool.Domain.MonitoringDevice;
 using DDTool.Domain.MonitoringDevice.K7GE;
 using DDTool.Infrastructure.Utilities;

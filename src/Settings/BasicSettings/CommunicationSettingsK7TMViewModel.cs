@@ -1,4 +1,3 @@
-using DDTool.Application.Machines;
 using DDTool.Domain.MonitoringDevice;
 using DDTool.Domain.MonitoringDevice.K7TM;
 using DDTool.Infrastructure.Utilities;

@@ -1,13 +1,8 @@
-using DDTool.Application.Settings;
-using DDTool.Application.Settings.BasicSettings;
 using DDTool.Domain.Communication;
 using DDTool.Domain.MonitoringDevice;
 using DDTool.Domain.MonitoringDevice.K6CM;
 using DDTool.UI.Common.Binding;
 using DDTool.UI.Common.PopupWindow;
-using DDTool.UI.Controls.Buttons.RoundButton;
-using DDTool.UI.Controls.ComboBoxes.EditableComboBox;
-using DDTool.UI.Controls.Inputs.RangeTextBox;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
