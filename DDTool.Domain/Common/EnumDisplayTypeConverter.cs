@@ -37,6 +37,19 @@ namespace DDTool.Domain.Common
         private static FieldInfo? GetField(Enum value) => value.GetType().GetField(value.ToString());
     }
 
+    public static class EnumHelper
+    {
+        /// <summary>
+        /// The attribute of type T on the enum value's field, or null.
+        /// </summary>
+        public static T? GetAttributeOfType<T>(Enum value) where T : Attribute
+        {
+            return GetField(value)?.GetCustomAttribute<T>();
+        }
+
+        private static FieldInfo? GetField(Enum value) => value.GetType().GetField(value.ToString());
+    }
+
     public static class EnumExtensions
     {
         /// <summary>
