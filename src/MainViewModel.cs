@@ -42,9 +42,8 @@ namespace DDTool.UI
 
         #region Public properties
         /// <summary>
-        /// This is derived from the runtime type of ContentViewModel. Nothing raises a change for
-        /// it when the content changes, so bindings that use it see only their first value unless
-        /// something else refreshes them.
+        /// This is derived from the runtime type of ContentViewModel; the ContentViewModel setter
+        /// raises its change.
         /// </summary>
         public ViewTypes ShownView { get => GetShownView(); }
         public string WindowTitleBarText { get => GetWindowTitleBarText(); }
@@ -520,14 +519,24 @@ namespace DDTool.UI
         public object? ContentViewModel
         {
             get => contentViewModel;
-            set => SetProperty(ref contentViewModel, value);
+            set
+            {
+                if (SetProperty(ref contentViewModel, value))
+                {
+                    RaisePropertyChanged(nameof(ShownView));
+                    RaisePropertyChanged(nameof(CanBackToHome));
+                }
+            }
         }
         private object? contentViewModel;
 
         public object? ModalPopupViewModel
         {
             get => modalPopupViewModel;
-            set => SetProperty(ref modalPopupViewModel, value);
+            set
+            {
+                if (SetProperty(ref modalPopupViewModel, value)) { RaisePropertyChanged(nameof(IsModalPopupShown)); }
+            }
         }
         private object? modalPopupViewModel;
 
@@ -576,9 +585,9 @@ namespace DDTool.UI
         private void OnHomeClicked()
         {
             // The settings page is read before the switch because PostExecuteOnGoHome must run
-            // after Home is shown. settingsViewModel may be left over from an earlier visit even
-            // when Settings is not the current view.
-            Settings.ISettingsPageViewModel? pageViewModel = settingsViewModel?.SettingsContentViewModel?.PageViewModel;
+            // after Home is shown. Only a settings page that is shown now is told; settingsViewModel
+            // may be left over from an earlier visit.
+            Settings.ISettingsPageViewModel? pageViewModel = ContentViewModel == settingsViewModel ? settingsViewModel?.SettingsContentViewModel?.PageViewModel : null;
             ContentViewModel = homeViewModel;
             pageViewModel?.PostExecuteOnGoHome();
         }
