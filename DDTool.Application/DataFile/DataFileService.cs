@@ -3,6 +3,7 @@ using System.Globalization;
 using DDTool.Application.Common.Interface;
 using DDTool.Application.MachineConditionData;
 using DDTool.Domain.MonitoringDevice.K7DD;
+using DDTool.Domain.MonitoringDevice.K7TM;
 
 namespace DDTool.Application.DataFile
 {
@@ -99,6 +100,42 @@ namespace DDTool.Application.DataFile
         private static string ToText(double value) => value.ToString("R", CultureInfo.InvariantCulture);
 
         private static double ToValue(string text) => double.Parse(text, CultureInfo.InvariantCulture);
+
+        #endregion
+
+        #region K7TM log data file
+
+        private static readonly string[] K7tmLogHeader = ["Channel", "RecordedAt", "Resistance[Ω]", "HeaterDeterioration[%]"];
+
+        /// <summary>
+        /// The file K7TM_Log_yyyyMMddHHmmss.csv holds a line "Channel,RecordedAt,Resistance[Ω],
+        /// HeaterDeterioration[%]", then one line per record, the records of CH1 first: CH1 or CH2,
+        /// the time (yyyy-MM-dd HH:mm:ss) and the two values (invariant culture).
+        /// </summary>
+        public string? ExportK7tmLogDataFile(string folderPath, K7tmChannelParameter[] channelParameters)
+        {
+            var filePath = Path.Combine(folderPath, $"K7TM_Log_{DateTime.Now:yyyyMMddHHmmss}.{dataFileExtension}");
+            var rows = new List<IEnumerable<string>> { K7tmLogHeader };
+            for (var channel = 0; channel < channelParameters.Length; channel++)
+            {
+                rows.AddRange(channelParameters[channel].LogRecords.Select(r => new[]
+                {
+                    $"CH{channel + 1}",
+                    r.RecordedAt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
+                    ToText(r.Resistance),
+                    ToText(r.HeaterDeterioration),
+                }));
+            }
+            try
+            {
+                csvWriter.Write(filePath, rows);
+                return filePath;
+            }
+            catch (Exception e) when (e is IOException or UnauthorizedAccessException)
+            {
+                return null;
+            }
+        }
 
         #endregion
     }

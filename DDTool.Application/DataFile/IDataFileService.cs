@@ -1,4 +1,5 @@
 using DDTool.Application.MachineConditionData;
+using DDTool.Domain.MonitoringDevice.K7TM;
 
 namespace DDTool.Application.DataFile
 {
@@ -32,6 +33,16 @@ namespace DDTool.Application.DataFile
         /// Reads a file of minimum and maximum values; throws when it is not one.
         /// </summary>
         List<FeaturesData> ReadMaxMinValuesFile(string filePath);
+
+        #endregion
+
+        #region K7TM log data file
+
+        /// <summary>
+        /// Writes the LogRecords of the channels as a CSV file in the folder (see DataFileService);
+        /// returns its path, or null when it cannot be written.
+        /// </summary>
+        string? ExportK7tmLogDataFile(string folderPath, K7tmChannelParameter[] channelParameters);
 
         #endregion
     }

@@ -22,5 +22,12 @@ namespace DDTool.Application.DigitalMaintenanceLog
             this.machineService = machineService;
             this.machineConditionDataService = machineConditionDataService;
         }
+
+        public List<Machine.Machine> GetTargets()
+        {
+            return projectService.Project.MachineAndMonitoringDevices.Items.Select(i => i.Machine)
+                .Where(m => m.IsNormalDataRegistered && m.AbnormalConditions.Items.Any(c => c.IsAbnormalDataRegistered))
+                .ToList();
+        }
     }
 }

@@ -25,6 +25,8 @@ namespace DDTool.UI.Home
         {
           return new Separator() { Style = FindResource("separatorStyle") as Style };
         };
+        // The buttons may have been read before the factory was set: read them again.
+        hvm.RaisePropertyChanged(nameof(hvm.DigitalMaintenanceLogButtonItems));
       }
     }
   }

@@ -4,6 +4,7 @@ using DDTool.Application.Logging;
 using DDTool.Application.Machine;
 using DDTool.Application.MachineAndMonitoringDevices;
 using DDTool.Application.Project;
+using DDTool.Domain.MonitoringDevice.K7TM;
 using DDTool.Infrastructure.Utilities;
 using DDTool.UI.Common.Binding;                         // DelegateCommand
 
@@ -411,14 +412,14 @@ namespace DDTool.UI.Home.List
             MachineAndMonitoringDevice? machineAndMonitoringDevice = this.projectService.Project.MachineAndMonitoringDevices.GetItem(machineId);
             if (machineAndMonitoringDevice != null)
             {
-                if (machineAndMonitoringDevice.MonitoringDevice.IsBasicSettingsCompleted)
+                if (machineAndMonitoringDevice.MonitoringDevice is K7tm && machineAndMonitoringDevice.MonitoringDevice.IsBasicSettingsCompleted)
                 {
                     string? logFileDataPath = this.loggingService.GetLoggingDataLocation(machineAndMonitoringDevice.MonitoringDevice);
                     if (logFileDataPath != null)
                     {
-                        // Read is allowed only when basic settings are complete and the logging
-                        // folder already exists on disk; a null path or a missing folder keeps the
-                        // button disabled.
+                        // Read is allowed only for a K7TM whose basic settings are complete and whose
+                        // logging folder already exists on disk; a null path or a missing folder keeps
+                        // the button disabled.
                         return Directory.Exists(logFileDataPath);
                     }
                 }
