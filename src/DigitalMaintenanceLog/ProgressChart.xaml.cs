@@ -69,6 +69,12 @@ public partial class ProgressChart : UserControl, INotifyPropertyChanged
         {
             chart.wpfPlot.Plot.Clear();
             chart.wpfPlot.Plot.SetAxisLimitsY(0, 100);
+            chart.progressScatterPlot = null;
+            chart.vLine = null;
+            chart.highlightedBackMarkerPlot = null;
+            chart.highlightedCoreMarkerPlot = null;
+            // An earlier forecast date does not belong to this data.
+            if (chart.ShowExpectationLine) chart.ExpectedDateText = "---";
         }
         else
         {
@@ -161,7 +167,7 @@ public partial class ProgressChart : UserControl, INotifyPropertyChanged
         plt.Plot.YAxis.TickMarkDirection(false);
         plt.Plot.YAxis.TickMarkColor(transparent);
         plt.Plot.YAxis.TickLabelFormat((d) => d.ToString("N0") ?? "");
-        plt.Plot.YAxis.TickLabelStyle(frameGray, fontName: "mairyo ui", fontSize: 20);
+        plt.Plot.YAxis.TickLabelStyle(frameGray, fontName: "Meiryo UI", fontSize: 20);
 
         plt.Plot.XAxis.Line(false);
         plt.Plot.XAxis2.Line(false);
@@ -170,7 +176,7 @@ public partial class ProgressChart : UserControl, INotifyPropertyChanged
         plt.Plot.XAxis.TickMarkDirection(false);
         plt.Plot.XAxis.TickMarkColor(transparent);
         plt.Plot.XAxis.TickLabelFormat("MM/dd", dateTimeFormat: true);
-        plt.Plot.XAxis.TickLabelStyle(frameGray, fontName: "mairyo ui", fontSize: 20);
+        plt.Plot.XAxis.TickLabelStyle(frameGray, fontName: "Meiryo UI", fontSize: 20);
 
         plt.Plot.Style(
           figureBackground: transparent,
@@ -216,8 +222,13 @@ public partial class ProgressChart : UserControl, INotifyPropertyChanged
     private void DrawExpectationLine(DigitalMaintenanceLog source)
     {
         // A forecast needs at least three captures. With only two, the fit would just pass through
-        // both points.
-        if (ShowExpectationLine == false || source.CaptureDateTimes.Count <= 2) return;
+        // both points, and "---" replaces any earlier forecast date.
+        if (ShowExpectationLine == false) return;
+        if (source.CaptureDateTimes.Count <= 2)
+        {
+            ExpectedDateText = "---";
+            return;
+        }
 
         int count;
         if (int.TryParse(RecentDataCountText, out int parsedCount))
@@ -317,19 +328,22 @@ public partial class ProgressChart : UserControl, INotifyPropertyChanged
         // layout changes.
         var (xPx, yPx) = wpfPlot.Plot.GetPixel(x, y);
         if (isDragging) return;
-        // Offsets by half of the 10-pixel anchor Border so it is centred on the point.
-        ToolTipPositionX = xPx - 5f;
-        ToolTipPositionY = yPx - 5f;
+        // Plot pixels are scaled by the display's DPI, Canvas positions are not. Offsets by half of
+        // the 10-unit anchor Border so it is centred on the point.
+        ToolTipPositionX = xPx / wpfPlot.Configuration.DpiStretchRatio - 5f;
+        ToolTipPositionY = yPx / wpfPlot.Configuration.DpiStretchRatio - 5f;
     }
     private void wpfPlot_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
     {
-        // With no captures the popup stays closed. A null Source does not match this check and
-        // still toggles.
-        if (Source?.CaptureDateTimes.Count == 0)
+        // With no Source or no captures the popup stays closed.
+        if (Source is null || Source.CaptureDateTimes.Count == 0)
         {
             ShowMemo = false;
             return;
         }
+        // The memo opens beside its point, wherever an earlier drag moved it.
+        popup.HorizontalOffset = 0;
+        popup.VerticalOffset = 0;
         ShowMemo = !ShowMemo;
     }
     private void PopupDeleteButton_Click(object sender, RoutedEventArgs e)
@@ -355,11 +369,10 @@ public partial class ProgressChart : UserControl, INotifyPropertyChanged
         if (isDragging == false) return;
         if (sender is not UIElement element) return;
         Point mousePosition = e.GetPosition(element);
-        // Changing VerticalOffset and setting it back forces the Popup to recompute its placement.
-        double currentOffset = popup.VerticalOffset;
-        popup.VerticalOffset = currentOffset + 1;
-        popup.VerticalOffset = currentOffset;
-        dragOffset = e.GetPosition(element);
+        // Moves the popup by how far the mouse is from the point it grabbed, which then stays under
+        // the mouse.
+        popup.HorizontalOffset += mousePosition.X - dragOffset.X;
+        popup.VerticalOffset += mousePosition.Y - dragOffset.Y;
     }
     private void Grid_MouseLeave(object sender, MouseEventArgs e)
     {

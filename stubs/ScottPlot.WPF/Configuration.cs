@@ -17,4 +17,7 @@ public class Configuration
 
     /// <summary>False keeps <see cref="WpfPlot.AxesChanged"/> from being raised.</summary>
     public bool AxesChangedEventEnabled { get; set; } = true;
+
+    /// <summary>Plot pixels per device-independent unit; the stand-in draws nothing, so always 1.</summary>
+    public float DpiStretchRatio { get; } = 1;
 }
