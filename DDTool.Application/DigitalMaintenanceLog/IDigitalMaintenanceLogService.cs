@@ -1,11 +1,25 @@
 namespace DDTool.Application.DigitalMaintenanceLog
 {
+    /// <summary>
+    /// Keeps the digital maintenance log of each machine: its captures, their progress from the
+    /// normal toward the abnormal data, and their memos.
+    /// </summary>
     public interface IDigitalMaintenanceLogService
     {
         /// <summary>
-        /// The machines that can have a digital maintenance log, in project order: those with their
-        /// normal data and the abnormal data of at least one of their conditions registered.
+        /// The machines, in project order, whose normal data and abnormal data of a condition are
+        /// registered.
         /// </summary>
         List<Machine.Machine> GetTargets();
+
+        /// <summary>
+        /// A new log object on every call; its Memos is the machine's stored memo list.
+        /// </summary>
+        DigitalMaintenanceLog GetDigitalMaintenanceLog(Guid machineId);
+
+        /// <summary>
+        /// Removes the capture at the index, with its memo.
+        /// </summary>
+        void DeleteData(Guid machineId, int index);
     }
 }
