@@ -1,12 +1,21 @@
+using System.Xml.Serialization;
 using DDTool.Domain.Analysis;
 
 namespace DDTool.Domain.AlarmSettings
 {
     /// <summary>
-    /// The alarm setting of one feature of a device.
+    /// The alarm setting of one feature of a device. The project file keeps it with the feature as
+    /// its own class.
     /// </summary>
     public class AlarmInfo
     {
+        /// <summary>
+        /// For the project file.
+        /// </summary>
+        public AlarmInfo()
+        {
+        }
+
         public AlarmInfo(IFeatures features, int decimalPlace, AlarmClassifications alarmClassification, double warningLevel, double criticalLevel, double min, double max)
         {
             Features = features;
@@ -15,12 +24,23 @@ namespace DDTool.Domain.AlarmSettings
             AlarmThresholds = new AlarmThresholds(warningLevel, criticalLevel, min, max);
         }
 
-        public IFeatures Features { get; }
+        [XmlIgnore]
+        public IFeatures Features { get; set; } = new Features();
 
-        public int DecimalPlace { get; }
+        /// <summary>
+        /// Features as the project file keeps it.
+        /// </summary>
+        [XmlElement(nameof(Features))]
+        public Features StoredFeatures
+        {
+            get => (Features)Features;
+            set => Features = value;
+        }
 
-        public AlarmClassifications AlarmClassification { get; }
+        public int DecimalPlace { get; set; }
 
-        public AlarmThresholds AlarmThresholds { get; }
+        public AlarmClassifications AlarmClassification { get; set; }
+
+        public AlarmThresholds AlarmThresholds { get; set; } = new();
     }
 }

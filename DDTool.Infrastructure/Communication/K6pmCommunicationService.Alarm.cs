@@ -15,8 +15,9 @@ namespace DDTool.Infrastructure.Communication
         // Register map of the thresholds: one block per sensor, sensor 1 first. A block holds, for
         // each segment "00" to "15", the temperature caution, temperature warning, difference caution
         // and difference warning, then the caution and warning of the whole sensor. Raw values are
-        // tenths of a degree, as signed 16-bit numbers.
-        private const ushort ThresholdSensor1Address = 0x3000;
+        // tenths of a degree, as signed 16-bit numbers. The blocks lie after the sensor data blocks
+        // (SensorDataAddress).
+        private const ushort ThresholdSensor1Address = 0x4000;
 
         private const ushort ThresholdSensorStride = 0x50;
 

@@ -1,11 +1,18 @@
 using System.Net;
+using DDTool.Application.AlarmSettings;
 using DDTool.Application.Config;
+using DDTool.Application.FeaturesAnalysis;
+using DDTool.Application.Machine;
+using DDTool.Application.MachineAndMonitoringDevices;
+using DDTool.Application.Project;
 using DDTool.DeviceSimulator;
+using DDTool.Domain.Analysis;
 using DDTool.Domain.Common;
 using DDTool.Domain.Communication.K6PM;
 using DDTool.Domain.MonitoringDevice;
 using DDTool.Domain.MonitoringDevice.K6PM;
 using DDTool.Domain.MonitoringDevice.K6PM.Settings;
+using DDTool.Domain.MonitoringDevice.K7DD;
 using DDTool.Domain.MonitoringDevice.K7GE;
 using DDTool.Domain.MonitoringDevice.K7TM;
 using DDTool.Infrastructure.Communication;
@@ -21,11 +28,35 @@ namespace DDTool.Tests
 
         private readonly ModbusCommunicationService modbus;
 
+        private readonly UserConfigService userConfigService;
+
         public AlarmSettingsTests()
         {
             sim.Start();
-            var userConfigService = new UserConfigService(new XmlSerializer(), folder.Path) { ModbusTcpPort = sim.Port };
+            userConfigService = new UserConfigService(new XmlSerializer(), folder.Path) { ModbusTcpPort = sim.Port };
             modbus = new ModbusCommunicationService(new ModbusTcpClient(userConfigService));
+        }
+
+        private ProjectService NewProjectService() => new("DDTool.UI", new Version(1, 0, 0), new XmlSerializer(), userConfigService);
+
+        /// <summary>
+        /// A project with a K7DD machine whose abnormal condition has a selected I_RMS1 result (lower
+        /// limit, warning 9.5, critical 9.0) and an unselected FREQ result; the K7DD's alarms are set
+        /// from the selected results.
+        /// </summary>
+        private (ProjectService, MachineAndMonitoringDevice) NewProjectWithK7ddAlarms()
+        {
+            var projectService = NewProjectService();
+            projectService.CreateNewProject(folder.Path, "Line1");
+            var machineService = new MachineService(projectService);
+            new MachineAndMonitoringDevicesService(projectService, machineService).AddNewItem("Pump", new K7dd(K7ddModels.Model01));
+            var pair = projectService.Project.MachineAndMonitoringDevices.Items[0];
+            machineService.AddAbnormalCondition(pair.Id, "Bearing", "Wear");
+            var results = pair.Machine.AbnormalConditions.Items[0].FeaturesAnalysisResults.Items;
+            results.Add(new() { Features = K7ddFeaturesSource.GetFeatures("I_RMS1")!, DecimalPlace = 2, IsSelected = true, AlarmClassification = AlarmClassifications.LowerLimit, AdjustedAlarmThresholds = new(9.5, 9.0, 8.0, 11.0) });
+            results.Add(new() { Features = K7ddFeaturesSource.GetFeatures("FREQ")!, DecimalPlace = 1, AdjustedAlarmThresholds = new(51, 52, 49, 53) });
+            new AlarmSettingsService(projectService).SetAlarmInfos(pair.Id, results.Where(r => r.IsSelected));
+            return (projectService, pair);
         }
 
         public void Dispose()
@@ -115,6 +146,41 @@ namespace DDTool.Tests
             var reread = Assert.IsType<K7tm>(new XmlSerializer().Deserialize<MonitoringDeviceBase>(path));
             Assert.Equal(2, reread.ChannelParameters.Length);
             Assert.Equal(1.2, reread.ChannelParameters[1].HeaterBurnoutAlarmValue_Current.ValueAsDecimal);
+        }
+
+        [Fact]
+        public async Task K7ddAlarmLevelsOfTheSelectedAnalysisResultsAreWrittenAndReadBack()
+        {
+            var (_, pair) = NewProjectWithK7ddAlarms();
+            var service = new K7ddCommunicationService(modbus);
+            Assert.False((await service.WriteAlarmSettings(IPAddress.Loopback, 1, (K7dd)pair.MonitoringDevice, Guid.NewGuid())).IsAnyErrorOccured);
+
+            var reread = new K7dd(K7ddModels.Model01);
+            Assert.False((await service.ReadAlarmSettings(IPAddress.Loopback, 1, reread, Guid.NewGuid())).IsAnyErrorOccured);
+            var alarm = Assert.Single(reread.AlarmInfos);
+            Assert.Equal((new Symbol("I_RMS1"), AlarmClassifications.LowerLimit, 9.5, 9.0),
+                (alarm.Features.Symbol, alarm.AlarmClassification, alarm.AlarmThresholds.WarningLevel, alarm.AlarmThresholds.CriticalLevel));
+        }
+
+        [Fact]
+        public void AlarmSettingsAreSavedAndReopenedWithTheProject()
+        {
+            var (projectService, pair) = NewProjectWithK7ddAlarms();
+            var k6pm = new K6pm(K6pmModels.Model01);
+            new MachineAndMonitoringDevicesService(projectService, new MachineService(projectService)).AddNewItem("Oven", k6pm);
+            k6pm.ListSensorSettingAlarmCompleted.Add("2");
+            k6pm.DeviceInfoList[1].ThresholdAutoSetStdTemp[nameof(TemperatureUnitRange.Celsius)] = 30.5;
+            Assert.True(projectService.Save());
+
+            var reopened = NewProjectService();
+            Assert.True(reopened.OpenProject(projectService.Project.FilePath));
+            var items = reopened.Project.MachineAndMonitoringDevices.Items;
+            Assert.Equal(AlarmSettingsTypes.FeaturesAnalysis, items[0].AlarmSettingsInfo.AlarmSettingsType);
+            var alarm = Assert.Single(((K7dd)items[0].MonitoringDevice).AlarmInfos);
+            Assert.Equal((new Symbol("I_RMS1"), 2, 9.0), (alarm.Features.Symbol, alarm.DecimalPlace, alarm.AlarmThresholds.CriticalLevel));
+            var reopenedK6pm = (K6pm)items[1].MonitoringDevice;
+            Assert.Equal(["2"], reopenedK6pm.ListSensorSettingAlarmCompleted);
+            Assert.Equal(30.5, reopenedK6pm.DeviceInfoList[1].ThresholdAutoSetStdTemp[nameof(TemperatureUnitRange.Celsius)]);
         }
     }
 }
