@@ -2,7 +2,6 @@ using DDTool.Application.FeaturesAnalysis;
 using DDTool.Domain.Analysis;
 using DDTool.Domain.AlarmSettings;
 using DDTool.Infrastructure.Utilities;
-using DDTool.UI.Settings.DeviationSettings;
 using System.Collections.ObjectModel;
 
 namespace DDTool.UI.Settings.AlarmSettings

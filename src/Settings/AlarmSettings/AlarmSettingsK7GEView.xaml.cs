@@ -5,10 +5,7 @@ using DDTool.Domain.Communication;
 using DDTool.Domain.MonitoringDevice;
 using DDTool.Domain.MonitoringDevice.K7GE;
 using DDTool.Infrastructure.Utilities;
-using DDTool.UI.Base.MessageBox;
-using DDTool.UI.Base.ViewModel;
 using DDTool.UI.Communication;
-using DDTool.UI.Settings.Warning;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -92,7 +89,7 @@ internal class AlarmSettingsK7GEViewModel : AlarmSettingsBaseViewModel
 
         // logic
         MachineAndMonitoringDevice? machineAndDevice = projectService.Project.MachineAndMonitoringDevices.GetItem(this.machineAndDeviceId);
-        Machine.Machine? machine = machineAndDevice?.Machine;
+        Application.Machine.Machine? machine = machineAndDevice?.Machine;
         K7ge? k7ge = machineAndDevice?.MonitoringDevice as K7ge;
 
         // A missing entry, a missing machine or a device of another model all stop construction,

@@ -5,10 +5,7 @@ using DDTool.Domain.Communication;
 using DDTool.Domain.MonitoringDevice;
 using DDTool.Domain.MonitoringDevice.K7TM;
 using DDTool.Infrastructure.Utilities;
-using DDTool.UI.Base.MessageBox;
-using DDTool.UI.Base.ViewModel;
 using DDTool.UI.Communication;
-using DDTool.UI.Settings.Warning;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -196,7 +193,7 @@ internal class AlarmSettingsK7TMViewModel : AlarmSettingsBaseViewModel
 
         // logic
         MachineAndMonitoringDevice? machineAndDevice = projectService.Project.MachineAndMonitoringDevices.GetItem(this.machineAndDeviceId);
-        Machine.Machine? machine = machineAndDevice?.Machine;
+        Application.Machine.Machine? machine = machineAndDevice?.Machine;
         K7tm? device = machineAndDevice?.MonitoringDevice as K7tm;
 
         // A missing entry, a missing machine or a device of another model stop construction here.

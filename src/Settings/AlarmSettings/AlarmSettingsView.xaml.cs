@@ -1,8 +1,6 @@
 using DDTool.Application.Project;
 using DDTool.Domain.Communication;
 using DDTool.Infrastructure.Utilities;
-using DDTool.UI.Base.MessageBox;
-using DDTool.UI.Base.ViewModel;
 using DDTool.UI.Settings.AlarmSettings;
 using DDTool.UI.Settings.BasicSettings;
 using System.Windows.Controls;

@@ -26,7 +26,7 @@ namespace DDTool.UI.Settings.AlarmSettings
     {
         #region Properties
         /// <summary>
-        /// The page gets a fresh token and a new background loop each time Initialize runs.
+        /// Always true: the page set passes it to the shell's Write button.
         /// </summary>
         internal bool CanWrite = true;
 
@@ -312,6 +312,21 @@ namespace DDTool.UI.Settings.AlarmSettings
             {
 
             }
+        }
+
+        /// <summary>
+        /// The page has no defaults; its threshold tab reads and writes with buttons of its own.
+        /// </summary>
+        public void SetDefaultValues()
+        {
+        }
+
+        public void OnReadClicked()
+        {
+        }
+
+        public void OnWriteClicked()
+        {
         }
 
         public void PostExecuteOnGoHome()

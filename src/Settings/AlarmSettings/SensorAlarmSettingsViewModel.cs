@@ -78,7 +78,7 @@ namespace DDTool.UI.Settings.AlarmSettings
             var target = this.projectService.Project.MachineAndMonitoringDevices.GetItem(machineAndDeviceId)?.MonitoringDevice;
 
             // Also throws when the id is unknown, because a null target fails this type test too.
-            if (target is not K6pm)
+            if (target is not Domain.MonitoringDevice.K6PM.K6pm)
             {
                 throw new ArgumentNullException();
             }
@@ -134,8 +134,8 @@ namespace DDTool.UI.Settings.AlarmSettings
                     // Start monitoring.
                     await Task.Run(ExecuteMonitoring, this.cancelTokenForMonitoring.Token);
 
-                    // Monitoring runs to completion before this break, so the retry loop ends only
-                    // after monitoring stops.
+                    // ExecuteMonitoring is async void, so this returns once monitoring has started;
+                    // the retry loop ends then.
                     break;
                 }
                 else
@@ -398,8 +398,11 @@ namespace DDTool.UI.Settings.AlarmSettings
             this.k6pmCommunicationService.CancelRepetitionProcess(this.cancelID);
 
             // Disposed only after every cancel so no loop can still be waiting on a live token.
+            // Cleared as well, so that leaving a later visit does not cancel a disposed source.
             this.cancelTokenForInitilizing?.Dispose();
             this.cancelTokenForMonitoring?.Dispose();
+            this.cancelTokenForInitilizing = null;
+            this.cancelTokenForMonitoring = null;
         }
 
         public void PostExecuteOnGoHome() { }

@@ -367,13 +367,13 @@ internal class ThresholdAlarmSettingsViewModel : PropertyChangeNotifier
 		}
 		// A stored ambient value for the current unit is reused; otherwise the unit's maximum
 		// standard temperature is the default.
-		if (!SensorInfo.ThresholdAutoSetStdTemp.ContainsKey(EnumDisplayTypeConverter.GetEnumDisplayAttributeValue(k6pm.CurrentTemperatureUnit)))
+		if (!SensorInfo.ThresholdAutoSetStdTemp.ContainsKey(k6pm.CurrentTemperatureUnit.ToString()))
 		{
 			AmbientTemperature = K6pmConstants.GetMaxStandardTemp(k6pm.CurrentTemperatureUnit);
 		}
 		else
 		{
-			AmbientTemperature = SensorInfo.ThresholdAutoSetStdTemp[EnumDisplayTypeConverter.GetEnumDisplayAttributeValue(k6pm.CurrentTemperatureUnit)];
+			AmbientTemperature = SensorInfo.ThresholdAutoSetStdTemp[k6pm.CurrentTemperatureUnit.ToString()];
 		}
 		CommunicationResults<SensorCautionThreshold> communicationResults = await k6pmCommunicationService.ReadThreshold(k6pm, cancelID);
 		// On a read error the rows and sensor fields keep their current values.
@@ -400,17 +400,21 @@ internal class ThresholdAlarmSettingsViewModel : PropertyChangeNotifier
 	}
 
 	/// <summary>
-	/// Uses segmentTempInfo, so it must not run before RefreshSegTemp has supplied temperatures at
+	/// Uses segmentTempInfo, so it does nothing before RefreshSegTemp has supplied temperatures at
 	/// least once.
 	/// </summary>
 	private void AutoSetThreshold(double sTemp)
 	{
+		if (segmentTempInfo == null)
+		{
+			return;
+		}
 		double caution;
 		double warning;
 		double diffCaution;
 		double diffWarning;
 		// Remembers the ambient value per unit so that the next Initialize starts from it.
-		SensorInfo.ThresholdAutoSetStdTemp[EnumDisplayTypeConverter.GetEnumDisplayAttributeValue(k6pm.CurrentTemperatureUnit)] = AmbientTemperature;
+		SensorInfo.ThresholdAutoSetStdTemp[k6pm.CurrentTemperatureUnit.ToString()] = AmbientTemperature;
 		AutoCalcThreshold autoCalcThreshold = new AutoCalcThreshold(k6pm.CurrentTemperatureUnit);
 		// Raw temperatures are in tenths of a degree; for example, 253 becomes 25.3.
 		double internalMaxTemp = (double)segmentTempInfo.InternalMaxTemp / 10.0;
