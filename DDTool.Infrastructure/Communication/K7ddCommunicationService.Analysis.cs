@@ -10,17 +10,17 @@ namespace DDTool.Infrastructure.Communication
         /// Holding registers of the memorized maximum values, one per channel of
         /// K7ddFeaturesSource.AllFeatures, as signed 16-bit integers.
         /// </summary>
-        private const ushort MaxValuesAddress = 0x2000;
+        public const ushort MaxValuesAddress = 0x2200;
 
         /// <summary>
         /// Holding registers of the memorized minimum values, laid out as the maximum values.
         /// </summary>
-        private const ushort MinValuesAddress = 0x2100;
+        public const ushort MinValuesAddress = 0x2300;
 
         /// <summary>
         /// Writing ClearMaxMinValuesCommand here makes the device memorize anew.
         /// </summary>
-        private const ushort ClearMaxMinValuesAddress = 0x2200;
+        public const ushort ClearMaxMinValuesAddress = 0x2400;
 
         private const ushort ClearMaxMinValuesCommand = 1;
 

@@ -56,7 +56,7 @@ namespace DDTool.Infrastructure.Communication
         /// <summary>
         /// The log buffer: the int16 samples of channel c start at LogDataAddress + c × LogChannelSize.
         /// </summary>
-        public const ushort LogDataAddress = 0x2000;
+        public const ushort LogDataAddress = 0x8000;
 
         public const ushort LogChannelSize = 0x0400;
 

@@ -158,10 +158,10 @@ namespace DDTool.Tests
             userConfigService.ModbusTcpPort = simulator.Port;
             var k7ddCommunicationService = new K7ddCommunicationService(new ModbusCommunicationService(new ModbusTcpClient(userConfigService)));
             var slave = (byte)k7dd.SlaveAddress.Value;
-            // Register map of K7ddCommunicationService: maxima from 0x2000, minima from 0x2100, one per
-            // channel of K7ddFeaturesSource.AllFeatures (I_RMS1 is channel 4, in 1/100 A); clear at 0x2200.
-            simulator.SetRegister(slave, 0x2000 + 4, 1600);
-            simulator.SetRegister(slave, 0x2100 + 4, 1400);
+            // One maximum and one minimum per channel of K7ddFeaturesSource.AllFeatures (I_RMS1 is
+            // channel 4, in 1/100 A).
+            simulator.SetRegister(slave, K7ddCommunicationService.MaxValuesAddress + 4, 1600);
+            simulator.SetRegister(slave, K7ddCommunicationService.MinValuesAddress + 4, 1400);
             machineConditionDataService.RegisterNormalDataFromFile(machineId, WriteDataFile("normal", 0));
             condition.AbnormalDataClassification = AbnormalDataClassifications.ChannelValue;
 
@@ -172,7 +172,7 @@ namespace DDTool.Tests
             Assert.Equal([14, 16], Result("I_RMS1").AbnormalData);
 
             Assert.False((await k7ddCommunicationService.ClearMaxMinValues(k7dd.IpAddress, slave, Guid.NewGuid())).IsAnyErrorOccured);
-            Assert.Equal(1, simulator.GetRegister(slave, 0x2200));
+            Assert.Equal(1, simulator.GetRegister(slave, K7ddCommunicationService.ClearMaxMinValuesAddress));
         }
     }
 }
