@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Globalization;
 using DDTool.Application.Common.Interface;
 using DDTool.Application.MachineConditionData;
+using DDTool.Domain.Communication;
 using DDTool.Domain.MonitoringDevice.K7DD;
 
 namespace DDTool.Application.DataFile
@@ -99,6 +100,28 @@ namespace DDTool.Application.DataFile
         private static string ToText(double value) => value.ToString("R", CultureInfo.InvariantCulture);
 
         private static double ToValue(string text) => double.Parse(text, CultureInfo.InvariantCulture);
+
+        #endregion
+
+        #region Logging: data files
+
+        private const string LoggingTimeStampHeader = "DateTime";
+
+        /// <summary>
+        /// The file starts with a line of "DateTime" and the column names; each poll adds a line
+        /// of its time stamp (yyyy-MM-dd HH:mm:ss.fff), its feature values and its status values
+        /// (invariant culture).
+        /// </summary>
+        public void WriteLoggingDataFileHeader(string filePath, IEnumerable<string> columnNames)
+        {
+            csvWriter.Write(filePath, [[LoggingTimeStampHeader, .. columnNames]]);
+        }
+
+        public void AppendLoggingDataFileRow(string filePath, DateTime timeStamp, LoggingValues values)
+        {
+            var timeStampText = timeStamp.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+            csvWriter.Write(filePath, [[timeStampText, .. values.FeatureValues.Select(ToText), .. values.StatusValues.Select(v => v.ToString(CultureInfo.InvariantCulture))]], append: true);
+        }
 
         #endregion
     }

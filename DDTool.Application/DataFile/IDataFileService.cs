@@ -1,4 +1,5 @@
 using DDTool.Application.MachineConditionData;
+using DDTool.Domain.Communication;
 
 namespace DDTool.Application.DataFile
 {
@@ -32,6 +33,20 @@ namespace DDTool.Application.DataFile
         /// Reads a file of minimum and maximum values; throws when it is not one.
         /// </summary>
         List<FeaturesData> ReadMaxMinValuesFile(string filePath);
+
+        #endregion
+
+        #region Logging: data files
+
+        /// <summary>
+        /// Starts a logging data file (see DataFileService), creating its folder.
+        /// </summary>
+        void WriteLoggingDataFileHeader(string filePath, IEnumerable<string> columnNames);
+
+        /// <summary>
+        /// Appends the values of one logging poll to a logging data file.
+        /// </summary>
+        void AppendLoggingDataFileRow(string filePath, DateTime timeStamp, LoggingValues values);
 
         #endregion
     }

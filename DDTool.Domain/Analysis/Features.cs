@@ -17,6 +17,6 @@ namespace DDTool.Domain.Analysis
         /// no such text.
         /// </summary>
         [XmlIgnore]
-        public string Name => Properties.FeaturesResources.ResourceManager.GetString(Symbol.Body) ?? Symbol.Body;
+        public virtual string Name => Properties.FeaturesResources.ResourceManager.GetString(Symbol.Body) ?? Symbol.Body;
     }
 }

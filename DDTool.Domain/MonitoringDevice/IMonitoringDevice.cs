@@ -5,7 +5,7 @@ namespace DDTool.Domain.MonitoringDevice
     /// <summary>
     /// A monitoring device of one of the five families, with the completion state of its settings.
     /// </summary>
-    public interface IMonitoringDevice
+    public partial interface IMonitoringDevice
     {
         Guid Id { get; }
 

@@ -17,7 +17,7 @@ namespace DDTool.Domain.MonitoringDevice
     [XmlInclude(typeof(K7dd))]
     [XmlInclude(typeof(K7ge))]
     [XmlInclude(typeof(K7tm))]
-    public abstract class MonitoringDeviceBase : IMonitoringDevice
+    public abstract partial class MonitoringDeviceBase : IMonitoringDevice
     {
         public Guid Id { get; set; } = Guid.NewGuid();
 
