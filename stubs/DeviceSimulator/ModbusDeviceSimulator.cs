@@ -42,6 +42,9 @@ public sealed class ModbusDeviceSimulator : IDisposable
     /// <summary>When true, requests are still accepted and read but no reply is sent (for timeout tests).</summary>
     public bool Silent { get; set; }
 
+    /// <summary>When set, requests to this unit id are still accepted and read but get no reply (one device of several timing out).</summary>
+    public byte? SilentUnitId { get; set; }
+
     /// <summary>Starts listening on 127.0.0.1 and serving clients in the background.</summary>
     public void Start()
     {
@@ -171,7 +174,7 @@ public sealed class ModbusDeviceSimulator : IDisposable
                 await stream.ReadExactlyAsync(pdu, token).ConfigureAwait(false);
 
                 var reply = Handle(header[6], pdu);
-                if (Silent)
+                if (Silent || header[6] == SilentUnitId)
                     continue;
 
                 var frame = new byte[7 + reply.Length];
