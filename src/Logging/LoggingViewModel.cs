@@ -549,9 +549,10 @@ namespace DDTool.UI.Logging
 
             // Only the device at the selected index is applied to the per-model target fields and
             // to DeviceModel here. The loop above visits every machine and leaves the target field
-            // of each model filled with the last device of that model, so the typed targets of
-            // other models can still point at devices that are not selected. With an empty list
+            // of each model filled with the last device of that model, so those fields are cleared
+            // first: only the typed target of the selected device is set. With an empty list
             // this indexer throws, because the index starts at zero.
+            this.ClearTypedTargets();
             var first = this.LoggingTargetMachineAndDevices[this.SelectedLoggingTargetMachineIndex];
             {
                 K7dd? tempK7dd = first.MonitoringDevice as K7dd;
@@ -1177,12 +1178,12 @@ namespace DDTool.UI.Logging
 
         /// <summary>
         /// This can be called from a device logging task, which is a thread-pool thread, through
-        /// HandleMemoryUsageError.
+        /// HandleMemoryUsageError, so the popup is shown on the UI thread.
         /// </summary>
         private void ShowMemoryUsageAlart()
         {
             MemoryUsageAlartViewModel viewModel = new();
-            this.modalPopupService.ShowModalPopup(this, viewModel);
+            this.currentDispatcher.Invoke(() => this.modalPopupService.ShowModalPopup(this, viewModel));
 
             return;
         }
@@ -1216,6 +1217,7 @@ namespace DDTool.UI.Logging
             this.targetMachine = machineAndDevice.Machine;
             this.featuresPickingInfo = machineAndDevice.FeaturesPickingInfo;
             this.targetMonitoringDevice = machineAndDevice.MonitoringDevice;
+            this.ClearTypedTargets();
 
             // Only the interval property of the new model is raised, so the interval selector
             // bound to that model reads the new device's value.
@@ -1277,6 +1279,18 @@ namespace DDTool.UI.Logging
             }
         }
 
+        /// <summary>
+        /// Clears the per-model target fields, so that only the selected device's model has one.
+        /// </summary>
+        private void ClearTypedTargets()
+        {
+            this.targetK7dd = null;
+            this.targetK7tm = null;
+            this.targetK7ge = null;
+            this.targetK6cm = null;
+            this.targetK6pm = null;
+        }
+
         #region controller
         /// <summary>
         /// ロギングディレクトリを開くを行うコマンドが押された時に実行される操作
@@ -1287,7 +1301,6 @@ namespace DDTool.UI.Logging
             // to the device selected at click time, even if the selection changes later.
             var device = this.targetMonitoringDevice;
             LoggingDataFilePrecautionViewModel viewModel = new();
-            this.modalPopupService.ShowModalPopup(this, viewModel);
 
             // The folder opens on any close reason, not only on OK.
             void handler(object? s, PopupWindowCloseEvnetArgs e)
@@ -1295,6 +1308,7 @@ namespace DDTool.UI.Logging
                 this.dataFileService.OpenFileOnWindowsExplorer(this.loggingService.GetLoggingDataLocation(device), false);
             }
             viewModel.CloseRequested += handler;
+            this.modalPopupService.ShowModalPopup(this, viewModel);
         }
 
         /// <summary>

@@ -18,12 +18,12 @@ namespace DDTool.UI.Logging.Chart
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="source"></param>
-        /// <param name="needLimited"></param>
+        /// <param name="isLogging">Whether logging runs: then the 1000 limit is needed.</param>
         /// <returns>
-        /// 引数<paramref name="needLimited" />に応じた範囲のデータを含む<see cref="ICollection{T}"/>オブジェクト。
+        /// 引数<paramref name="isLogging" />に応じた範囲のデータを含む<see cref="ICollection{T}"/>オブジェクト。
         /// ただし、<paramref name="source" />が<c>null</c>の場合は<c>null</c>。
         /// </returns>
-        internal static ICollection<T>? GetLimitedData<T>(this IEnumerable<T>? source, bool needLimited)
+        internal static ICollection<T>? GetLimitedData<T>(this IEnumerable<T>? source, bool isLogging)
         {
             // sourceがnullの場合はnullを返す
             if (source is null)
@@ -32,7 +32,7 @@ namespace DDTool.UI.Logging.Chart
             }
 
             // 1000個制限が不要な場合はすべてのデータを返す
-            if (!needLimited)
+            if (!isLogging)
             {
                 // Materialises the sequence, so callers get a fresh list even when no trimming is
                 // done.
@@ -57,7 +57,7 @@ namespace DDTool.UI.Logging.Chart
         /// ただし、<paramref name="timeStamps" />、<paramref name="timeStampIndexes"/>、<paramref name="values"/>のいずれかが
         /// <c>null</c>、空の場合は<c>(null, null)</c>。
         /// </returns>
-        internal static (ICollection<DateTime>? validTimeStamps, ICollection<T>? validValues) GetValidData<T>(IList<DateTime>? timeStamps, IEnumerable<int>? timeStampIndexes, IEnumerable<T>? values, bool needLimited)
+        internal static (ICollection<DateTime>? validTimeStamps, ICollection<T>? validValues) GetValidData<T>(this IList<DateTime>? timeStamps, IEnumerable<int>? timeStampIndexes, IEnumerable<T>? values, bool needLimited)
         {
             // いずれかのデータがnull、もしくは空の場合は(null, null)を返す
             if (timeStamps is null

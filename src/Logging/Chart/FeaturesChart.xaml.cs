@@ -1,4 +1,3 @@
-using DDTool.UI.Diagnostics;
 using ScottPlot;
 using ScottPlot.Plottable;
 using System;

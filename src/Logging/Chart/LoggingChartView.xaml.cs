@@ -1,9 +1,7 @@
-using DDTool.UI.Unit;
 using ScottPlot;
 using ScottPlot.Plottable;
 using System.Windows;
 using System.Windows.Controls;
-using DDTool.UI.Diagnostics;
 namespace DDTool.UI.Logging.Chart
 {
     public partial class LoggingChartView : UserControl

@@ -1,9 +1,5 @@
-using DDTool.Application.Commands;
 using DDTool.Domain.Analysis;
-using DDTool.Domain.IoTDevice;
 using DDTool.Domain.MonitoringDevice;
-using DDTool.Infrastructure.Security;
-using DDTool.Infrastructure.Setting;
 using DDTool.Infrastructure.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,9 @@
-using DDTool.Application.Database.GetTimeData;
 using ScottPlot;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using DDTool.Application.Notify.Service;
 
 namespace DDTool.UI.Logging.Chart;
 
