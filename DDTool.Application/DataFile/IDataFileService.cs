@@ -1,5 +1,6 @@
 using DDTool.Application.MachineConditionData;
 using DDTool.Domain.MonitoringDevice.K7TM;
+using DDTool.Domain.Communication;
 
 namespace DDTool.Application.DataFile
 {
@@ -43,6 +44,20 @@ namespace DDTool.Application.DataFile
         /// returns its path, or null when it cannot be written.
         /// </summary>
         string? ExportK7tmLogDataFile(string folderPath, K7tmChannelParameter[] channelParameters);
+
+        #endregion
+
+        #region Logging: data files
+
+        /// <summary>
+        /// Starts a logging data file (see DataFileService), creating its folder.
+        /// </summary>
+        void WriteLoggingDataFileHeader(string filePath, IEnumerable<string> columnNames);
+
+        /// <summary>
+        /// Appends the values of one logging poll to a logging data file.
+        /// </summary>
+        void AppendLoggingDataFileRow(string filePath, DateTime timeStamp, LoggingValues values);
 
         #endregion
     }
