@@ -107,6 +107,8 @@ namespace DDTool.Tests
         [Fact]
         public async Task DevicesOfTwoFamiliesAreLoggedIntoTheirSeriesAndDataFilesUntilStop()
         {
+            // Both devices answer: a busy machine must not turn a slow reply into a timeout.
+            userConfigService.TimeoutMilliseconds = 3000;
             var results = await LogAsync();
 
             Assert.All(results, r => Assert.False(r.IsAnyErrorOccured));

@@ -1,6 +1,6 @@
 namespace DDTool.Domain.MonitoringDevice.K7DD
 {
-    public partial class K7dd : MonitoringDeviceBase, IModbusRtuSlave
+    public partial class K7dd : ModbusRtuSlaveDeviceBase
     {
         /// <summary>
         /// For the project file.
@@ -17,10 +17,5 @@ namespace DDTool.Domain.MonitoringDevice.K7DD
         public K7ddModels Model { get; set; }
 
         public override string ModelName => "K7DD-PQ";
-
-        /// <summary>
-        /// The Modbus unit id of the device.
-        /// </summary>
-        public QuantityParameter SlaveAddress { get; set; } = new(1, 247, 0, 1);
     }
 }

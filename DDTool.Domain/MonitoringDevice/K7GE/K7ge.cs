@@ -1,6 +1,6 @@
 namespace DDTool.Domain.MonitoringDevice.K7GE
 {
-    public partial class K7ge : MonitoringDeviceBase, IModbusRtuSlave
+    public partial class K7ge : ModbusRtuSlaveDeviceBase
     {
         /// <summary>
         /// For the project file.
@@ -17,10 +17,5 @@ namespace DDTool.Domain.MonitoringDevice.K7GE
         public K7geModels Model { get; set; }
 
         public override string ModelName => "K7GE-MG";
-
-        /// <summary>
-        /// The Modbus unit id of the device.
-        /// </summary>
-        public QuantityParameter SlaveAddress { get; set; } = new(1, 247, 0, 1);
     }
 }

@@ -1,6 +1,6 @@
 namespace DDTool.Domain.MonitoringDevice.K7TM
 {
-    public partial class K7tm : MonitoringDeviceBase, IModbusRtuSlave
+    public partial class K7tm : ModbusRtuSlaveDeviceBase
     {
         /// <summary>
         /// For the project file.
@@ -17,10 +17,5 @@ namespace DDTool.Domain.MonitoringDevice.K7TM
         public K7tmModels Model { get; set; }
 
         public override string ModelName => "K7TM-A2";
-
-        /// <summary>
-        /// The Modbus unit id of the device.
-        /// </summary>
-        public QuantityParameter SlaveAddress { get; set; } = new(1, 247, 0, 1);
     }
 }

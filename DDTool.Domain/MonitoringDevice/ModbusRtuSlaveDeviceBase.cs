@@ -1,9 +1,18 @@
 using System.Net;
 
-namespace DDTool.Domain.MonitoringDevice.K7TM
+namespace DDTool.Domain.MonitoringDevice
 {
-    public partial class K7tm
+    /// <summary>
+    /// What the K7 families share: a Modbus slave address behind the device's IP address, and the
+    /// firmware version that the communication test reads.
+    /// </summary>
+    public abstract class ModbusRtuSlaveDeviceBase : MonitoringDeviceBase, IModbusRtuSlave
     {
+        /// <summary>
+        /// The Modbus unit id of the device.
+        /// </summary>
+        public QuantityParameter SlaveAddress { get; set; } = new(1, 247, 0, 1);
+
         /// <summary>
         /// The firmware version read by the communication test, "major.minor"; empty before.
         /// </summary>
