@@ -17,7 +17,7 @@ namespace DDTool.Infrastructure.Communication
         // and difference warning, then the caution and warning of the whole sensor. Raw values are
         // tenths of a degree, as signed 16-bit numbers. The blocks lie after the sensor data blocks
         // (SensorDataAddress).
-        private const ushort ThresholdSensor1Address = 0x4000;
+        private const ushort ThresholdSensor1Address = 0x5000;
 
         private const ushort ThresholdSensorStride = 0x50;
 

@@ -10,7 +10,7 @@ namespace DDTool.Infrastructure.Communication
         // holds the number of records; the records follow, LogRecordSize registers each: the time
         // (Unix seconds, high word first), the heater resistance (0.01 Ω), the heater deterioration
         // (0.1 %).
-        public const ushort LogCh1Address = 0x4000;
+        public const ushort LogCh1Address = 0x8000;
 
         public const ushort LogChannelStride = 0x1000;
 
