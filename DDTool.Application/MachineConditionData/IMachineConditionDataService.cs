@@ -5,7 +5,7 @@ namespace DDTool.Application.MachineConditionData
     /// abnormal condition, in the project and in data files. A machineAndDeviceId is the Id of a
     /// machine-and-device pair (the Id of its machine).
     /// </summary>
-    public interface IMachineConditionDataService
+    public partial interface IMachineConditionDataService
     {
         /// <summary>
         /// Raised after a registration when the normal data of the pair and the abnormal data of a

@@ -5,7 +5,7 @@ using DDTool.Domain.MonitoringDevice.K7DD;
 
 namespace DDTool.Application.MachineConditionData
 {
-    public class MachineConditionDataService : IMachineConditionDataService
+    public partial class MachineConditionDataService : IMachineConditionDataService
     {
         private readonly IProjectService projectService;
 

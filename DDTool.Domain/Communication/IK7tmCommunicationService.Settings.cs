@@ -18,5 +18,10 @@ namespace DDTool.Domain.Communication
         Task<CommunicationResults> ReadReferenceResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId);
 
         Task<CommunicationResults> WriteReferenceResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId);
+
+        /// <summary>
+        /// The heater resistance each channel measures now, in Ω: CH1, CH2.
+        /// </summary>
+        Task<CommunicationResults<double[]>> ReadHeaterResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId);
     }
 }

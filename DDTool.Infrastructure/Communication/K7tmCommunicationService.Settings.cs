@@ -25,6 +25,14 @@ namespace DDTool.Infrastructure.Communication
 
         public const ushort ReferenceResistanceCount = 2;
 
+        /// <summary>
+        /// From here, one read-only register each: the heater resistance measured now on CH1, on
+        /// CH2, raw in the unit of the reference resistances.
+        /// </summary>
+        public const ushort HeaterResistanceAddress = 0x2110;
+
+        public const ushort HeaterResistanceCount = 2;
+
         public Task<CommunicationResults> ReadInitialSettings(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId)
         {
             return SettingsRegisters.ReadAsync(modbus, ip, slaveAddress, InitialSettingsAddress, InitialSettingsCount, cancelId, r =>
@@ -57,6 +65,17 @@ namespace DDTool.Infrastructure.Communication
                 (ushort)k7tm.ReferenceResistanceCH1.Value,
                 (ushort)k7tm.ReferenceResistanceCH2.Value,
             }, cancelId);
+        }
+
+        public async Task<CommunicationResults<double[]>> ReadHeaterResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId)
+        {
+            var results = await modbus.ReadHoldingRegistersAsync(ip, slaveAddress, HeaterResistanceAddress, HeaterResistanceCount, cancelId);
+            if (results.IsAnyErrorOccured)
+            {
+                return CommunicationResults<double[]>.From(results);
+            }
+            return CommunicationResults<double[]>.Succeeded(results.Option
+                .Select((raw, channel) => raw / Math.Pow(10, k7tm.GetReferenceResistance(channel).DecimalPlace)).ToArray());
         }
     }
 }

@@ -204,8 +204,7 @@ namespace DDTool.UI.Settings
             // PreExecuteOnProgress.
             var newIndex = Convert.ToInt32(this.ShownPage) + 1;
             this.ShownPage = settingPage.GetPageFromIndex(this.IsBasicSettings, newIndex);
-            // With no argument this raises a notification for the caller name,
-            // OnClickHyperLinkSetting.
+            // With no argument this refreshes every binding.
             this.RaisePropertyChanged();
         }
 

@@ -1,9 +1,14 @@
 using System.Net;
 using DDTool.Application.Config;
 using DDTool.Application.DataFile;
+using DDTool.Application.Machine;
+using DDTool.Application.MachineAndMonitoringDevices;
+using DDTool.Application.MachineConditionData;
+using DDTool.Application.MonitoringDevices;
 using DDTool.Application.Project;
 using DDTool.Application.ReferenceRegistanceRegistrationService;
 using DDTool.DeviceSimulator;
+using DDTool.Domain.Analysis;
 using DDTool.Domain.Common;
 using DDTool.Domain.Communication;
 using DDTool.Domain.Communication.K6PM;
@@ -245,6 +250,61 @@ namespace DDTool.Tests
 
             Assert.True(read.SetDefaultValuesToInitialSettings());
             Assert.False(read.IsTwoCH);
+        }
+
+        /// <summary>
+        /// A project with one K7DD pair, built as App.xaml.cs builds the services.
+        /// </summary>
+        private (ProjectService projectService, Guid id) NewProjectWith(K7dd k7dd)
+        {
+            var projectService = new ProjectService("DDTool.UI", new Version(1, 0, 0), new XmlSerializer(), new UserConfigService(new XmlSerializer(), folder.Path));
+            projectService.CreateNewProject(folder.Path, "Line1");
+            new MachineAndMonitoringDevicesService(projectService, new MachineService(projectService)).AddNewItem("Pump", k7dd);
+            return (projectService, projectService.Project.MachineAndMonitoringDevices.Items[0].Id);
+        }
+
+        [Fact]
+        public void ConfirmedSettingsChangesAreSavedAndReopened()
+        {
+            var k7dd = new K7dd(K7ddModels.Model01) { IsInitialSettingsCompleted = true, IsTriggerSettingsCompleted = true };
+            var (projectService, id) = NewProjectWith(k7dd);
+            var service = new MonitoringDeviceService(projectService);
+            service.ModifyInitialSettings<K7dd>(k7dd, nameof(K7dd.ParameterCalculationCycle), 100, id);
+            service.ModifyTriggerSettings(k7dd, nameof(K7dd.TriggerMode), TriggerModes.None);
+            service.ModifyTriggerSettings<K7dd>(k7dd, nameof(K7dd.Hysteresis), 1.25);
+            Assert.True(projectService.Save());
+
+            var reopened = new ProjectService("DDTool.UI", new Version(1, 0, 0), new XmlSerializer(), new UserConfigService(new XmlSerializer(), folder.Path));
+            Assert.True(reopened.OpenProject(projectService.Project.FilePath));
+            var read = Assert.IsType<K7dd>(reopened.Project.MachineAndMonitoringDevices.GetItem(id)!.MonitoringDevice);
+            Assert.Equal((100, TriggerModes.None, 1.25), (read.ParameterCalculationCycle.Value, read.TriggerMode, read.Hysteresis.ValueAsDecimal));
+            Assert.False(read.IsInitialSettingsCompleted || read.IsTriggerSettingsCompleted);
+        }
+
+        [Fact]
+        public void TriggerFeaturesComeFromACaptureOrADataFile()
+        {
+            var k7dd = new K7dd(K7ddModels.Model01) { WiringMethod = WiringMethods.SinglePhaseTwoWire };
+            var (projectService, id) = NewProjectWith(k7dd);
+            var service = new MachineConditionDataService(projectService, new DataFileService(new CsvReader(), new CsvWriter()));
+            var channels = K7ddFeaturesIndex.GetTriggerFeaturesChannelIndexes(k7dd.WiringMethod);
+            var capture = channels.Keys.Select(i => new List<short> { (short)(100 * i), 0, 5 }).ToList();
+
+            service.RegisterTriggerFeatures(id, capture);
+            Assert.Equal(K7ddFeaturesSource.GetFeatures(k7dd.WiringMethod), k7dd.TriggerFeatures.Select(f => f.Features));
+            Assert.Equal(K7ddFeaturesIndex.TriggerSignalChannelIndex, channels[k7dd.TriggerFeatures.Count()]);
+            Assert.Equal([1, 0, 1], k7dd.OuterTriggerSignal);
+
+            var path = Path.Combine(folder.Path, "trigger.csv");
+            File.WriteAllLines(path, ["CapturedAt,2024-05-01T10:00:00.0000000", "I_RMS1,FREQ", "9.8,50", "10.2,50.1"]);
+            service.RegisterTriggerFeaturesFromFile(id, path);
+            var current = k7dd.TriggerFeatures.Single(f => f.Features.Symbol.Body == "I_RMS1");
+            Assert.Equal([9.8, 10.2], current.Values);
+            Assert.Null(k7dd.TriggerFeatures.Single(f => f.Features.Symbol.Body == "V_RMS1").Values);
+            Assert.Equal([0, 0], k7dd.OuterTriggerSignal);
+            // The trigger settings page selects the source named by the resource I_RMS.
+            var name = new System.Resources.ResourceManager("DDTool.Domain.Properties.FeaturesResources", typeof(Features).Assembly).GetString("I_RMS");
+            Assert.Equal(name, current.Features.Name);
         }
     }
 }

@@ -17,5 +17,23 @@ namespace DDTool.Domain.MonitoringDevice.K7DD
                 .Select((features, i) => (features, i))
                 .ToDictionary(x => x.i, x => K7ddFeaturesSource.GetChannelIndex(x.features));
         }
+
+        /// <summary>
+        /// The channel of the system trigger input (0/1) in the trigger log; the features keep
+        /// their own channels there.
+        /// </summary>
+        public static int TriggerSignalChannelIndex => K7ddFeaturesSource.AllFeatures.Count;
+
+        /// <summary>
+        /// The channels a trigger log capture reads: those of GetFeaturesChannelIndexes (the
+        /// trigger features are the features of the wiring method), and last, under the key after
+        /// them, the system trigger input.
+        /// </summary>
+        public static IReadOnlyDictionary<int, int> GetTriggerFeaturesChannelIndexes(WiringMethods wiringMethod)
+        {
+            var indexes = GetFeaturesChannelIndexes(wiringMethod).ToDictionary(p => p.Key, p => p.Value);
+            indexes.Add(indexes.Count, TriggerSignalChannelIndex);
+            return indexes;
+        }
     }
 }

@@ -1,5 +1,4 @@
 using DDTool.Domain;
-using DDTool.Domain.Accessories;
 using DDTool.Domain.Common;
 using DDTool.Domain.Communication;
 using DDTool.Domain.MonitoringDevice;
@@ -98,6 +97,7 @@ namespace DDTool.UI.Settings.BasicSettings
                 k6pm.CurrentTransistorOutput = value;
                 settingsMatchToDevice = false;
                 RaisePropertyChanged(nameof(CanForward));
+                RaisePropertyChanged(nameof(ShowTr3OutputMode));
             }
         }
 
@@ -119,8 +119,8 @@ namespace DDTool.UI.Settings.BasicSettings
         }
 
         /// <summary>
-        /// Computed from the device with no change notification of its own. It updates only through
-        /// the refresh-all calls after defaults, confirmation, or the base read and write.
+        /// Computed from the device; SelectedTransistorOutput and the refresh-all calls after
+        /// defaults, confirmation, or the base read and write notify its change.
         /// </summary>
         public bool ShowTr3OutputMode => k6pm.Tr3OutputModeEnabled();
 

@@ -1,5 +1,4 @@
 using DDTool.Domain;
-using DDTool.Domain.Accessories;
 using DDTool.Domain.Common;
 using DDTool.Domain.Communication;
 using DDTool.Domain.Measurement;

@@ -31,12 +31,12 @@ namespace DDTool.UI.Settings.BasicSettings
             // ignored.
             if (sender == null) return;
 
-            // Only the chart that raised the event gets the new X limits. The WithoutEvent call
-            // sets them without raising AxisLimitsChanged again.
-            if (sender == this.featuresChart1) featuresChart1.SetAxisLimitsXWithoutEvent(e);
-            if (sender == this.otherChart1) otherChart1.SetAxisLimitsXWithoutEvent(e);
-            if (sender == this.featuresChart2) featuresChart2.SetAxisLimitsXWithoutEvent(e);
-            if (sender == this.otherChart2) otherChart2.SetAxisLimitsXWithoutEvent(e);
+            // Every chart but the one that raised the event gets the new X limits. The
+            // WithoutEvent call sets them without raising AxisLimitsChanged again.
+            if (sender != this.featuresChart1) featuresChart1.SetAxisLimitsXWithoutEvent(e);
+            if (sender != this.otherChart1) otherChart1.SetAxisLimitsXWithoutEvent(e);
+            if (sender != this.featuresChart2) featuresChart2.SetAxisLimitsXWithoutEvent(e);
+            if (sender != this.otherChart2) otherChart2.SetAxisLimitsXWithoutEvent(e);
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using DDTool.Domain.Communication;
 using DDTool.Domain.Communication.K6PM;
 using DDTool.Domain.MonitoringDevice;
 using DDTool.Domain.MonitoringDevice.K6PM;
-using DDTool.Domain.System;
 using DDTool.Infrastructure.Utilities;
 using DDTool.UI.Common.Binding;
 using DDTool.UI.Common.PopupWindow;
@@ -189,7 +188,7 @@ namespace DDTool.UI.Settings.BasicSettings {
 
         /// <summary>
         /// Reconnects whenever a read cycle fails and keeps going until the monitoring token is
-        /// cancelled; a failed connect retries on the next loop pass.
+        /// cancelled; a failed connect retries on the next loop pass, a second later.
         /// </summary>
         private async void ExecuteMonitoring() {
             //通信States
@@ -201,6 +200,9 @@ namespace DDTool.UI.Settings.BasicSettings {
 
                 if(!isConnectedForCyclicReading) {
                     isConnectedForCyclicReading = await modbusCommunicationService.ConnectAsync(k6pm.IpAddress, cancelIdForCyclicReading);
+                    if(!isConnectedForCyclicReading) {
+                        await Task.Delay(1000);
+                    }
                 }
 
                 if(isConnectedForCyclicReading) {
@@ -210,14 +212,17 @@ namespace DDTool.UI.Settings.BasicSettings {
         }
 
         /// <summary>
-        /// Closing the error popup restarts the whole load sequence as a retry.
+        /// Closing the error popup restarts the whole load sequence as a retry. The popup is
+        /// shown on the UI thread, as this can run on a worker thread.
         /// </summary>
         private void ShowTimeoutError(CommunicationResults results) {
-            CommunicationErrorViewModel communicationError = new CommunicationErrorViewModel(results);
-            communicationError.CloseRequested += (s, e) => {
-                this.Onloaded();
-            };
-            modalPopupService.ShowModalPopup(this, communicationError);
+            currentDispatch.Invoke(() => {
+                CommunicationErrorViewModel communicationError = new CommunicationErrorViewModel(results);
+                communicationError.CloseRequested += (s, e) => {
+                    this.Onloaded();
+                };
+                modalPopupService.ShowModalPopup(this, communicationError);
+            });
         }
 
         /// <summary>

@@ -91,6 +91,7 @@ namespace DDTool.UI.Settings.BasicSettings
 			if (!oldValues.Any())
 			{
 				chart.wpfPlot.Plot.Clear();
+				chart.plottables.Clear();
 			}
 			else
 			{
@@ -375,7 +376,7 @@ namespace DDTool.UI.Settings.BasicSettings
 			plt.Plot.YAxis.TickMarkDirection(outward: false);
 			plt.Plot.YAxis.TickMarkColor(transparent);
 			plt.Plot.YAxis.TickLabelFormat(d => d.ToString($"N{DecimalPlace}") ?? "");
-			plt.Plot.YAxis.TickLabelStyle(frameGray, "mairyo ui", 20);
+			plt.Plot.YAxis.TickLabelStyle(frameGray, "Meiryo UI", 20);
 
 			plt.Plot.XAxis.Line(false);
 			plt.Plot.XAxis2.Line(false);
@@ -384,7 +385,7 @@ namespace DDTool.UI.Settings.BasicSettings
 			plt.Plot.XAxis.TickMarkDirection(outward: false);
 			plt.Plot.XAxis.TickMarkColor(transparent);
 			plt.Plot.XAxis.TickLabelFormat(d => $"{d.ToString("N2")}s");
-			plt.Plot.XAxis.TickLabelStyle(frameGray, "mairyo ui", 20);
+			plt.Plot.XAxis.TickLabelStyle(frameGray, "Meiryo UI", 20);
 
 			plt.Plot.YAxis.Layout(padding: 0, minimumSize: 80, maximumSize: 80);
 			plt.Plot.XAxis.Layout(padding: 0, minimumSize: 40, maximumSize: 40);

@@ -13,7 +13,6 @@ using DDTool.Domain.MonitoringDevice;
 using DDTool.Domain.MonitoringDevice.K6CM;
 using DDTool.Domain.MonitoringDevice.K6CM.Settings;
 using DDTool.UI.Settings.BasicSettings.ModalPopup;
-using DDTool.UI.Settings.BasicSettings.K6CM;
 
 namespace DDTool.UI.Settings.BasicSettings
 {
@@ -336,7 +335,7 @@ namespace DDTool.UI.Settings.BasicSettings
         private void ShowSettingsConfirmation(string propertyName, object value)
         {
             var popup = new SettingsChangeConfirmationViewModel(BasicSettingsPages.Trigger);
-            popup.ModelDevice = Models.K6cm;
+            popup.ModelDevice = Models.K6CM;
             // A new popup and handler are created for each request, so each handler fires for its
             // own popup only.
             popup.CloseRequested += (s, e) => this.OnConfirmationClosed(e, propertyName, value);

@@ -241,7 +241,7 @@ namespace DDTool.UI.Settings.BasicSettings
         private void ShowSettingsConfirmation<T>(string propertyName, object value, object obj = null, string setMethodName = null, Type valueType = null)
         {
             var popup = new SettingsChangeConfirmationViewModel(BasicSettingsPages.Trigger);
-            popup.ModelDevice = Models.K7ge;
+            popup.ModelDevice = Models.K7GE;
             popup.CloseRequested += (s, e) => this.OnConfirmationClosed<T>(e, propertyName, value, obj, setMethodName, valueType);
             this.modalPopupService.ShowModalPopup(this, popup);
         }

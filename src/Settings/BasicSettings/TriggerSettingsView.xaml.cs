@@ -1,19 +1,13 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using DDTool.UI.Common.TickPlot;
 using DDTool.Infrastructure.Utilities;
 using DDTool.Domain.MonitoringDevice;
-using DDTool.Domain.MonitoringDevice.TrendCM6;
-using DDTool.Domain.MonitoringDevice._9372xx.Settings;
 using DDTool.Application.Project;
 using DDTool.UI.Communication;
 using DDTool.Domain.Communication;
 using DDTool.UI.Common.PopupWindow;
 using DDTool.UI.Settings.BasicSettings.ModalPopup;
-using DDTool.Domain.MonitoringDevice.Dca0372.Settings;
-using DDTool.Domain.MonitoringDevice.Dca0372;
-using DDTool.UI.Common.ListBoxItemModel;
 using ScottPlot;
 
 namespace DDTool.UI.Settings.BasicSettings

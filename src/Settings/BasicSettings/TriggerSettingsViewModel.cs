@@ -507,6 +507,11 @@ namespace DDTool.UI.Settings.BasicSettings
             if (args?.CloseReason == CloseReasons.Ok)
             {
                 monitoringDeviceService.ModifyTriggerSettings(k7dd, propertyName, value);
+                // As on the direct path, a new source invalidates the old level.
+                if (propertyName == nameof(K7dd.TriggerSource))
+                {
+                    this.k7dd.TriggerLevel.SetValue(0);
+                }
                 settingsMatchToDevice = false;
                 RaisePropertyChanged(nameof(CanForward));
             }

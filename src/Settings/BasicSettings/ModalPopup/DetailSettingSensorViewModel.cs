@@ -1,26 +1,13 @@
 using DDTool.Application.MonitoringDevices;
 using DDTool.Application.Project;
-using DDTool.Application.Settings;
-using DDTool.Application.Settings.BasicSettings;
 using DDTool.Domain.Communication;
 using DDTool.Domain.Communication.K6PM;
-using DDTool.Domain.Models;
 using DDTool.Domain.MonitoringDevice.K6PM;
-using DDTool.Domain.Settings;
 using DDTool.Infrastructure.Utilities;
-using DDTool.UI.Common.Behaviors;
 using DDTool.UI.Common.Binding;
 using DDTool.UI.Common.Dialog;
 using DDTool.UI.Common.ExtensionMethods;
-using DDTool.UI.Common.MovableDialog;
 using DDTool.UI.Common.PopupWindow;
-using DDTool.UI.Common.PopupWindow.Settings;
-using DDTool.UI.Controls.Buttons.RoundButton;
-using DDTool.UI.Controls.ComboBoxes.EditableComboBox;
-using DDTool.UI.Controls.DataGrids.RangeObservableCollection;
-using DDTool.UI.Controls.Images.RoundLevelMeter;
-using DDTool.UI.Controls.Inputs.RangeTextBox;
-using DDTool.UI.Resources.Texts;
 using ScottPlot;
 using System.Diagnostics.Metrics;
 using System.IO;
@@ -175,7 +162,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
         }
         /// <summary>
         /// Runs until the token is cancelled; a failed connect or read only clears the flag, so the
-        /// next pass reconnects.
+        /// next pass reconnects, a second after a failed connect.
         /// </summary>
         private async void ExecuteMonitoring()
         {
@@ -187,6 +174,10 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                 if (!isConnectedForCyclicReading)
                 {
                     isConnectedForCyclicReading = await modbusCommunicationService.ConnectAsync(k6pm.IpAddress, cancelIdForCyclicReading);
+                    if (!isConnectedForCyclicReading)
+                    {
+                        await Task.Delay(1000);
+                    }
                 }
                 if (isConnectedForCyclicReading)
                 {
@@ -261,6 +252,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                         settingThermalImageView = new SettingThermalImageView(filePath, cutoutFilePath, ThermalImageViewModel.CurrentThImage);
                     }
 
+                    settingThermalImageView.Owner = System.Windows.Application.Current.MainWindow;
                     settingThermalImageView.ShowDialog();
                     if (settingThermalImageView.CutoutOpticalImage != null)
                     {
@@ -279,7 +271,12 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                         {
                             File.Copy(settingThermalImageView.CutoutOpticalImagePath, copyTargetFilePath, true);
                             //コピーが完了したらCutout画像は削除
-                            File.Delete(settingThermalImageView.CutoutOpticalImagePath);
+                            // With nothing changed the dialog hands back the picked photo itself,
+                            // which is the user's file and stays.
+                            if (settingThermalImageView.CutoutOpticalImagePath != filePath)
+                            {
+                                File.Delete(settingThermalImageView.CutoutOpticalImagePath);
+                            }
                         }
 
                         ThermalImageViewModel.CurrentOptImagePath = copyTargetFilePath;
