@@ -26,15 +26,13 @@ namespace DDTool.Domain.Common
 
         public static string GetEnumDisplayAttributeValue(Enum value)
         {
-            return GetField(value)?.GetCustomAttribute<DisplayAttribute>()?.GetName() ?? value.ToString();
+            return EnumHelper.GetAttributeOfType<DisplayAttribute>(value)?.GetName() ?? value.ToString();
         }
 
         public static string GetEnumDescriptionAttributeValue(Enum value)
         {
-            return GetField(value)?.GetCustomAttribute<DescriptionAttribute>()?.Description ?? value.ToString();
+            return EnumHelper.GetAttributeOfType<DescriptionAttribute>(value)?.Description ?? value.ToString();
         }
-
-        private static FieldInfo? GetField(Enum value) => value.GetType().GetField(value.ToString());
     }
 
     public static class EnumHelper
@@ -44,10 +42,8 @@ namespace DDTool.Domain.Common
         /// </summary>
         public static T? GetAttributeOfType<T>(Enum value) where T : Attribute
         {
-            return GetField(value)?.GetCustomAttribute<T>();
+            return value.GetType().GetField(value.ToString())?.GetCustomAttribute<T>();
         }
-
-        private static FieldInfo? GetField(Enum value) => value.GetType().GetField(value.ToString());
     }
 
     public static class EnumExtensions
