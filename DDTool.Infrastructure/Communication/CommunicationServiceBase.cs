@@ -151,7 +151,7 @@ namespace DDTool.Infrastructure.Communication
         }
 
         /// <summary>
-        /// The communication test of a K7 unit: reads the three identification registers from the
+        /// The communication test of a unit: reads the three identification registers from the
         /// address (model code, firmware version major, minor). The model code is given only when
         /// it is the expected one, so another model makes the test "NG".
         /// </summary>

@@ -61,6 +61,22 @@ namespace DDTool.Tests
         }
 
         [Fact]
+        public async Task K6DevicesAnswerTheTestOfTheirFamilyAndTakeAWrittenAddress()
+        {
+            var k6pm = new K6pmCommunicationService(modbus);
+            var k6cm = new K6cmCommunicationService(modbus);
+            simulator.SetRegisters(K6pmCommunicationService.SettingsUnitId, K6pmCommunicationService.IdentificationAddress, K6pmCommunicationService.ModelCode, 1, 0);
+
+            Assert.Equal("OK 1.0", PageText(await k6pm.CommunicationTest(Device, cancelId)));
+            Assert.Equal("NG", PageText(await k6cm.CommunicationTest(Device, cancelId)));
+            simulator.SetRegisters(K6cmCommunicationService.SettingsUnitId, K6cmCommunicationService.IdentificationAddress, K6cmCommunicationService.ModelCode, 2, 1);
+            Assert.Equal("OK 2.1", PageText(await k6cm.CommunicationTest(Device, cancelId)));
+
+            Assert.True((await k6cm.WriteIpAddress(Device, IPAddress.Parse("192.168.0.20"), cancelId)).IsSucceeded);
+            Assert.Equal(new ushort[] { 192, 168, 0, 20 }, Enumerable.Range(0, 4).Select(i => simulator.GetRegister(K6cmCommunicationService.SettingsUnitId, (ushort)(K6cmCommunicationService.IpAddressAddress + i))));
+        }
+
+        [Fact]
         public async Task NoReplyAndNoDeviceAreTimeouts()
         {
             config.TimeoutMilliseconds = 200;
