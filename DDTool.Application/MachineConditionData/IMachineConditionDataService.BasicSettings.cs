@@ -17,7 +17,8 @@ namespace DDTool.Application.MachineConditionData
 
         /// <summary>
         /// The same from a data file; a feature the file lacks gets no values, and as a data file
-        /// holds no trigger input, the signal is 0 throughout. Throws when the file cannot be read.
+        /// holds no trigger input, the signal is 0 throughout. A file that is not a data file gives
+        /// every feature no values.
         /// </summary>
         void RegisterTriggerFeaturesFromFile(Guid machineAndDeviceId, string filePath);
     }

@@ -20,7 +20,16 @@ namespace DDTool.Application.MachineConditionData
         public void RegisterTriggerFeaturesFromFile(Guid machineAndDeviceId, string filePath)
         {
             var k7dd = (K7dd)GetPair(machineAndDeviceId).MonitoringDevice;
-            var items = dataFileService.ReadMachineConditionDataFile(filePath).Items;
+            var items = new List<FeaturesData>();
+            try
+            {
+                items = dataFileService.ReadMachineConditionDataFile(filePath).Items;
+            }
+            catch (InvalidDataException)
+            {
+                // Not a data file: nothing is registered from it, and the page sees features
+                // without values.
+            }
             k7dd.TriggerFeatures = K7ddFeaturesSource.GetFeatures(k7dd.WiringMethod)
                 .Select(f => new LoggingParameter(f) { Values = items.FirstOrDefault(i => i.Features.Symbol == f.Symbol)?.Values })
                 .ToList();

@@ -20,8 +20,9 @@ namespace DDTool.Domain.Communication
         Task<CommunicationResults> WriteReferenceResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId);
 
         /// <summary>
-        /// The heater resistance each channel measures now, in Ω: CH1, CH2.
+        /// Reads the heater resistance each channel measures, in Ω, a number of times one after
+        /// another: the readings of CH1 and of CH2.
         /// </summary>
-        Task<CommunicationResults<double[]>> ReadHeaterResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId);
+        Task<CommunicationResults<(List<double> CH1, List<double> CH2)>> MeasureHeaterResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId);
     }
 }

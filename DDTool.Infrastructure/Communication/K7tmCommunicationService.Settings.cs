@@ -67,15 +67,50 @@ namespace DDTool.Infrastructure.Communication
             }, cancelId);
         }
 
-        public async Task<CommunicationResults<double[]>> ReadHeaterResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId)
+        /// <summary>
+        /// The readings one measurement of the heater resistances takes per channel.
+        /// </summary>
+        public const int MeasurementCount = 10;
+
+        public const int MeasurementIntervalMilliseconds = 1000;
+
+        /// <summary>
+        /// A repetition process: CancelRepetitionProcess ends it at once as canceled, also between
+        /// two readings; a failed reading ends it with its result.
+        /// </summary>
+        public async Task<CommunicationResults<(List<double> CH1, List<double> CH2)>> MeasureHeaterResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId)
         {
-            var results = await modbus.ReadHoldingRegistersAsync(ip, slaveAddress, HeaterResistanceAddress, HeaterResistanceCount, cancelId);
-            if (results.IsAnyErrorOccured)
+            var token = BeginRepetition(cancelId);
+            try
             {
-                return CommunicationResults<double[]>.From(results);
+                var readings = (CH1: new List<double>(), CH2: new List<double>());
+                for (var i = 0; i < MeasurementCount; i++)
+                {
+                    if (i > 0)
+                    {
+                        try
+                        {
+                            await Task.Delay(MeasurementIntervalMilliseconds, token);
+                        }
+                        catch (OperationCanceledException)
+                        {
+                        }
+                    }
+                    var results = token.IsCancellationRequested ? CommunicationResults<ushort[]>.From(CommunicationResults.Canceled())
+                        : await modbus.ReadHoldingRegistersAsync(ip, slaveAddress, HeaterResistanceAddress, HeaterResistanceCount, cancelId);
+                    if (results.IsAnyErrorOccured)
+                    {
+                        return CommunicationResults<(List<double>, List<double>)>.From(results);
+                    }
+                    readings.CH1.Add(results.Option[0] / Math.Pow(10, k7tm.GetReferenceResistance(0).DecimalPlace));
+                    readings.CH2.Add(results.Option[1] / Math.Pow(10, k7tm.GetReferenceResistance(1).DecimalPlace));
+                }
+                return CommunicationResults<(List<double>, List<double>)>.Succeeded(readings);
             }
-            return CommunicationResults<double[]>.Succeeded(results.Option
-                .Select((raw, channel) => raw / Math.Pow(10, k7tm.GetReferenceResistance(channel).DecimalPlace)).ToArray());
+            finally
+            {
+                EndRepetition(cancelId, token);
+            }
         }
     }
 }

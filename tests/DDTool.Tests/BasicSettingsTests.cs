@@ -252,6 +252,23 @@ namespace DDTool.Tests
             Assert.False(read.IsTwoCH);
         }
 
+        [Fact]
+        public async Task K7tmMeasurementEndsAtOnceAsCanceledOnCancel()
+        {
+            var service = new K7tmCommunicationService(modbus);
+            var k7tm = new K7tm(K7tmModels.Model01) { IpAddress = ip };
+            var measurement = service.MeasureHeaterResistance(ip, (byte)k7tm.SlaveAddress.Value, k7tm, cancelId);
+            await Task.Delay(K7tmCommunicationService.MeasurementIntervalMilliseconds / 2);
+
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+            service.CancelRepetitionProcess(cancelId);
+            var results = await measurement;
+
+            Assert.True(results.IsCanceled);
+            Assert.Null(results.Option.CH1);
+            Assert.True(stopwatch.ElapsedMilliseconds < K7tmCommunicationService.MeasurementIntervalMilliseconds);
+        }
+
         /// <summary>
         /// A project with one K7DD pair, built as App.xaml.cs builds the services.
         /// </summary>
@@ -305,6 +322,11 @@ namespace DDTool.Tests
             // The trigger settings page selects the source named by the resource I_RMS.
             var name = new System.Resources.ResourceManager("DDTool.Domain.Properties.FeaturesResources", typeof(Features).Assembly).GetString("I_RMS");
             Assert.Equal(name, current.Features.Name);
+
+            // Another file (here one of minimum and maximum values) registers nothing from it.
+            File.WriteAllLines(path, ["Features,Min,Max", "I_RMS1,9.8,10.2"]);
+            service.RegisterTriggerFeaturesFromFile(id, path);
+            Assert.All(k7dd.TriggerFeatures, f => Assert.Null(f.Values));
         }
     }
 }

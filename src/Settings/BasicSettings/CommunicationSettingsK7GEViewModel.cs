@@ -45,20 +45,15 @@ namespace DDTool.UI.Settings.BasicSettings
             set
             {
                 var ip = new IPAddress(value);
-                // When confirmation is needed, the value is still written at once, and the
-                // confirmation result is applied later in OnConfirmationClosed.
+                // When confirmation is needed, the value is applied only by OnConfirmationClosed
+                // on Ok.
                 if (monitoringDeviceService.NeedCommunicationSettingsChangeConfirmation(MonitoringDevice, nameof(MonitoringDevice.IpAddress), ip))
                 {
                     ShowSettingsConfirmation(nameof(MonitoringDevice.IpAddress), ip);
                     // Set before CheckDuplicateIP so the duplicate highlight on the text box stays
                     // off while the confirmation popup is open.
                     IsCheckShowPopupIPAddress = true;
-                    MonitoringDevice.IpAddress = ip;
-                    RaisePropertyChanged(nameof(MonitoringDevice.IpAddress));
                     CheckDuplicateIP();
-                    // A new IP can change which slave addresses are valid, so the current one may
-                    // have to be replaced.
-                    ChangeIpAddress();
                     return;
                 }
 
@@ -104,12 +99,11 @@ namespace DDTool.UI.Settings.BasicSettings
             }
             set
             {
-                // The value is written before the confirmation check, so the model already holds
-                // the new address even when a confirmation popup is shown.
-                ModbusRtuSlave.SlaveAddress.SetValue(value);
-                if (monitoringDeviceService.NeedCommunicationSettingsChangeConfirmation(MonitoringDevice, nameof(ModbusRtuSlave.SlaveAddress), null))
+                // When confirmation is needed, the value is applied only by OnConfirmationClosed
+                // on Ok.
+                if (monitoringDeviceService.NeedCommunicationSettingsChangeConfirmation(MonitoringDevice, nameof(ModbusRtuSlave.SlaveAddress), value))
                 {
-                    ShowSettingsConfirmation(string.Empty, null);
+                    ShowSettingsConfirmation(nameof(ModbusRtuSlave.SlaveAddress), value);
                     return;
                 }
 
@@ -303,11 +297,13 @@ namespace DDTool.UI.Settings.BasicSettings
             if (args?.CloseReason == CloseReasons.Ok)
             {
                 // The change is applied only on Ok. Both outcomes raise change notifications so
-                // the view reads the model again.
+                // the view reads the model again. A new IP can change which slave addresses are
+                // valid, so the current one may have to be replaced.
                 monitoringDeviceService.ModifyCommunicationSettings(MonitoringDevice, propertyName, value);
                 CommunicationTestResult = string.Empty;
+                ChangeIpAddress();
             }
-            RaisePropertyChanged(propertyName);
+            RaisePropertyChanged();
         }
         private void ChangeIpAddress()
         {

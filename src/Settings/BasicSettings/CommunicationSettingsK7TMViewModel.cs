@@ -48,18 +48,13 @@ namespace DDTool.UI.Settings.BasicSettings
             set
             {
                 var ip = new IPAddress(value);
-                // The IP is written even when confirmation is required; OnConfirmationClosed
-                // applies it on Ok.
+                // When confirmation is required, OnConfirmationClosed applies the IP on Ok.
                 if (monitoringDeviceService.NeedCommunicationSettingsChangeConfirmation(MonitoringDevice, nameof(MonitoringDevice.IpAddress), ip))
                 {
                     ShowSettingsConfirmation(nameof(MonitoringDevice.IpAddress), ip);
                     // Keeps the duplicate highlight off while the confirmation popup is open.
                     IsCheckShowPopupIPAddress = true;
-                    MonitoringDevice.IpAddress = ip;
-                    RaisePropertyChanged(nameof(MonitoringDevice.IpAddress));
                     CheckDuplicateIP();
-                    // A new IP can make the current slave address invalid.
-                    ChangeIpAddress();
                     return;
                 }
 
@@ -105,12 +100,10 @@ namespace DDTool.UI.Settings.BasicSettings
             }
             set
             {
-                // The model is updated before the confirmation check, so it holds the new value
-                // even while confirmation is pending.
-                ModbusRtuSlave.SlaveAddress.SetValue(value);
-                if (monitoringDeviceService.NeedCommunicationSettingsChangeConfirmation(MonitoringDevice, nameof(ModbusRtuSlave.SlaveAddress), null))
+                // When confirmation is required, OnConfirmationClosed applies the value on Ok.
+                if (monitoringDeviceService.NeedCommunicationSettingsChangeConfirmation(MonitoringDevice, nameof(ModbusRtuSlave.SlaveAddress), value))
                 {
-                    ShowSettingsConfirmation(string.Empty, null);
+                    ShowSettingsConfirmation(nameof(ModbusRtuSlave.SlaveAddress), value);
                     return;
                 }
                 ModbusRtuSlave.SlaveAddress.SetValue(value);
@@ -271,13 +264,14 @@ namespace DDTool.UI.Settings.BasicSettings
         {
             if (args?.CloseReason == CloseReasons.Ok)
             {
-                // Applied only when the popup closes with Ok; the property is re-raised in either
-                // case.
+                // Applied only when the popup closes with Ok; every binding is re-read in either
+                // case. A new IP can make the current slave address invalid.
                 monitoringDeviceService.ModifyCommunicationSettings(MonitoringDevice, propertyName, value);
                 CommunicationTestResult = string.Empty;
+                ChangeIpAddress();
             }
 
-            RaisePropertyChanged(propertyName);
+            RaisePropertyChanged();
         }
         private void ChangeIpAddress()
         {

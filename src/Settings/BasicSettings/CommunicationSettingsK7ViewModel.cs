@@ -53,12 +53,9 @@ namespace DDTool.UI.Settings.BasicSettings
                     (MonitoringDevice, nameof(MonitoringDevice.IpAddress), ipAddress))
                 {
                     ShowSettingsConfirmation(nameof(MonitoringDevice.IpAddress), ipAddress);
-                    // 値は確定しているためIsCheckShowPopupIPAddressはTrue
+                    // The confirmation is open, so IsCheckShowPopupIPAddress is True; OK applies the value.
                     IsCheckShowPopupIPAddress = true;
-                    MonitoringDevice.IpAddress = ipAddress;
-                    RaisePropertyChanged(nameof(MonitoringDevice.IpAddress));
                     CheckDuplicateIP();
-                    ChangeIpAddress();
                     return;
                 }
 
@@ -103,16 +100,12 @@ namespace DDTool.UI.Settings.BasicSettings
             }
             set
             {
-                // The value is written before asking whether confirmation is needed, because the
-                // service checks the device's current state. When the popup is shown, the value
-                // stays written and the rest of this setter is skipped.
-                ModbusRtuSlave.SlaveAddress.SetValue(value);
-
                 // 確認ダイアログ
+                // When a confirmation is needed, its OK applies the value (OnConfirmationClosed).
                 if (monitoringDeviceService.NeedCommunicationSettingsChangeConfirmation<K7dd>
-                    (MonitoringDevice, nameof(ModbusRtuSlave.SlaveAddress), null))
+                    (MonitoringDevice, nameof(ModbusRtuSlave.SlaveAddress), value))
                 {
-                    ShowSettingsConfirmation("", null);
+                    ShowSettingsConfirmation(nameof(ModbusRtuSlave.SlaveAddress), value);
                     return;
                 }
 
@@ -327,11 +320,12 @@ namespace DDTool.UI.Settings.BasicSettings
             if (args?.CloseReason is CloseReasons.Ok)
             {
                 // Only an OK close applies the pending change. Any other close just redraws, so
-                // the field shows the stored value again.
+                // the field shows the former value again.
                 monitoringDeviceService.ModifyCommunicationSettings<K7dd>(MonitoringDevice, propertyName, value);
                 CommunicationTestResult = string.Empty;
+                ChangeIpAddress();
             }
-            RaisePropertyChanged(propertyName);
+            RaisePropertyChanged(null);
         }
 
         private void ChangeIpAddress()

@@ -14,19 +14,12 @@ namespace DDTool.UI.Settings.BasicSettings
 {
     /// <summary>
     /// View model for the K7TM reference resistance page. Measure reads the heater resistance of
-    /// each channel MeasurementCount times, one second apart, with the whole window locked, and
-    /// registers the mean of each channel as its reference resistance; Write sends the references
-    /// to the device. The page's completion is the device's trigger settings flag.
+    /// each channel as the K7TM communication service measures it, with the whole window locked,
+    /// and registers the mean of each channel as its reference resistance; Write sends the
+    /// references to the device. The page's completion is the device's trigger settings flag.
     /// </summary>
     internal class ReferenceResistanceSettingsK7TMViewModel : PropertyChangeNotifier, ISettingsPageViewModel
     {
-        /// <summary>
-        /// The readings one measurement takes per channel.
-        /// </summary>
-        internal const int MeasurementCount = 10;
-
-        private const int MeasurementIntervalMilliseconds = 1000;
-
         private readonly IModalPopupService modalPopupService;
         private readonly IK7tmCommunicationService k7tmCommunicationService;
         private readonly IReferenceRegistanceRegistrationService referenceRegistanceRegistrationService;
@@ -144,28 +137,19 @@ namespace DDTool.UI.Settings.BasicSettings
         }
 
         /// <summary>
-        /// A failed or canceled reading ends the measurement; its error popup is shown and nothing
+        /// A failed reading or Cancel ends the measurement at once; its popup is shown and nothing
         /// is registered.
         /// </summary>
         private async void OnMeasureClicked()
         {
-            var ch1 = new List<double>();
-            var ch2 = new List<double>();
             EnableUIControlChanged?.Invoke(this, false);
-            var results = await communicationViewModel.ShowCommunicatingWith(async cancelId =>
-            {
-                for (var i = 0; i < MeasurementCount; i++)
-                {
-                    if (i > 0) { await Task.Delay(MeasurementIntervalMilliseconds); }
-                    var reading = await k7tmCommunicationService.ReadHeaterResistance(k7tm.IpAddress, (byte)k7tm.SlaveAddress.Value, k7tm, cancelId);
-                    if (reading.IsAnyErrorOccured) { return reading; }
-                    ch1.Add(reading.Option[0]);
-                    ch2.Add(reading.Option[1]);
-                }
-                return CommunicationResults.Succeeded();
-            }, confirmCompleted: false);
+            var results = await communicationViewModel.ShowCommunicatingWith(
+                cancelId => k7tmCommunicationService.MeasureHeaterResistance(k7tm.IpAddress, (byte)k7tm.SlaveAddress.Value, k7tm, cancelId),
+                confirmCompleted: false, forRepetitionProcess: true);
             EnableUIControlChanged?.Invoke(this, true);
             if (results.IsAnyErrorOccured) { return; }
+
+            var (ch1, ch2) = results.Option;
 
             ResistancesCH1 = ch1;
             ResistancesCH2 = ch2;
