@@ -576,7 +576,7 @@ namespace DDTool.UI
         /// <summary>
         /// Homeへ戻れるかどうかのフラグ
         /// </summary>
-        public bool CanBackToHome => ShownView is not ViewTypes.Home && loggingViewModel?.IsLogging != true;
+        public bool CanBackToHome => ShownView is not (ViewTypes.Home or ViewTypes.Startup) && loggingViewModel?.IsLogging != true;
         private DelegateCommand? homeClickedCommand;
 
         /// <summary>

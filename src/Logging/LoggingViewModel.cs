@@ -961,7 +961,7 @@ namespace DDTool.UI.Logging
 
                     // 特徴量抽出項目選びのモーダルウィンドウで選択されている特徴量抽出IDを取得
                     // 電圧
-                    var pickedAllVoltageFeatureItems = this.featuresPickingViewModel.VoltageFeatures.FirstOrDefault()?.GroupeItems.Where(x => x.IsPicked).Select(x => x.Features);
+                    var pickedAllVoltageFeatureItems = this.featuresPickingViewModel.VoltageFeatures.FirstOrDefault()?.GroupeItems.Where(x => x.IsPicked).Select(x => x.Features) ?? [];
 
                     // 電流
                     var pickedAllCurrentFeatureItems = this.featuresPickingViewModel.CurrentFeatures.FirstOrDefault()?.GroupeItems.Where(x => x.IsPicked).Select(x => x.Features);
@@ -969,8 +969,8 @@ namespace DDTool.UI.Logging
                     // 電力＆周波数
                     var pickedAllPowerAndFrequencyFeatureItems = this.featuresPickingViewModel.PowerAndFrequencyFeatures.FirstOrDefault()?.GroupeItems.Where(x => x.IsPicked).Select(x => x.Features);
 
-                    // The target features are updated only when all three groups are present.
-                    // Either way, the chart is reset and rebuilt after OK.
+                    // A missing group (no voltage group with Delta wiring) counts as no picked
+                    // features. Either way, the chart is reset and rebuilt after OK.
                     if (pickedAllVoltageFeatureItems is not null && pickedAllCurrentFeatureItems is not null && pickedAllPowerAndFrequencyFeatureItems is not null)
                     {
                         // 新たに取得した特徴量で更新する

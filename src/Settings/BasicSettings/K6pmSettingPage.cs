@@ -107,7 +107,8 @@ namespace DDTool.UI.Settings.BasicSettings
         }
 
         /// <summary>
-        /// Only sets completion flags; the sensor setting page completes the trigger settings flag.
+        /// Only sets completion flags; the sensor setting page completes the trigger settings flag,
+        /// and only the sensor list, whose Next needs every mounted sensor done, the alarm settings.
         /// </summary>
         public void UpdateSettingState(bool isBasicSettings, object? shownPage)
         {
@@ -122,8 +123,8 @@ namespace DDTool.UI.Settings.BasicSettings
                 case BasicSettingsPagesK6pm.SensorSetting when isBasicSettings:
                     MonitoringDevice.IsTriggerSettingsCompleted = true;
                     break;
-                default:
-                    if (!isBasicSettings) { MonitoringDevice.IsAlarmSettingsCompleted = true; }
+                case AlarmSettingsPagesK6pm.AlarmSettings when !isBasicSettings:
+                    MonitoringDevice.IsAlarmSettingsCompleted = true;
                     break;
             }
         }
