@@ -96,14 +96,17 @@ namespace DDTool.Infrastructure.Communication
                         {
                         }
                     }
-                    var results = token.IsCancellationRequested ? CommunicationResults<ushort[]>.From(CommunicationResults.Canceled())
-                        : await modbus.ReadHoldingRegistersAsync(ip, slaveAddress, HeaterResistanceAddress, HeaterResistanceCount, cancelId);
-                    if (results.IsAnyErrorOccured)
+                    if (token.IsCancellationRequested)
                     {
-                        return CommunicationResults<(List<double>, List<double>)>.From(results);
+                        return CommunicationResults<(List<double>, List<double>)>.From(CommunicationResults.Canceled());
                     }
-                    readings.CH1.Add(results.Option[0] / Math.Pow(10, k7tm.GetReferenceResistance(0).DecimalPlace));
-                    readings.CH2.Add(results.Option[1] / Math.Pow(10, k7tm.GetReferenceResistance(1).DecimalPlace));
+                    var reading = await ReadHeaterResistance(ip, slaveAddress, k7tm, cancelId);
+                    if (reading.IsAnyErrorOccured)
+                    {
+                        return CommunicationResults<(List<double>, List<double>)>.From(reading);
+                    }
+                    readings.CH1.Add(reading.Option[0]);
+                    readings.CH2.Add(reading.Option[1]);
                 }
                 return CommunicationResults<(List<double>, List<double>)>.Succeeded(readings);
             }
@@ -111,6 +114,20 @@ namespace DDTool.Infrastructure.Communication
             {
                 EndRepetition(cancelId, token);
             }
+        }
+
+        /// <summary>
+        /// The heater resistance each channel measures now, in Ω: CH1, CH2.
+        /// </summary>
+        private async Task<CommunicationResults<double[]>> ReadHeaterResistance(IPAddress ip, byte slaveAddress, K7tm k7tm, Guid cancelId)
+        {
+            var results = await modbus.ReadHoldingRegistersAsync(ip, slaveAddress, HeaterResistanceAddress, HeaterResistanceCount, cancelId);
+            if (results.IsAnyErrorOccured)
+            {
+                return CommunicationResults<double[]>.From(results);
+            }
+            return CommunicationResults<double[]>.Succeeded(results.Option
+                .Select((raw, channel) => raw / Math.Pow(10, k7tm.GetReferenceResistance(channel).DecimalPlace)).ToArray());
         }
     }
 }

@@ -153,7 +153,7 @@ namespace DDTool.UI.Settings.BasicSettings
         {
             var ipAddress = new IPAddress(AddressBytes);
             var result = await communicationViewModel.ShowCommunicatingWith(cancelId => writeIpAddress(monitoringDevice.IpAddress, ipAddress, cancelId));
-            if (result.IsSucceeded && !result.IsAnyErrorOccured)
+            if (!result.IsAnyErrorOccured)
             {
                 monitoringDeviceService.ModifyCommunicationSettings(monitoringDevice, nameof(monitoringDevice.IpAddress), ipAddress);
                 CommunicationTestResult = string.Empty;
