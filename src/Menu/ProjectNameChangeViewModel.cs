@@ -91,6 +91,8 @@ internal class ProjectNameChangeViewModel : PopupViewModelBase
 
 	internal void RegisterFileSystemHandler()
 	{
+		// A project without a folder location has nothing to watch.
+		if (projectService.Project.FolderLocation == string.Empty) { return; }
 		// The watcher needs an existing path, so a missing project folder is created first.
 		if (!Directory.Exists(projectService.Project.FolderLocation))
 		{

@@ -152,13 +152,14 @@ public partial class IpAddressTextBox : UserControl
     private void ByteTextChanged(object sender, TextChangedEventArgs e)
     {
         // Marks this as user editing so that the AddressBytes write in UpdateText does not push
-        // text back into the boxes.
+        // text back into the boxes. A nested call (UpdateText assigns Text) restores the flag it found.
+        var wasUserInputting = isUserInputting;
         isUserInputting = true;
 
         var source = e.Source as TextBox;
         UpdateText(source);
 
-        isUserInputting = false;
+        isUserInputting = wasUserInputting;
     }
 
     private void TextBoxLostFocus(object sender, RoutedEventArgs e)
@@ -190,7 +191,7 @@ public partial class IpAddressTextBox : UserControl
         }
 
         // Requires a bound four-byte array. Otherwise the typed value is validated but not stored.
-        if (AddressBytes.Length != 4)
+        if (AddressBytes?.Length != 4)
             return;
 
         if (source.Name == nameof(firstByte))

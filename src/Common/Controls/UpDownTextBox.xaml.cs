@@ -280,9 +280,9 @@ namespace DDTool.UI.Common.Controls
 
             isUpDownExecuting = true;
 
-            // The text is treated as an integer count of the smallest unit. For example, "12.34"
+            // The value is treated as an integer count of the smallest unit. For example, "12.34"
             // with 2 places becomes 1234, plus 1 gives 1235, which is 12.35.
-            double nextValue = Int32ToDouble(int.Parse(Text.Replace(decimalSeparator, "").Replace(thousandsSeparator, "")) + GetCountUpDownValue(), DecimalPlace);
+            double nextValue = Int32ToDouble(int.Parse(value.ToString($"N{DecimalPlace}").Replace(decimalSeparator, "").Replace(thousandsSeparator, "")) + GetCountUpDownValue(), DecimalPlace);
 
             if (nextValue == 1.001)
             {
@@ -312,7 +312,7 @@ namespace DDTool.UI.Common.Controls
             }
 
             isUpDownExecuting = true;
-            double nextValue = Int32ToDouble(int.Parse(Text.Replace(decimalSeparator, "").Replace(thousandsSeparator, "")) - GetCountUpDownValue(), DecimalPlace);
+            double nextValue = Int32ToDouble(int.Parse(value.ToString($"N{DecimalPlace}").Replace(decimalSeparator, "").Replace(thousandsSeparator, "")) - GetCountUpDownValue(), DecimalPlace);
             // The result is clamped to Min. A NaN Min never clamps.
             SourceValue = nextValue < Min ? Min : nextValue;
             isUpDownExecuting = false;
@@ -380,7 +380,7 @@ namespace DDTool.UI.Common.Controls
             string rightString = Right(valueString, decimalPlace);
             string leftString = Left(valueString, valueString.Length - decimalPlace);
 
-            if (double.TryParse(leftString + "." + rightString, out double result))
+            if (double.TryParse(leftString + "." + rightString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double result))
             {
                 if (isNegative)
                 {
@@ -433,8 +433,8 @@ namespace DDTool.UI.Common.Controls
 
         private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // Once more than six characters are present, further input is rejected.
-            int count = textBox.Text.Replace(".", string.Empty).Replace(".", string.Empty).Count();
+            // Once more than six characters besides the separators are present, further input is rejected.
+            int count = textBox.Text.Replace(decimalSeparator, string.Empty).Replace(thousandsSeparator, string.Empty).Count();
 
             //PLCの桁数が6のため
             if (count > 6)
@@ -550,9 +550,9 @@ namespace DDTool.UI.Common.Controls
             double nextValue = Int32ToDouble(value, DecimalPlace);
 
             // Min and Max are scaled the same way, so the range check compares integers at the
-            // displayed precision.
-            int min = int.Parse(Min.ToString($"N{DecimalPlace}").Replace(decimalSeparator, "").Replace(thousandsSeparator, ""));
-            int max = int.Parse(Max.ToString($"N{DecimalPlace}").Replace(decimalSeparator, "").Replace(thousandsSeparator, ""));
+            // displayed precision. A NaN Min or Max never limits, as in stepping.
+            int min = double.IsNaN(Min) ? int.MinValue : int.Parse(Min.ToString($"N{DecimalPlace}").Replace(decimalSeparator, "").Replace(thousandsSeparator, ""));
+            int max = double.IsNaN(Max) ? int.MaxValue : int.Parse(Max.ToString($"N{DecimalPlace}").Replace(decimalSeparator, "").Replace(thousandsSeparator, ""));
 
             // Out-of-range input is discarded and the previous value is shown again.
             if (value < min || value > max)

@@ -76,9 +76,9 @@ namespace DDTool.UI.Common.PageView
             // Example: 4 plates with 1 collapsed gives 3 visible plates and 2 separators.
             var count = pageView.NamePlates.Count(x => !x.IsCollapsed);
 
-            // With fewer than two visible plates there is nothing to separate, and ItemsSource is
-            // left as it was.
-            if (count < 2) { return; }
+            // With fewer than two visible plates there is nothing to separate, and no separator is
+            // shown.
+            if (count < 2) { pageView.triangleItemsControl.ItemsSource = null; return; }
 
             // Every entry is the same placeholder object; only the number of items matters to the
             // triangle control.

@@ -60,6 +60,8 @@ namespace DDTool.UI.Startup.ModalPopup
             {
                 // 保存先のフォルダを変更したとき
                 SetProperty(ref projectFolderLocation, value);
+                // A running watcher follows the new folder.
+                if (fileSystemWatcher is not null && Directory.Exists(value)) { fileSystemWatcher.Path = value; }
                 RaisePropertyChanged(nameof(ShowProjectNameAlert));
                 RaisePropertyChanged(nameof(ShowProjectFolderAlert));
             }
