@@ -44,11 +44,10 @@ public partial class FeaturesChart : UserControl, INotifyPropertyChanged
     }
 
     /// <summary>
-    /// There is no change callback, so new hidden data affects the axis range only at the next
-    /// redraw.
+    /// New hidden data redraws the chart, since it takes part in the axis range.
     /// </summary>
     public static readonly DependencyProperty HiddenItemsSourceProperty =
-        DependencyProperty.Register(nameof(HiddenItemsSource), typeof(System.Collections.Generic.List<double>), typeof(FeaturesChart), new PropertyMetadata(null));
+        DependencyProperty.Register(nameof(HiddenItemsSource), typeof(System.Collections.Generic.List<double>), typeof(FeaturesChart), new PropertyMetadata(null, OnItemsSourceChanged));
 
     public System.Collections.Generic.List<double>? ItemsSource
     {
@@ -64,8 +63,9 @@ public partial class FeaturesChart : UserControl, INotifyPropertyChanged
     {
         var control = obj as FeaturesChart;
         var newList = control?.ItemsSource;
-        // This callback is also registered for IsFromMachineConditionData, so it reads ItemsSource
-        // from the control instead of using e.NewValue, which would be a bool in that case.
+        // This callback is also registered for IsFromMachineConditionData and HiddenItemsSource, so
+        // it reads ItemsSource from the control instead of using e.NewValue, which would be a bool
+        // or the hidden list in those cases.
         if (control == null || newList == null)
         {
             return;
@@ -321,9 +321,13 @@ public partial class FeaturesChart : UserControl, INotifyPropertyChanged
         }
 
         // Adds 10 % of the combined range above and below. For example, with min 2 and max 12,
-        // diff is 10 and the axis runs from 1 to 13. If every value is equal, diff is 0 and both
-        // limits coincide.
+        // diff is 10 and the axis runs from 1 to 13. If every value is equal, the value itself (or
+        // one display step for 0) stands in for the range, so 50 gives an axis from 45 to 55.
         var diff = Math.Abs(yMax - yMin);
+        if(diff == 0)
+        {
+            diff = yMax == 0 ? Math.Pow(10, -DecimalPlace) : Math.Abs(yMax);
+        }
         wpfPlot.Plot.SetAxisLimits(yMin: yMin - diff * 0.1, yMax: yMax + diff * 0.1);
     }
 

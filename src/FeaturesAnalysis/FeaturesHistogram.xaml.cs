@@ -92,7 +92,7 @@ namespace DDTool.UI.FeaturesAnalysis
         /// ハイライト表示
         /// </summary>
         public static readonly DependencyProperty HighlightItemsSourceProperty =
-            DependencyProperty.Register("HighlightItemsSource", typeof(System.Collections.Generic.List<double>), typeof(FeaturesHistogram), new PropertyMetadata(null, null));
+            DependencyProperty.Register("HighlightItemsSource", typeof(System.Collections.Generic.List<double>), typeof(FeaturesHistogram), new PropertyMetadata(null, OnItemsSourceChanged));
 
 
 
@@ -217,7 +217,7 @@ namespace DDTool.UI.FeaturesAnalysis
 
         /// <summary>
         /// Only plottables this control added are removed, so the plot keeps its style; the mouse
-        /// line is re-added on every redraw and is not tracked in the list.
+        /// line is re-added on every redraw and tracked in the list like the others.
         /// </summary>
         private void RedrawAll(System.Collections.Generic.List<double> itemsSource)
         {
@@ -235,7 +235,7 @@ namespace DDTool.UI.FeaturesAnalysis
 
         private void DrawData()
         {
-            if (this.ItemsSource == null || !this.ItemsSource.Any() || this.HighlightItemsSource == null || !this.HighlightItemsSource.Any())
+            if (this.ItemsSource == null || !this.ItemsSource.Any())
             {
                 return;
             }
@@ -243,14 +243,18 @@ namespace DDTool.UI.FeaturesAnalysis
             // Each source's range is taken separately; the x range below spans both so the two
             // histograms share the same bins and their bars line up.
             if (this.ItemsSource.Any()) { this.min1 = this.ItemsSource.Min(); this.max1 = this.ItemsSource.Max(); }
-            if (this.HighlightItemsSource.Any()) { this.min2 = this.HighlightItemsSource.Min(); this.max2 = this.HighlightItemsSource.Max(); }
+            // Without highlight data its range is the main one and its height 0, so no value left
+            // from an earlier draw widens the axes.
+            this.min2 = this.min1; this.max2 = this.max1; this.prob2Max = 0;
+            if (this.HighlightItemsSource?.Any() == true) { this.min2 = this.HighlightItemsSource.Min(); this.max2 = this.HighlightItemsSource.Max(); }
 
             this.xMin = this.min1 < this.min2 ? this.min1 : this.min2;
             this.xMax = this.max1 > this.max2 ? this.max1 : this.max2;
 
             // Bin width is a twentieth of the combined range, e.g. range 0..10 gives 0.5. When all
-            // values are equal it falls back to a twentieth of that value, so 4.0 gives 0.2.
-            this.accuracy = (this.xMax - this.xMin == 0) ? this.xMin / this.stepCount : (this.xMax - this.xMin) / this.stepCount;
+            // values are equal it falls back to a twentieth of that value's size, so 4.0 or -4.0
+            // gives 0.2.
+            this.accuracy = (this.xMax - this.xMin == 0) ? Math.Abs(this.xMin) / this.stepCount : (this.xMax - this.xMin) / this.stepCount;
             // With every value zero both width formulas give 0, so a third of one display step is
             // used instead, e.g. 0.1 / 3 for DecimalPlace 1.
             if (this.min1 == 0 && this.max1 == 0 && this.min2 == 0 && this.max2 == 0)
@@ -262,12 +266,12 @@ namespace DDTool.UI.FeaturesAnalysis
             // Padding by half a bin centres the first and last bins on xMin and xMax.
             var xMinPosition = this.xMin - this.accuracy * 0.5;
             var xMaxPosition = this.xMax + this.accuracy * 0.5;
-            // A single-valued data set is spread ten bins to each side so the lone bar is not
-            // drawn edge to edge.
+            // A single-valued data set is spread ten and a half bins to each side so the lone bar
+            // is centred on it and not drawn edge to edge.
             if (this.xMin == this.xMax)
             {
-                xMinPosition = this.xMin - this.accuracy * (this.stepCount / 2);
-                xMaxPosition = this.xMax + this.accuracy * (this.stepCount / 2);
+                xMinPosition = this.xMin - this.accuracy * (this.stepCount / 2 + 0.5);
+                xMaxPosition = this.xMax + this.accuracy * (this.stepCount / 2 + 0.5);
             }
 
             #region Draw Actual Measurement Values.
@@ -276,9 +280,9 @@ namespace DDTool.UI.FeaturesAnalysis
             {
                 (var xs, var histogram) = ScottPlot.Statistics.Common.Histogram(this.ItemsSource.ToArray(), xMinPosition, xMaxPosition, this.accuracy, true);
 
-                // The last histogram entry is dropped so the counts have one value per bin
-                // position in xs, as AddBar expects.
-                double[] array = System.Linq.Enumerable.ToArray(histogram.Take(histogram.Length - 1));
+                // The last bin edge is dropped and the others moved by half a bin, so each bar is
+                // centred on its bin, one position per count in xs, as AddBar expects.
+                double[] array = System.Linq.Enumerable.ToArray(histogram.Take(histogram.Length - 1).Select(x => x + this.accuracy * 0.5));
 
                 var plot = this.wpfPlot.Plot.AddBar(xs, array);
                 plot.BarWidth = this.accuracy;
@@ -288,8 +292,8 @@ namespace DDTool.UI.FeaturesAnalysis
 
                 this.plottables.Add(plot);
 
-                // This takes the largest bin position, not the largest bar height, and
-                // SetAxisLimits uses it as the y-axis top.
+                // xs holds the bar heights, so this is the tallest bar, and SetAxisLimits uses it
+                // as the y-axis top.
                 this.prob1Max = xs.Max();
             }
 
@@ -297,11 +301,11 @@ namespace DDTool.UI.FeaturesAnalysis
 
             #region Highlight Data.
 
-            if (this.HighlightItemsSource.Any())
+            if (this.HighlightItemsSource?.Any() == true)
             {
                 (var xs, var histogram) = ScottPlot.Statistics.Common.Histogram(this.HighlightItemsSource.ToArray(), xMinPosition, xMaxPosition, this.accuracy, true);
 
-                double[] array = System.Linq.Enumerable.ToArray(histogram.Take(histogram.Length - 1));
+                double[] array = System.Linq.Enumerable.ToArray(histogram.Take(histogram.Length - 1).Select(x => x + this.accuracy * 0.5));
 
                 var plot = this.wpfPlot.Plot.AddBar(xs, array);
                 plot.BarWidth = this.accuracy;
@@ -325,6 +329,7 @@ namespace DDTool.UI.FeaturesAnalysis
                 // plot.
                 this.mouseLine = this.wpfPlot.Plot.AddVerticalLine(0, selectedBlue, 1, ScottPlot.LineStyle.Solid);
                 this.mouseLine.IsVisible = false;
+                this.plottables.Add(this.mouseLine);
             }
         }
 
@@ -359,7 +364,7 @@ namespace DDTool.UI.FeaturesAnalysis
 
         private void SetAxisLimits()
         {
-            if (ItemsSource == null || HighlightItemsSource == null) { return; }
+            if (ItemsSource == null) { return; }
 
 
             // The x range is recomputed from the stored minima and maxima, which may be left over
@@ -379,12 +384,12 @@ namespace DDTool.UI.FeaturesAnalysis
             // A 10% margin on each side, e.g. range 0..10 gives axis -1..11.
             double axisXMin = xMin - distance * 0.1;
             double axisXMax = xMax + distance * 0.1;
-            // When all values are equal the margin is half the value on each side, so 4.0 gives
-            // 2..6; for a value of 0 both limits are 0.
+            // When all values are equal the margin is ten bins on each side, so 4.0 or -4.0 gives
+            // half the value's size (2..6 or -6..-2), and 0 gives ten thirds of a display step.
             if (xMin == xMax)
             {
-                axisXMin = xMin - xMin / stepCount * 10;
-                axisXMax = xMax + xMax / stepCount * 10;
+                axisXMin = xMin - accuracy * (stepCount / 2);
+                axisXMax = xMax + accuracy * (stepCount / 2);
             }
 
             // Both y axes get the same limits so bars on either axis share one scale.
@@ -408,8 +413,8 @@ namespace DDTool.UI.FeaturesAnalysis
 
         private void wpfPlot_MouseMove(object sender, MouseEventArgs e)
         {
-            if (this.ItemsSource == null || this.HighlightItemsSource == null ||
-                this.mouseLine == null || this.ItemsSource == null || !this.ItemsSource.Any() || this.HighlightItemsSource == null || !this.HighlightItemsSource.Any())
+            if (this.ItemsSource == null ||
+                this.mouseLine == null || this.ItemsSource == null || !this.ItemsSource.Any())
             {
                 return;
             }

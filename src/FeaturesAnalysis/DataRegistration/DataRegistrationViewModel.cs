@@ -412,7 +412,19 @@ internal class DataRegistrationViewModel : PropertyChangeNotifier
     /// </param>
     private void OnGetDataFromDeviceClicked(bool forNormalData, bool isConfirmed = false)
     {
-        // No confirmation is checked here; isConfirmed is unused and device reads run directly.
+        // 正常データ、もしくは異常データかつデータ登録してある場合は警告を表示する。
+        if (forNormalData || this.IsOnlyMachineConditionData == false || this.abnormalCondition.AbnormalDataClassification == AbnormalDataClassifications.MachineCondition)
+        {
+            // When confirmation is needed, the popup is shown and the device is read only after it
+            // closes without cancelling.
+            if (isConfirmed == false && this.featuresAnalysisService.NeedDataChangeConfirmation(this.machine, this.abnormalConditionId, forNormalData))
+            {
+                // 警告用のポップアップを表示し、その結果で処理を続けるかどうか決める。
+                this.ShowDataChangeConfirmation(forNormalData, false, true);
+                return;
+            }
+        }
+
         // The application setting classification has no device read.
         if (forNormalData)
         {
