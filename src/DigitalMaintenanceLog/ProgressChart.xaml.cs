@@ -101,9 +101,16 @@ public partial class ProgressChart : UserControl, INotifyPropertyChanged
     {
         if (obj is not ProgressChart chart) return;
         if (chart.Source is not DigitalMaintenanceLog source) return;
-        // Without a recent-data count nothing is redrawn, even when the line is switched off. In
-        // that case an earlier trend line can stay on screen.
-        if (chart.RecentDataCountText is null or "") return;
+        // With no captures nothing is drawn (as in OnSourceChanged); only the forecast text follows
+        // the switch.
+        if (source.CaptureDateTimes.Any() == false)
+        {
+            chart.ExpectedDateText = chart.ShowExpectationLine ? "---" : string.Empty;
+            return;
+        }
+        // Without a recent-data count the line is not drawn; switching it off still redraws, so an
+        // earlier trend line does not stay on screen.
+        if (chart.ShowExpectationLine && chart.RecentDataCountText is null or "") return;
 
         chart.RedrawAll(source);
         chart.wpfPlot.Refresh(lowQuality: false);
@@ -123,6 +130,7 @@ public partial class ProgressChart : UserControl, INotifyPropertyChanged
         // A count change matters only while the trend line is shown.
         if (!chart.ShowExpectationLine) return;
         if (chart.RecentDataCountText is null or "") return;
+        if (source.CaptureDateTimes.Any() == false) return;
         chart.RedrawAll(source);
         chart.wpfPlot.Refresh(lowQuality: false);
         chart.ShowMemo = false;
@@ -325,8 +333,8 @@ public partial class ProgressChart : UserControl, INotifyPropertyChanged
         }
 
         // Runs even while the memo is open, so the anchor follows the frozen point if the plot
-        // layout changes.
-        var (xPx, yPx) = wpfPlot.Plot.GetPixel(x, y);
+        // layout changes. The markers hold that point.
+        var (xPx, yPx) = wpfPlot.Plot.GetPixel(highlightedCoreMarkerPlot.X, highlightedCoreMarkerPlot.Y);
         if (isDragging) return;
         // Plot pixels are scaled by the display's DPI, Canvas positions are not. Offsets by half of
         // the 10-unit anchor Border so it is centred on the point.
