@@ -111,6 +111,7 @@ namespace DDTool.UI.Settings.AlarmSettings
             {
                 settingsMatchToDevice = false;
                 MonitoringDevice.IsAlarmSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 
@@ -127,6 +128,7 @@ namespace DDTool.UI.Settings.AlarmSettings
             {
                 settingsMatchToDevice = false;
                 MonitoringDevice.IsAlarmSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 

@@ -130,6 +130,7 @@ namespace DDTool.UI.Settings.AlarmSettings
             {
                 settingsMatchToDevice = false;
                 MonitoringDevice.IsAlarmSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 
@@ -154,6 +155,7 @@ namespace DDTool.UI.Settings.AlarmSettings
             {
                 settingsMatchToDevice = false;
                 MonitoringDevice.IsAlarmSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 

@@ -135,6 +135,7 @@ internal class AlarmSettingsK7GEViewModel : AlarmSettingsBaseViewModel
         {
             settingsMatchToDevice = false;
             MonitoringDevice.IsAlarmSettingsCompleted = false;
+            RaisePropertyChanged(nameof(CanForward));
             return;
         }
 
@@ -154,6 +155,7 @@ internal class AlarmSettingsK7GEViewModel : AlarmSettingsBaseViewModel
         {
             settingsMatchToDevice = false;
             MonitoringDevice.IsAlarmSettingsCompleted = false;
+            RaisePropertyChanged(nameof(CanForward));
             return;
         }
 

@@ -226,11 +226,13 @@ internal class AlarmSettingsK7TMViewModel : AlarmSettingsBaseViewModel
             async cancelId => await communicationService.ReadAlarmSettings(MonitoringDevice.IpAddress, (byte)ModbusRtuSlave.SlaveAddress.Value, device, cancelId));
 
         // A failed or cancelled transfer leaves the device contents unknown, so the match is
-        // dropped and completion is revoked.
+        // dropped and completion is revoked; channels read before the failure are already stored,
+        // so every binding is refreshed.
         if (result.IsAnyErrorOccured)
         {
             settingsMatchToDevice = false;
             MonitoringDevice.IsAlarmSettingsCompleted = false;
+            RaisePropertyChanged();
             return;
         }
 
@@ -251,6 +253,7 @@ internal class AlarmSettingsK7TMViewModel : AlarmSettingsBaseViewModel
         {
             settingsMatchToDevice = false;
             MonitoringDevice.IsAlarmSettingsCompleted = false;
+            RaisePropertyChanged(nameof(CanForward));
             return;
         }
 

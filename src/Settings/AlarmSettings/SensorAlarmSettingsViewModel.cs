@@ -129,6 +129,13 @@ namespace DDTool.UI.Settings.AlarmSettings
 
                 if (submitCommandResult.IsSucceeded)
                 {
+                    // The page may have been left while the request was in flight: then no
+                    // monitoring is started, since nothing would cancel it.
+                    if (this.cancelTokenForInitilizing?.IsCancellationRequested != false)
+                    {
+                        break;
+                    }
+
                     this.cancelTokenForMonitoring = new CancellationTokenSource();
 
                     // Start monitoring.
@@ -295,7 +302,8 @@ namespace DDTool.UI.Settings.AlarmSettings
                         // completed mark and must be set up again.
                         if ((data.ComStatus != K6pmConstants.ComStatus.Normal) && k6pm.ListSensorSettingAlarmCompleted != null && k6pm.ListSensorSettingAlarmCompleted.Contains(data.SensorNo))
                         {
-                            k6pm.ListSensorSettingAlarmCompleted.Remove(data.SensorNo);
+                            // Removed on the UI thread, which reads and adds to the same list.
+                            this.currentDispatch?.BeginInvoke(() => k6pm.ListSensorSettingAlarmCompleted.Remove(data.SensorNo), Array.Empty<object>());
                         }
 
                     }
@@ -305,7 +313,8 @@ namespace DDTool.UI.Settings.AlarmSettings
                         data.IsValid = false;
                         if (k6pm.ListSensorSettingAlarmCompleted != null && k6pm.ListSensorSettingAlarmCompleted.Contains(data.SensorNo))
                         {
-                            k6pm.ListSensorSettingAlarmCompleted.Remove(data.SensorNo);
+                            // Removed on the UI thread, which reads and adds to the same list.
+                            this.currentDispatch?.BeginInvoke(() => k6pm.ListSensorSettingAlarmCompleted.Remove(data.SensorNo), Array.Empty<object>());
                         }
 
                     }
