@@ -102,8 +102,14 @@ namespace DDTool.UI.Settings.BasicSettings
         /// </summary>
         public object GetPageFromIndex(bool isBasicSettings, int index)
         {
-            // isBasicSettings is not read here, so the index is always converted to a basic page.
-            return (BasicSettingsPages)Enum.ToObject(typeof(BasicSettingsPages), index);
+            if (isBasicSettings)
+            {
+                return (BasicSettingsPages)Enum.ToObject(typeof(BasicSettingsPages), index);
+            }
+            else
+            {
+                return (AlarmSettingsPages)Enum.ToObject(typeof(AlarmSettingsPages), index);
+            }
         }
 
         /// <summary>

@@ -170,8 +170,6 @@ namespace DDTool.UI.Settings.BasicSettings
 			var chart = obj as TriggerChart;
 			var oldValues = chart?.ItemsSource;
 			if (chart is null || oldValues is null || oldValues.Count == 0) { return; }
-			// Redraw on a level change is skipped while DecimalPlace is 0.
-			if (chart.DecimalPlace == 0) { return; }
 			chart.RedrawAll(oldValues);
 			chart.wpfPlot.Refresh();
 		}
@@ -598,9 +596,9 @@ namespace DDTool.UI.Settings.BasicSettings
 				// Only the EqualOrAbove loops count samples, so edge modes always report 0 here.
 				measuredCountsOnLevelForOutput.Add(measuredCountOnLevel);
 				// The scan continues just after the section, so sections never overlap. If k
-				// equals i, for example with zero DelayCount and MeasureCount, i - 1 plus the loop
-				// step gives i + 1, so the loop still moves on.
-				i = k - 1;//ループ変数
+				// equals i, for example with zero DelayCount and MeasureCount, the scan continues
+				// at i + 1, so the loop still moves on.
+				i = Math.Max(k, i + 1) - 1;//ループ変数
 			}
 
 			// New list instances are assigned so the dependency properties see a changed value and
@@ -624,7 +622,7 @@ namespace DDTool.UI.Settings.BasicSettings
 				}
 			}
 
-			if (measuredValuesEnds.Any())
+			if (measuredValuesEnds.Any(ys => ys.Any()))
 			{
 				var max = measuredValuesEnds.Where(ys => ys.Any()).Select(ys => ys.Max());
 				var min = measuredValuesEnds.Where(ys => ys.Any()).Select(ys => ys.Min());
@@ -686,6 +684,7 @@ namespace DDTool.UI.Settings.BasicSettings
 				{
 					var index = MeasuredIndexes[i];
 					var count = MeasuredCountsOnLevel[i];
+					if (index > itemsSource.Count) { continue; }
 					// Each section is cut at the end of the data in case the indexes came from a
 					// longer recording.
 					if (index + count > itemsSource.Count)
@@ -708,7 +707,7 @@ namespace DDTool.UI.Settings.BasicSettings
 				{
 					var count = DelayCount;
 					if (delayedIndex > itemsSource.Count) { continue; }
-					if (delayedIndex + count > itemsSource.Count)
+					if (delayedIndex + count >= itemsSource.Count)
 					{
 						count = itemsSource.Count - delayedIndex;
 					}
@@ -786,9 +785,9 @@ namespace DDTool.UI.Settings.BasicSettings
 						{
 							protectionResolveTimer = new System.Timers.Timer(100d);
 							protectionResolveTimer.AutoReset = false;
-							// Elapsed runs on a thread pool thread, so the event is sent back to
+							// Elapsed runs on a thread pool thread, so its work is sent back to
 							// the UI thread through Dispatcher.
-							protectionResolveTimer.Elapsed += (s, e) =>
+							protectionResolveTimer.Elapsed += (s, e) => Dispatcher.Invoke(() =>
 							{
 								if (IsMouseCaptureWithin)
 								{
@@ -801,9 +800,9 @@ namespace DDTool.UI.Settings.BasicSettings
 									protectionResolveTimer.Stop();
 									protectionResolveTimer.Close();
 									protectionResolveTimer = null;
-									Dispatcher.Invoke(() => TriggerLevelDraggedOnProtected?.Invoke(this, EventArgs.Empty));
+									TriggerLevelDraggedOnProtected?.Invoke(this, EventArgs.Empty);
 								}
-							};
+							});
 						}
 						protectionResolveTimer.Stop();
 						protectionResolveTimer.Start();

@@ -305,6 +305,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 this.settingsMatchToDevice = false;
                 this.MonitoringDevice.IsTriggerSettingsCompleted = false;
+                this.RaisePropertyChanged(nameof(this.CanForward));
                 return;
             }
                 // A successful read overwrites the model from the device, so every bound property
@@ -322,6 +323,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 this.settingsMatchToDevice = false;
                 this.MonitoringDevice.IsTriggerSettingsCompleted = false;
+                this.RaisePropertyChanged(nameof(this.CanForward));
                 return;
             }
 

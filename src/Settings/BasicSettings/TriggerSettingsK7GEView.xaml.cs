@@ -194,6 +194,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 this.settingsMatchToDevice = false;
                 this.MonitoringDevice.IsTriggerSettingsCompleted = false;
+                this.RaisePropertyChanged(nameof(this.CanForward));
             }
 
             // Refreshes only the four edited values rather than all properties; a new bound
@@ -214,6 +215,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 this.settingsMatchToDevice = false;
                 this.MonitoringDevice.IsTriggerSettingsCompleted = false;
+                this.RaisePropertyChanged(nameof(this.CanForward));
                 return;
             }
 
@@ -231,6 +233,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 this.settingsMatchToDevice = false;
                 this.MonitoringDevice.IsTriggerSettingsCompleted = false;
+                this.RaisePropertyChanged(nameof(this.CanForward));
                 return;
             }
 

@@ -143,9 +143,9 @@ namespace DDTool.UI.Settings.BasicSettings
                 }
 
                 this.k7dd.TriggerSource = value;
-                // A new source invalidates the old level, so the level is reset to 0. This goes
-                // through the TriggerLevelValue setter, which can itself ask for confirmation.
-                TriggerLevelValue = 0;
+                // A new source invalidates the old level, so the level is reset to 0, as on the
+                // confirmed path; the source change above already passed the confirmation check.
+                this.k7dd.TriggerLevel.SetValue(0);
                 RaisePropertyChanged(nameof(TriggerLevel));
                 RaisePropertyChanged(nameof(TriggerLevelValue));
                 RaisePropertyChanged(nameof(OuterTriggerSignal));
@@ -340,6 +340,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 this.settingsMatchToDevice = false;
                 MonitoringDevice.IsTriggerSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
             }
 
             RaisePropertyChanged(nameof(SelectedTriggerMode));
@@ -368,6 +369,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 this.settingsMatchToDevice = false;
                 MonitoringDevice.IsTriggerSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 
@@ -388,6 +390,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 this.settingsMatchToDevice = false;
                 MonitoringDevice.IsTriggerSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 

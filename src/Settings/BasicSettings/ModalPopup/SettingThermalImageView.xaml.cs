@@ -222,75 +222,72 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            if (opticalImageSource != null)
+            // 初始影像显示大小变更
+            if (this.opticalImageSource != null)
             {
-                // 初始影像显示大小变更
-                if (this.opticalImageSource != null)
+                double _imageWidth = this.opticalImageSource.Width;
+                double _imageHeight = this.opticalImageSource.Height;
+
+                double _outputFrameWidth = this.OptImageBase.Width;
+                double _outputFrameHeight = this.OptImageBase.Height;
+                
+                if (_imageWidth > _imageHeight)
                 {
-                    double _imageWidth = this.opticalImageSource.Width;
-                    double _imageHeight = this.opticalImageSource.Height;
-
-                    double _outputFrameWidth = this.OptImageBase.Width;
-                    double _outputFrameHeight = this.OptImageBase.Height;
-                    
-                    if (_imageWidth > _imageHeight)
-                    {
-                        // Because the initial fit already differs from the raw file, confirming
-                        // without further edits still captures the screen.
-                        this.outputWillBeChanged = true;
-                        // Landscape photo: the thumb keeps a height of 480 and is widened to keep
-                        // the aspect ratio, then shifted left so it stays centred. A 4000x3000
-                        // photo gives a width of 640 and Left = 0 + 240 - 320 = -80.
-                        this.OptImageBase.Width *= _imageWidth / _imageHeight;
-                        Canvas.SetLeft(this.OptImageBase, Canvas.GetLeft(this.OptImageBase) + _outputFrameWidth / 2 - this.OptImageBase.Width / 2);
-                    }
-                    else if (_imageWidth < _imageHeight)
-                    {
-                        this.outputWillBeChanged = true;
-                        // Portrait photo: dividing by width/height is the same as multiplying by
-                        // height/width, e.g. 3000x4000 gives a height of 640 and Top = -80.
-                        this.OptImageBase.Height /= _imageWidth / _imageHeight;
-                        Canvas.SetTop(this.OptImageBase, Canvas.GetTop(this.OptImageBase) + _outputFrameHeight / 2 - this.OptImageBase.Height / 2);
-                    }
-
-                    // The Image lives inside the Thumb's template, so it can only be found through
-                    // the template after the window has loaded.
-                    Image ThImageObject = (Image)this.OptImageBase.Template.FindName("OptImageObject", this.OptImageBase);
-                    ThImageObject.Source = this.opticalImageSource;
+                    // Because the initial fit already differs from the raw file, confirming
+                    // without further edits still captures the screen.
+                    this.outputWillBeChanged = true;
+                    // Landscape photo: the thumb keeps a height of 480 and is widened to keep
+                    // the aspect ratio, then shifted left so it stays centred. A 4000x3000
+                    // photo gives a width of 640 and Left = 0 + 240 - 320 = -80.
+                    this.OptImageBase.Width *= _imageWidth / _imageHeight;
+                    Canvas.SetLeft(this.OptImageBase, Canvas.GetLeft(this.OptImageBase) + _outputFrameWidth / 2 - this.OptImageBase.Width / 2);
+                }
+                else if (_imageWidth < _imageHeight)
+                {
+                    this.outputWillBeChanged = true;
+                    // Portrait photo: dividing by width/height is the same as multiplying by
+                    // height/width, e.g. 3000x4000 gives a height of 640 and Top = -80.
+                    this.OptImageBase.Height /= _imageWidth / _imageHeight;
+                    Canvas.SetTop(this.OptImageBase, Canvas.GetTop(this.OptImageBase) + _outputFrameHeight / 2 - this.OptImageBase.Height / 2);
                 }
 
-                if (this.thermalImageSource != null)
-                {
-                    this.ThImageObject.Source = this.thermalImageSource;
-                }
-
-                this.cusorHiddenTimer.Interval = this.timeSpanForHidden;
-                this.cusorHiddenTimer.Tick += CursorHiddenTimer;
-                this.Closing += StopCursorHiddenTimer;
-
-                this.captureTimer.Interval = this.timseSpanForCapture;
-                this.captureTimer.Tick += CaptureTimer;
-                this.Closing += StopCaptureTimer;
-
-                this.wCusorBase = this.CusorBase.Width;
-                this.hCusorBase = this.CusorBase.Height;
-
-                // Scaling and rotation pivot on the thumb's centre, so resizing grows both edges
-                // symmetrically.
-                this.OptImageBase.RenderTransformOrigin = new Point(0.5, 0.5);
-
-                // Scale is added before rotate, so the photo is scaled in its own axes and then
-                // turned.
-                this.transformGroupForImageBase.Children.Add(this.scaleTransformForImageBase);
-                this.transformGroupForImageBase.Children.Add(this.rotateTransform);
-
-                // 显示图片与截取光标都进入旋转状态
-                this.OptImageBase.RenderTransform = this.transformGroupForImageBase;
-                this.CusorBase.RenderTransformOrigin = new Point(0.5, 0.5);
-                // The cursor shares the same RotateTransform instance, so it turns with the photo
-                // when rotated.
-                this.CusorBase.RenderTransform = this.rotateTransform;
+                // The Image lives inside the Thumb's template, so it can only be found through
+                // the template after the window has loaded.
+                Image ThImageObject = (Image)this.OptImageBase.Template.FindName("OptImageObject", this.OptImageBase);
+                ThImageObject.Source = this.opticalImageSource;
             }
+
+            if (this.thermalImageSource != null)
+            {
+                this.ThImageObject.Source = this.thermalImageSource;
+            }
+
+            this.cusorHiddenTimer.Interval = this.timeSpanForHidden;
+            this.cusorHiddenTimer.Tick += CursorHiddenTimer;
+            this.Closing += StopCursorHiddenTimer;
+
+            this.captureTimer.Interval = this.timseSpanForCapture;
+            this.captureTimer.Tick += CaptureTimer;
+            this.Closing += StopCaptureTimer;
+
+            this.wCusorBase = this.CusorBase.Width;
+            this.hCusorBase = this.CusorBase.Height;
+
+            // Scaling and rotation pivot on the thumb's centre, so resizing grows both edges
+            // symmetrically.
+            this.OptImageBase.RenderTransformOrigin = new Point(0.5, 0.5);
+
+            // Scale is added before rotate, so the photo is scaled in its own axes and then
+            // turned.
+            this.transformGroupForImageBase.Children.Add(this.scaleTransformForImageBase);
+            this.transformGroupForImageBase.Children.Add(this.rotateTransform);
+
+            // 显示图片与截取光标都进入旋转状态
+            this.OptImageBase.RenderTransform = this.transformGroupForImageBase;
+            this.CusorBase.RenderTransformOrigin = new Point(0.5, 0.5);
+            // The cursor shares the same RotateTransform instance, so it turns with the photo
+            // when rotated.
+            this.CusorBase.RenderTransform = this.rotateTransform;
         }
 
         #endregion
@@ -560,10 +557,10 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
             #region 缩放比例的上下限处理
             
             // 当新的缩放比例与以前不同场合，则使用0.5倍的速度进行增减
-            if (Math.Abs(_scaleX - this.scaleTransformForImageBase.ScaleX) / this.scaleTransformForImageBase.ScaleX > 0.5) _scaleX *= 0.5;
+            if (Math.Abs(_scaleX - this.scaleTransformForImageBase.ScaleX) / this.scaleTransformForImageBase.ScaleX > 0.5) _scaleX = this.scaleTransformForImageBase.ScaleX + (_scaleX - this.scaleTransformForImageBase.ScaleX) * 0.5;
 
             // 当新的缩放比例与以前不同场合，则使用0.5倍的速度进行增减
-            if (Math.Abs(_scaleY - this.scaleTransformForImageBase.ScaleY) / this.scaleTransformForImageBase.ScaleY > 0.5) _scaleY *= 0.5;
+            if (Math.Abs(_scaleY - this.scaleTransformForImageBase.ScaleY) / this.scaleTransformForImageBase.ScaleY > 0.5) _scaleY = this.scaleTransformForImageBase.ScaleY + (_scaleY - this.scaleTransformForImageBase.ScaleY) * 0.5;
 
             // Each axis is clamped to the range 1/3 to 3.
             _scaleX = this.scaleChangeLimitation(_scaleX, scaleLimit);
