@@ -229,6 +229,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 settingsMatchToDevice = false;
                 MonitoringDevice.IsInitialSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 
@@ -247,6 +248,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 settingsMatchToDevice = false;
                 MonitoringDevice.IsInitialSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 

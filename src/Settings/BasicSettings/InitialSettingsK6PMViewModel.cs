@@ -169,6 +169,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 settingsMatchToDevice = false;
                 MonitoringDevice.IsInitialSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 
@@ -188,6 +189,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 settingsMatchToDevice = false;
                 MonitoringDevice.IsInitialSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 

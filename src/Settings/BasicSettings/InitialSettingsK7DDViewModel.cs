@@ -172,6 +172,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 settingsMatchToDevice = false;
                 MonitoringDevice.IsInitialSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 
@@ -191,6 +192,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 settingsMatchToDevice = false;
                 MonitoringDevice.IsInitialSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
 

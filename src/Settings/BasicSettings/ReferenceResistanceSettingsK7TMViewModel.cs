@@ -130,6 +130,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 settingsMatchToDevice = false;
                 k7tm.IsTriggerSettingsCompleted = false;
+                RaisePropertyChanged(nameof(CanForward));
                 return;
             }
             settingsMatchToDevice = true;

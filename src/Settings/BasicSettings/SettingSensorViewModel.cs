@@ -233,7 +233,7 @@ namespace DDTool.UI.Settings.BasicSettings {
             try {
                 SensorStatusList list = new SensorStatusList(k6pm.Id.ToString(), k6pm.DeviceInfoList);
                 foreach(SensorStatus sensor in list.StatusList) {
-                    if(cancelTokenForMonitoring?.IsCancellationRequested == true) {
+                    if(cancelTokenForMonitoring?.IsCancellationRequested != false) {
                         break;
                     }
 
@@ -302,8 +302,8 @@ namespace DDTool.UI.Settings.BasicSettings {
 
         /// <summary>
         /// Order matters: tokens are cancelled first so loops stop, then pending communication is
-        /// cancelled and the cyclic connection closed. Exceptions, for example from an already
-        /// disposed token, are swallowed.
+        /// cancelled and the cyclic connection closed. The disposed token sources are dropped, so a
+        /// later call before a new loop starts still reaches every step. Exceptions are swallowed.
         /// </summary>
         private void CancelAll() { 
             try {
@@ -316,6 +316,8 @@ namespace DDTool.UI.Settings.BasicSettings {
 
                 cancelTokenForMonitoring?.Dispose();
                 cancelTokenForInitilizing?.Dispose();
+                cancelTokenForMonitoring = null;
+                cancelTokenForInitilizing = null;
             }
             catch(Exception) {
                 //Do nothing.

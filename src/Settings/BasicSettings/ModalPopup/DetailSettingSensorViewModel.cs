@@ -8,6 +8,7 @@ using DDTool.UI.Common.Binding;
 using DDTool.UI.Common.Dialog;
 using DDTool.UI.Common.ExtensionMethods;
 using DDTool.UI.Common.PopupWindow;
+using DDTool.UI.Communication;
 using ScottPlot;
 using System.Diagnostics.Metrics;
 using System.IO;
@@ -31,6 +32,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
         private readonly IK6pmCommunicationService k6pmCommunicationService;
         private readonly IMonitoringDeviceService monitoringDeviceService;
         private readonly IModbusCommunicationService modbusCommunicationService;
+        private readonly IModalPopupService modalPopupService;
         private readonly DDTool.Domain.MonitoringDevice.K6PM.K6pm k6pm;
         private ThermalImageViewModel thermalImageViewModel;
         /// <summary>
@@ -97,6 +99,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
             k6pmCommunicationService = serviceContainer.GetItem<IK6pmCommunicationService>();
             monitoringDeviceService = serviceContainer.GetItem<IMonitoringDeviceService>();
             modbusCommunicationService = serviceContainer.GetItem<IModbusCommunicationService>();
+            modalPopupService = serviceContainer.GetItem<IModalPopupService>();
             // Only K6PM devices are accepted; a missing id or another device type throws here.
             var tgt = projectService.Project.MachineAndMonitoringDevices.GetItem(machineAndDeviceId)?.MonitoringDevice as DDTool.Domain.MonitoringDevice.K6PM.K6pm;
             if (tgt == null)
@@ -309,7 +312,11 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
 
                 // Gives the cancelled loop time to leave its current read.
                 await Task.Delay(1000);
-                await k6pmCommunicationService.RegisterSensorPosition(k6pm.IpAddress, k6pm.CurrentSensorNoInt, cancelID);
+                var results = await k6pmCommunicationService.RegisterSensorPosition(k6pm.IpAddress, k6pm.CurrentSensorNoInt, cancelID);
+                if (results.IsAnyErrorOccured && !results.IsCanceled)
+                {
+                    modalPopupService.ShowModalPopup(this, new CommunicationErrorViewModel(results));
+                }
             }
             catch (OperationCanceledException)
             {

@@ -171,10 +171,11 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
         }
         private async void OnExecuteClicked()
         {
-            // UnitId and FunctionCode must each parse as one hex byte, e.g. "06"; otherwise
-            // nothing is sent.
+            // UnitId and FunctionCode must each parse as one hex byte, e.g. "06", and Data hold
+            // only hex digits; otherwise nothing is sent.
             if (!byte.TryParse(UnitId, NumberStyles.HexNumber, null, out var tgtId) ||
-                !byte.TryParse(FunctionCode, NumberStyles.HexNumber, null, out var tgtFunctionCode))
+                !byte.TryParse(FunctionCode, NumberStyles.HexNumber, null, out var tgtFunctionCode) ||
+                !Data.All(Uri.IsHexDigit))
             {
                 return;
             }
