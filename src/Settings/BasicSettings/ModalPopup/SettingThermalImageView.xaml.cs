@@ -222,72 +222,75 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // 初始影像显示大小变更
-            if (this.opticalImageSource != null)
+            if (opticalImageSource != null)
             {
-                double _imageWidth = this.opticalImageSource.Width;
-                double _imageHeight = this.opticalImageSource.Height;
-
-                double _outputFrameWidth = this.OptImageBase.Width;
-                double _outputFrameHeight = this.OptImageBase.Height;
-                
-                if (_imageWidth > _imageHeight)
+                // 初始影像显示大小变更
+                if (this.opticalImageSource != null)
                 {
-                    // Because the initial fit already differs from the raw file, confirming
-                    // without further edits still captures the screen.
-                    this.outputWillBeChanged = true;
-                    // Landscape photo: the thumb keeps a height of 480 and is widened to keep
-                    // the aspect ratio, then shifted left so it stays centred. A 4000x3000
-                    // photo gives a width of 640 and Left = 0 + 240 - 320 = -80.
-                    this.OptImageBase.Width *= _imageWidth / _imageHeight;
-                    Canvas.SetLeft(this.OptImageBase, Canvas.GetLeft(this.OptImageBase) + _outputFrameWidth / 2 - this.OptImageBase.Width / 2);
+                    double _imageWidth = this.opticalImageSource.Width;
+                    double _imageHeight = this.opticalImageSource.Height;
+
+                    double _outputFrameWidth = this.OptImageBase.Width;
+                    double _outputFrameHeight = this.OptImageBase.Height;
+                    
+                    if (_imageWidth > _imageHeight)
+                    {
+                        // Because the initial fit already differs from the raw file, confirming
+                        // without further edits still captures the screen.
+                        this.outputWillBeChanged = true;
+                        // Landscape photo: the thumb keeps a height of 480 and is widened to keep
+                        // the aspect ratio, then shifted left so it stays centred. A 4000x3000
+                        // photo gives a width of 640 and Left = 0 + 240 - 320 = -80.
+                        this.OptImageBase.Width *= _imageWidth / _imageHeight;
+                        Canvas.SetLeft(this.OptImageBase, Canvas.GetLeft(this.OptImageBase) + _outputFrameWidth / 2 - this.OptImageBase.Width / 2);
+                    }
+                    else if (_imageWidth < _imageHeight)
+                    {
+                        this.outputWillBeChanged = true;
+                        // Portrait photo: dividing by width/height is the same as multiplying by
+                        // height/width, e.g. 3000x4000 gives a height of 640 and Top = -80.
+                        this.OptImageBase.Height /= _imageWidth / _imageHeight;
+                        Canvas.SetTop(this.OptImageBase, Canvas.GetTop(this.OptImageBase) + _outputFrameHeight / 2 - this.OptImageBase.Height / 2);
+                    }
+
+                    // The Image lives inside the Thumb's template, so it can only be found through
+                    // the template after the window has loaded.
+                    Image ThImageObject = (Image)this.OptImageBase.Template.FindName("OptImageObject", this.OptImageBase);
+                    ThImageObject.Source = this.opticalImageSource;
                 }
-                else if (_imageWidth < _imageHeight)
+
+                if (this.thermalImageSource != null)
                 {
-                    this.outputWillBeChanged = true;
-                    // Portrait photo: dividing by width/height is the same as multiplying by
-                    // height/width, e.g. 3000x4000 gives a height of 640 and Top = -80.
-                    this.OptImageBase.Height /= _imageWidth / _imageHeight;
-                    Canvas.SetTop(this.OptImageBase, Canvas.GetTop(this.OptImageBase) + _outputFrameHeight / 2 - this.OptImageBase.Height / 2);
+                    this.ThImageObject.Source = this.thermalImageSource;
                 }
 
-                // The Image lives inside the Thumb's template, so it can only be found through
-                // the template after the window has loaded.
-                Image ThImageObject = (Image)this.OptImageBase.Template.FindName("OptImageObject", this.OptImageBase);
-                ThImageObject.Source = this.opticalImageSource;
+                this.cusorHiddenTimer.Interval = this.timeSpanForHidden;
+                this.cusorHiddenTimer.Tick += CursorHiddenTimer;
+                this.Closing += StopCursorHiddenTimer;
+
+                this.captureTimer.Interval = this.timseSpanForCapture;
+                this.captureTimer.Tick += CaptureTimer;
+                this.Closing += StopCaptureTimer;
+
+                this.wCusorBase = this.CusorBase.Width;
+                this.hCusorBase = this.CusorBase.Height;
+
+                // Scaling and rotation pivot on the thumb's centre, so resizing grows both edges
+                // symmetrically.
+                this.OptImageBase.RenderTransformOrigin = new Point(0.5, 0.5);
+
+                // Scale is added before rotate, so the photo is scaled in its own axes and then
+                // turned.
+                this.transformGroupForImageBase.Children.Add(this.scaleTransformForImageBase);
+                this.transformGroupForImageBase.Children.Add(this.rotateTransform);
+
+                // 显示图片与截取光标都进入旋转状态
+                this.OptImageBase.RenderTransform = this.transformGroupForImageBase;
+                this.CusorBase.RenderTransformOrigin = new Point(0.5, 0.5);
+                // The cursor shares the same RotateTransform instance, so it turns with the photo
+                // when rotated.
+                this.CusorBase.RenderTransform = this.rotateTransform;
             }
-
-            if (this.thermalImageSource != null)
-            {
-                this.ThImageObject.Source = this.thermalImageSource;
-            }
-
-            this.cusorHiddenTimer.Interval = this.timeSpanForHidden;
-            this.cusorHiddenTimer.Tick += CursorHiddenTimer;
-            this.Closing += StopCursorHiddenTimer;
-
-            this.captureTimer.Interval = this.timseSpanForCapture;
-            this.captureTimer.Tick += CaptureTimer;
-            this.Closing += StopCaptureTimer;
-
-            this.wCusorBase = this.CusorBase.Width;
-            this.hCusorBase = this.CusorBase.Height;
-
-            // Scaling and rotation pivot on the thumb's centre, so resizing grows both edges
-            // symmetrically.
-            this.OptImageBase.RenderTransformOrigin = new Point(0.5, 0.5);
-
-            // Scale is added before rotate, so the photo is scaled in its own axes and then
-            // turned.
-            this.transformGroupForImageBase.Children.Add(this.scaleTransformForImageBase);
-            this.transformGroupForImageBase.Children.Add(this.rotateTransform);
-
-            // 显示图片与截取光标都进入旋转状态
-            this.OptImageBase.RenderTransform = this.transformGroupForImageBase;
-            this.CusorBase.RenderTransformOrigin = new Point(0.5, 0.5);
-            // The cursor shares the same RotateTransform instance, so it turns with the photo
-            // when rotated.
-            this.CusorBase.RenderTransform = this.rotateTransform;
         }
 
         #endregion
