@@ -74,17 +74,17 @@ namespace DDTool.Tests
         private ProjectService NewProjectService() => new("DDTool.UI", new Version(1, 0, 0), new XmlSerializer(), userConfigService);
 
         /// <summary>
-        /// Starts every logging target as the logging screen does and waits until the K7DD has
-        /// polled three times.
+        /// Starts every logging target as the logging screen does and waits until each answering
+        /// device has polled three times.
         /// </summary>
-        private async Task<CommunicationResults<Exception>[]> LogAsync()
+        private async Task<CommunicationResults<Exception>[]> LogAsync(params IMonitoringDevice[] answering)
         {
             var devices = loggingService.GetLoggingTargetDevices();
             loggingService.PrepareBeforeLogging(devices);
             Assert.True(loggingService.IsProcessing);
             var tasks = devices.Select(d => Task.Run(() => loggingService.StartLogging(d, Interval))).ToArray();
             var until = DateTime.Now.AddSeconds(10);
-            while (k7dd.TimeStamps.Count < 3 && DateTime.Now < until)
+            while (answering.Any(d => d.TimeStamps.Count < 3) && DateTime.Now < until)
             {
                 await Task.Delay(20);
             }
@@ -109,7 +109,7 @@ namespace DDTool.Tests
         {
             // Both devices answer: a busy machine must not turn a slow reply into a timeout.
             userConfigService.TimeoutMilliseconds = 3000;
-            var results = await LogAsync();
+            var results = await LogAsync(k7dd, k7tm);
 
             Assert.All(results, r => Assert.False(r.IsAnyErrorOccured));
             AssertSeries(k7dd, "V_RMS1", 100.5);
@@ -135,7 +135,7 @@ namespace DDTool.Tests
             var notUpdated = 0;
             loggingService.OnLoggingDataUpdated += (s, e) => { if (e.targetDevice == k7tm && !e.isUpdated) { Interlocked.Increment(ref notUpdated); } };
 
-            var results = await LogAsync();
+            var results = await LogAsync(k7dd);
 
             AssertSeries(k7dd, "V_RMS1", 100.5);
             Assert.Empty(k7tm.TimeStamps);
