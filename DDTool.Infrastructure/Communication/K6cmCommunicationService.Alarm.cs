@@ -25,10 +25,10 @@ namespace DDTool.Infrastructure.Communication
         {
             var result = await modbus.ReadHoldingRegistersAsync(ipAddress, AlarmUnitId, MotorShaftDiameterAddress, 4, cancelId);
             if (result.IsAnyErrorOccured) { return result; }
-            k6cm.MotorShaftDiameter.SetValue((int)result.Option[MotorShaftDiameterAddress - MotorShaftDiameterAddress]);
+            k6cm.MotorShaftDiameter.SetValue(result.Option[MotorShaftDiameterAddress - MotorShaftDiameterAddress]);
             k6cm.RotationOrDrive = (RotationOrDriveTypes)result.Option[RotationOrDriveAddress - MotorShaftDiameterAddress];
-            k6cm.DriveFrequency.SetValue((int)result.Option[DriveFrequencyAddress - MotorShaftDiameterAddress]);
-            k6cm.RotationSpeed.SetValue((int)result.Option[RotationSpeedAddress - MotorShaftDiameterAddress]);
+            k6cm.DriveFrequency.SetValue(result.Option[DriveFrequencyAddress - MotorShaftDiameterAddress]);
+            k6cm.RotationSpeed.SetValue(result.Option[RotationSpeedAddress - MotorShaftDiameterAddress]);
             return result;
         }
 

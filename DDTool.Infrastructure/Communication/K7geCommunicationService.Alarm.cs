@@ -15,8 +15,8 @@ namespace DDTool.Infrastructure.Communication
         {
             var result = await modbus.ReadHoldingRegistersAsync(ipAddress, slaveAddress, AlarmValue1Address, 2, cancelId);
             if (result.IsAnyErrorOccured) { return result; }
-            k7ge.AlarmValue1.SetValue((int)result.Option[AlarmValue1Address - AlarmValue1Address]);
-            k7ge.AlarmValue2.SetValue((int)result.Option[AlarmValue2Address - AlarmValue1Address]);
+            k7ge.AlarmValue1.SetValue(result.Option[AlarmValue1Address - AlarmValue1Address]);
+            k7ge.AlarmValue2.SetValue(result.Option[AlarmValue2Address - AlarmValue1Address]);
             return result;
         }
 

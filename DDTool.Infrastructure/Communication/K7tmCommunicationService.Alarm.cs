@@ -25,7 +25,7 @@ namespace DDTool.Infrastructure.Communication
                 var parameters = device.ChannelParameters[channel].GetAlarmParameters();
                 for (var i = 0; i < parameters.Length; i++)
                 {
-                    parameters[i].SetValue((int)read.Option[i]);
+                    parameters[i].SetValue(read.Option[i]);
                 }
                 result = read;
             }
