@@ -163,9 +163,9 @@ namespace DDTool.UI
 
             // Passing false ignores the user's regional overrides, so formatting follows the stock
             // settings of the configured culture.
-            var oo = new System.Globalization.CultureInfo(setupConfigService.GetCultuerInfoText(), false);
+            var cultureInfo = new CultureInfo(setupConfigService.GetCultuerInfoText(), false);
 
-            CultureInfo.CurrentCulture = oo;
+            CultureInfo.CurrentCulture = cultureInfo;
             // The UI culture is set to the same culture so resources and number or date formatting
             // agree.
             CultureInfo.CurrentUICulture = CultureInfo.CurrentCulture;
