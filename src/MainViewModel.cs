@@ -77,11 +77,11 @@ namespace DDTool.UI
             else contentViewModel = homeViewModel;
 
             // 保存完了表示の消去タイマー
-            savedStateHideTime.Tick += (s, e) =>
+            savedStateHideTimer.Tick += (s, e) =>
             {
                 // The timer is one-shot: it stops on the first tick, so "saved" is cleared about 3
                 // seconds after it appeared.
-                savedStateHideTime.Stop();
+                savedStateHideTimer.Stop();
                 projectStateText = string.Empty;
                 RaisePropertyChanged(nameof(WindowTitleBarText));
             };
@@ -117,7 +117,7 @@ namespace DDTool.UI
             {
                 // This stops a pending hide from an earlier save, so that the old tick cannot
                 // clear the "saving" text partway through a new save.
-                savedStateHideTime.Stop();
+                savedStateHideTimer.Stop();
                 projectStateText = ResourceManagers.GetApplicationString("ProjectSaving");
                 RaisePropertyChanged(nameof(WindowTitleBarText));
             };
@@ -131,11 +131,11 @@ namespace DDTool.UI
                 {
                     projectStateText = ResourceManagers.GetApplicationString("ProjectSaved");
                     RaisePropertyChanged(nameof(WindowTitleBarText));
-                    savedStateHideTime.Start();
+                    savedStateHideTimer.Start();
                 }
                 else
                 {
-                    savedStateHideTime.Stop();
+                    savedStateHideTimer.Stop();
                     projectStateText = ResourceManagers.GetApplicationString("ProjectSaveFailed");
                     RaisePropertyChanged(nameof(WindowTitleBarText));
                 }
@@ -147,7 +147,7 @@ namespace DDTool.UI
         /// <summary>
         /// The interval is 0 h 0 min 3 s, which is how long "saved" stays in the title bar.
         /// </summary>
-        private readonly DispatcherTimer savedStateHideTime = new()
+        private readonly DispatcherTimer savedStateHideTimer = new()
         { Interval = new(0, 0, 3) };
 
         /// <summary>
