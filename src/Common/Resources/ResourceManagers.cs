@@ -9,7 +9,7 @@ namespace DDTool.UI.Common.Resources
     /// </summary>
     internal static class ResourceManagers
     {
-        private static readonly Dictionary<string, ResourceManager> keyValuePairs = new();
+        private static readonly Dictionary<string, ResourceManager> resourceManagers = new();
 
         private static readonly string applicationAssemblyName = "DDTool.Application";
         private static readonly string domainAssemblyName = "DDTool.Domain";
@@ -22,20 +22,20 @@ namespace DDTool.UI.Common.Resources
         static ResourceManagers()
         {
             var applicationAssembly = Assembly.Load(applicationAssemblyName);
-            keyValuePairs.TryAdd(applicationAssemblyName, new(applicationAssemblyName + ".Properties.Resources", applicationAssembly));
+            resourceManagers.TryAdd(applicationAssemblyName, new(applicationAssemblyName + ".Properties.Resources", applicationAssembly));
 
             var domainAssembly = Assembly.Load(domainAssemblyName);
-            keyValuePairs.TryAdd(domainAssemblyName, new(domainAssemblyName + ".Properties.Resources", domainAssembly));
+            resourceManagers.TryAdd(domainAssemblyName, new(domainAssemblyName + ".Properties.Resources", domainAssembly));
             // The features key maps to a second resource set inside the Domain assembly, not to a
             // separate assembly.
-            keyValuePairs.TryAdd(domainFeaturesAssemblyName, new(domainAssemblyName + ".Properties.FeaturesResources", domainAssembly));
+            resourceManagers.TryAdd(domainFeaturesAssemblyName, new(domainAssemblyName + ".Properties.FeaturesResources", domainAssembly));
         }
 
         internal static string GetString(string assemblyName, string key, CultureInfo cultureInfo)
         {
             // An unregistered assembly key or a missing resource name both yield an empty string,
             // never null.
-            return keyValuePairs.GetValueOrDefault(assemblyName)?.GetString(key, cultureInfo) ?? string.Empty;
+            return resourceManagers.GetValueOrDefault(assemblyName)?.GetString(key, cultureInfo) ?? string.Empty;
         }
 
         internal static string GetApplicationString(string key)
