@@ -42,7 +42,7 @@ public partial class IpAddressTextBox : UserControl
     }
 
     public static readonly DependencyProperty AddressBytesProperty =
-        DependencyProperty.Register("AddressBytes", typeof(byte[]), typeof(IpAddressTextBox), new PropertyMetadata(null, OnTextChanged));
+        DependencyProperty.Register("AddressBytes", typeof(byte[]), typeof(IpAddressTextBox), new PropertyMetadata(null, OnAddressBytesChanged));
 
     public byte[] AddressBytes
     {
@@ -54,7 +54,7 @@ public partial class IpAddressTextBox : UserControl
     /// UpdateText assigns AddressBytes and so re-enters this callback. While isUserInputting is
     /// set, the boxes are not rewritten in the middle of the edit that caused the change.
     /// </summary>
-    private static void OnTextChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+    private static void OnAddressBytesChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
     {
         if (obj is IpAddressTextBox ipAddress && e.NewValue is byte[] bytes && !ipAddress.isUserInputting)
         {
