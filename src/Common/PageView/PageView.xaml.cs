@@ -82,9 +82,7 @@ namespace DDTool.UI.Common.PageView
 
             // Every entry is the same placeholder object; only the number of items matters to the
             // triangle control.
-            var list = new List<object>(Enumerable.Repeat(new object(), count - 1));
-
-            pageView.triangleItemsControl.ItemsSource = list;
+            pageView.triangleItemsControl.ItemsSource = new List<object>(Enumerable.Repeat(new object(), count - 1));
         }
 
         public object Header
