@@ -339,8 +339,8 @@ internal class CommunicationViewModel : PropertyChangeNotifier
         // 装置詳細ステータスがエラー終端の場合、モーダルを表示する
         if( deviceStatusResult.Option.Item2 is IDeviceStatus deviceStatus )
         {
-            var modalViewModel2 = new DeviceStatusErrorViewModel(deviceStatus);
-            this.modalPopupService.ShowModalPopup(this, modalViewModel2);
+            var deviceStatusErrorViewModel = new DeviceStatusErrorViewModel(deviceStatus);
+            this.modalPopupService.ShowModalPopup(this, deviceStatusErrorViewModel);
             return false;
         }
 
