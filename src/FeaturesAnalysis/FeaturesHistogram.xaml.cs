@@ -116,19 +116,19 @@ namespace DDTool.UI.FeaturesAnalysis
         /// </summary>
         private static void OnItemsSourceChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            if (!((obj is FeaturesHistogram histogram2) && histogram2.ItemsSource != null)) { return; }
+            if (!((obj is FeaturesHistogram histogram) && histogram.ItemsSource != null)) { return; }
 
-            if (!histogram2.ItemsSource.Any())
+            if (!histogram.ItemsSource.Any())
             {
-                histogram2.wpfPlot.Plot.Clear();
+                histogram.wpfPlot.Plot.Clear();
             }
             else
             {
-                histogram2.RedrawAll(histogram2.ItemsSource);
+                histogram.RedrawAll(histogram.ItemsSource);
                 
             }
 
-            histogram2.wpfPlot.Refresh(false);
+            histogram.wpfPlot.Refresh(false);
         }
 
 
@@ -145,10 +145,10 @@ namespace DDTool.UI.FeaturesAnalysis
         {
             // Alarm changes redraw only when data exists, because the lines are drawn as part of a
             // full redraw.
-            if (!((obj is FeaturesHistogram histogram2) && histogram2.ItemsSource != null) || histogram2.ItemsSource.Count == 0) { return; }
+            if (!((obj is FeaturesHistogram histogram) && histogram.ItemsSource != null) || histogram.ItemsSource.Count == 0) { return; }
 
-            histogram2.RedrawAll(histogram2.ItemsSource);
-            histogram2.wpfPlot.Refresh(false);
+            histogram.RedrawAll(histogram.ItemsSource);
+            histogram.wpfPlot.Refresh(false);
         }
 
 
@@ -163,11 +163,11 @@ namespace DDTool.UI.FeaturesAnalysis
 
         private static void OnHigherAlarmLevelPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            if (!((obj is FeaturesHistogram histogram2) && histogram2.ItemsSource != null) || histogram2.ItemsSource.Count == 0) { return; }
+            if (!((obj is FeaturesHistogram histogram) && histogram.ItemsSource != null) || histogram.ItemsSource.Count == 0) { return; }
 
 
-            histogram2.RedrawAll(histogram2.ItemsSource);
-            histogram2.wpfPlot.Refresh(false);
+            histogram.RedrawAll(histogram.ItemsSource);
+            histogram.wpfPlot.Refresh(false);
         }
 
         #endregion Dependency Property
@@ -278,13 +278,13 @@ namespace DDTool.UI.FeaturesAnalysis
 
             if (this.ItemsSource.Any())
             {
-                (var xs, var histogram) = ScottPlot.Statistics.Common.Histogram(this.ItemsSource.ToArray(), xMinPosition, xMaxPosition, this.accuracy, true);
+                (var counts, var binEdges) = ScottPlot.Statistics.Common.Histogram(this.ItemsSource.ToArray(), xMinPosition, xMaxPosition, this.accuracy, true);
 
                 // The last bin edge is dropped and the others moved by half a bin, so each bar is
-                // centred on its bin, one position per count in xs, as AddBar expects.
-                double[] array = System.Linq.Enumerable.ToArray(histogram.Take(histogram.Length - 1).Select(x => x + this.accuracy * 0.5));
+                // centred on its bin, one position per count in counts, as AddBar expects.
+                double[] positions = binEdges.Take(binEdges.Length - 1).Select(x => x + this.accuracy * 0.5).ToArray();
 
-                var plot = this.wpfPlot.Plot.AddBar(xs, array);
+                var plot = this.wpfPlot.Plot.AddBar(counts, positions);
                 plot.BarWidth = this.accuracy;
 
                 plot.FillColor = graphColor2_Gray;
@@ -292,9 +292,9 @@ namespace DDTool.UI.FeaturesAnalysis
 
                 this.plottables.Add(plot);
 
-                // xs holds the bar heights, so this is the tallest bar, and SetAxisLimits uses it
+                // counts holds the bar heights, so this is the tallest bar, and SetAxisLimits uses it
                 // as the y-axis top.
-                this.prob1Max = xs.Max();
+                this.prob1Max = counts.Max();
             }
 
             #endregion Draw Actual Measurement Values.
@@ -303,11 +303,11 @@ namespace DDTool.UI.FeaturesAnalysis
 
             if (this.HighlightItemsSource?.Any() == true)
             {
-                (var xs, var histogram) = ScottPlot.Statistics.Common.Histogram(this.HighlightItemsSource.ToArray(), xMinPosition, xMaxPosition, this.accuracy, true);
+                (var counts, var binEdges) = ScottPlot.Statistics.Common.Histogram(this.HighlightItemsSource.ToArray(), xMinPosition, xMaxPosition, this.accuracy, true);
 
-                double[] array = System.Linq.Enumerable.ToArray(histogram.Take(histogram.Length - 1).Select(x => x + this.accuracy * 0.5));
+                double[] positions = binEdges.Take(binEdges.Length - 1).Select(x => x + this.accuracy * 0.5).ToArray();
 
-                var plot = this.wpfPlot.Plot.AddBar(xs, array);
+                var plot = this.wpfPlot.Plot.AddBar(counts, positions);
                 plot.BarWidth = this.accuracy;
 
                 plot.FillColor = graphColor1_White;
@@ -315,7 +315,7 @@ namespace DDTool.UI.FeaturesAnalysis
 
                 this.plottables.Add(plot);
 
-                this.prob2Max = xs.Max();
+                this.prob2Max = counts.Max();
             }
 
             #endregion Highlight Data.
