@@ -141,8 +141,8 @@ internal class FeaturesAnalysisViewModel : PropertyChangeNotifier
 
         #region データ登録ページのViewMdelインスタンスを初期化
         var projectService = serviceContainer.GetItem<IProjectService>();
-        var machinesAndBearingMounts = projectService.Project.MachineAndMonitoringDevices;
-        var machine = machinesAndBearingMounts.GetItem(machineAndDeviceId)?.Machine;
+        var machineAndMonitoringDevices = projectService.Project.MachineAndMonitoringDevices;
+        var machine = machineAndMonitoringDevices.GetItem(machineAndDeviceId)?.Machine;
         var abnormalCondition = machine?.AbnormalConditions.GetItem(abnormalConditionId);
 
         if (machine == null || abnormalCondition == null)
@@ -402,9 +402,8 @@ internal class FeaturesAnalysisViewModel : PropertyChangeNotifier
     /// </summary>
     private void ShowResultNotification()
     {
-        var vm = new AnalysisFinishConfirmationViewModel();
         // This view model is passed as the popup's owner.
-        this.modalPopupService.ShowModalPopup(this, vm);
+        this.modalPopupService.ShowModalPopup(this, new AnalysisFinishConfirmationViewModel());
     }
     #endregion
 }

@@ -200,8 +200,7 @@ internal class FeaturesPickingViewModel : PopupViewModelBase
         {
             return null;
         }
-        List<IFeatures> features = this.GetPickedFeatures();
-        (int pickedCount, int maxCount) = countForLimit(features);
+        (int pickedCount, int maxCount) = countForLimit(this.GetPickedFeatures());
         return $"({pickedCount}/{maxCount})";
     }
 
@@ -224,16 +223,14 @@ internal class FeaturesPickingViewModel : PopupViewModelBase
         {
             foreach (GroupedThresholdFeaturesPickingItem item in this.ItemsByFeaturesAnalysisResults)
             {
-                IEnumerable<IFeatures> target = item.GroupeItems.Where(x => x.IsPicked).Select(x => x.Features);
-                ret.AddRange(target);
+                ret.AddRange(item.GroupeItems.Where(x => x.IsPicked).Select(x => x.Features));
             }
         }
         else if (IsFromAlarmSettings)
         {
             foreach (GroupedThresholdFeaturesPickingItem item in this.ItemsByAlarmSettings)
             {
-                IEnumerable<IFeatures> target = item.GroupeItems.Where(x => x.IsPicked).Select(x => x.Features);
-                ret.AddRange(target);
+                ret.AddRange(item.GroupeItems.Where(x => x.IsPicked).Select(x => x.Features));
             }
         }
         return ret;
@@ -491,8 +488,7 @@ internal class FeaturesPickingViewModel : PopupViewModelBase
         {
             return;
         }
-        List<IFeatures> features = this.GetPickedFeatures();
-        bool canPickResult = canPick(features);
+        bool canPickResult = canPick(this.GetPickedFeatures());
         if (IsFromAllFeatures)
         {
             SetCanBePicked(VoltageFeatures.FirstOrDefault()?.GroupeItems, canPickResult);

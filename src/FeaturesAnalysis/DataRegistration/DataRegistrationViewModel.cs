@@ -262,11 +262,11 @@ internal class DataRegistrationViewModel : PropertyChangeNotifier
         // service's path, otherwise the name is empty.
         if (this.machine.NormalMachineConditionData != null)
         {
-            string normalDirectoryPath
+            string normalFilePath
                 = this.machineConditionDataService.GetNormalMachineConditionDataPath(this.machineAndDeviceId);
-            if (File.Exists(normalDirectoryPath))
+            if (File.Exists(normalFilePath))
             {
-                return Path.GetFileName(normalDirectoryPath);
+                return Path.GetFileName(normalFilePath);
             }
         }
 
@@ -624,8 +624,7 @@ internal class DataRegistrationViewModel : PropertyChangeNotifier
 
     private void OnOpenFileLocationClicked(bool forNormalData)
     {
-        string filePath = this.GetDataFilePath(forNormalData);
-        this.dataFileService.OpenFileOnWindowsExplorer(filePath, true);
+        this.dataFileService.OpenFileOnWindowsExplorer(this.GetDataFilePath(forNormalData), true);
     }
 
     private bool CanOpenFileLocation(bool forNormalData)
