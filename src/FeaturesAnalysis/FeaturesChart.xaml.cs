@@ -37,9 +37,9 @@ public partial class FeaturesChart : UserControl, INotifyPropertyChanged
     }
     #region 外部から受け取る
     // １時停止前の最後の方のデータ
-    public System.Collections.Generic.List<double>? HiddenItemsSource
+    public List<double>? HiddenItemsSource
     {
-        get { return (System.Collections.Generic.List<double>?)GetValue(HiddenItemsSourceProperty); }
+        get { return (List<double>?)GetValue(HiddenItemsSourceProperty); }
         set { SetValue(HiddenItemsSourceProperty, value); }
     }
 
@@ -47,17 +47,17 @@ public partial class FeaturesChart : UserControl, INotifyPropertyChanged
     /// New hidden data redraws the chart, since it takes part in the axis range.
     /// </summary>
     public static readonly DependencyProperty HiddenItemsSourceProperty =
-        DependencyProperty.Register(nameof(HiddenItemsSource), typeof(System.Collections.Generic.List<double>), typeof(FeaturesChart), new PropertyMetadata(null, OnItemsSourceChanged));
+        DependencyProperty.Register(nameof(HiddenItemsSource), typeof(List<double>), typeof(FeaturesChart), new PropertyMetadata(null, OnItemsSourceChanged));
 
-    public System.Collections.Generic.List<double>? ItemsSource
+    public List<double>? ItemsSource
     {
-        get { return (System.Collections.Generic.List<double>?)GetValue(ItemsSourceProperty); }
+        get { return (List<double>?)GetValue(ItemsSourceProperty); }
         set { SetValue(ItemsSourceProperty, value); }
     }
 
     // Using a DependencyProperty as the backing store for ItemsSource.  This enables animation, styling, binding, etc...
     public static readonly DependencyProperty ItemsSourceProperty =
-        DependencyProperty.Register(nameof(ItemsSource), typeof(System.Collections.Generic.List<double>), typeof(FeaturesChart), new PropertyMetadata(null,OnItemsSourceChanged));
+        DependencyProperty.Register(nameof(ItemsSource), typeof(List<double>), typeof(FeaturesChart), new PropertyMetadata(null,OnItemsSourceChanged));
 
     private static void OnItemsSourceChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
     {
@@ -207,7 +207,7 @@ public partial class FeaturesChart : UserControl, INotifyPropertyChanged
     /// SetAxisLimits runs last so that it overrides any limits that adding the plottables may have
     /// set. The parameter is not read; the drawing steps use ItemsSource directly.
     /// </summary>
-    private void RedrawAll(System.Collections.Generic.List<double> itemsSource)
+    private void RedrawAll(List<double> itemsSource)
     {
         wpfPlot.Plot.Clear();
    

@@ -47,7 +47,7 @@ namespace DDTool.UI.FeaturesAnalysis
         private double prob1Max;
         private double prob2Max;
 
-        private readonly System.Collections.Generic.List<ScottPlot.Plottable.IPlottable> plottables = new System.Collections.Generic.List<ScottPlot.Plottable.IPlottable>();
+        private readonly List<ScottPlot.Plottable.IPlottable> plottables = new List<ScottPlot.Plottable.IPlottable>();
         private readonly int stepCount = 20;
 
         private string toolTipText = string.Empty;
@@ -83,32 +83,32 @@ namespace DDTool.UI.FeaturesAnalysis
 
 
 
-        public System.Collections.Generic.List<double> HighlightItemsSource
+        public List<double> HighlightItemsSource
         {
-            get { return (System.Collections.Generic.List<double>)GetValue(HighlightItemsSourceProperty); }
+            get { return (List<double>)GetValue(HighlightItemsSourceProperty); }
             set { SetValue(HighlightItemsSourceProperty, value); }
         }
         /// <summary>
         /// ハイライト表示
         /// </summary>
         public static readonly DependencyProperty HighlightItemsSourceProperty =
-            DependencyProperty.Register("HighlightItemsSource", typeof(System.Collections.Generic.List<double>), typeof(FeaturesHistogram), new PropertyMetadata(null, OnItemsSourceChanged));
+            DependencyProperty.Register("HighlightItemsSource", typeof(List<double>), typeof(FeaturesHistogram), new PropertyMetadata(null, OnItemsSourceChanged));
 
 
 
         /// <summary>
         /// Collection items.
         /// </summary>
-        public System.Collections.Generic.List<double> ItemsSource
+        public List<double> ItemsSource
         {
-            get { return (System.Collections.Generic.List<double>)GetValue(ItemsSourceProperty); }
+            get { return (List<double>)GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
         }
         /// <summary>
         /// Collection items.
         /// </summary>
         public static readonly DependencyProperty ItemsSourceProperty =
-            DependencyProperty.Register("ItemsSource", typeof(System.Collections.Generic.List<double>), typeof(FeaturesHistogram), new PropertyMetadata(null, OnItemsSourceChanged));
+            DependencyProperty.Register("ItemsSource", typeof(List<double>), typeof(FeaturesHistogram), new PropertyMetadata(null, OnItemsSourceChanged));
 
         /// <summary>
         /// An empty list clears everything, including styled axes content; a null list leaves the
@@ -219,7 +219,7 @@ namespace DDTool.UI.FeaturesAnalysis
         /// Only plottables this control added are removed, so the plot keeps its style; the mouse
         /// line is re-added on every redraw and tracked in the list like the others.
         /// </summary>
-        private void RedrawAll(System.Collections.Generic.List<double> itemsSource)
+        private void RedrawAll(List<double> itemsSource)
         {
             foreach (var plottable in this.plottables)
             {
