@@ -307,10 +307,10 @@ public partial class ProgressChart : UserControl, INotifyPropertyChanged
         // These are null until the first redraw with data.
         if (progressScatterPlot is null || vLine is null || highlightedBackMarkerPlot is null || highlightedCoreMarkerPlot is null) return;
 
-        var (xPx_mouse, _) = wpfPlot.GetMouseCoordinates();
+        var (mouseX, _) = wpfPlot.GetMouseCoordinates();
         // The mouse pixel is converted to plot X first, so the snap picks the capture closest in
         // time and ignores the vertical distance.
-        var (x, y, index) = progressScatterPlot.GetPointNearestX(xPx_mouse);
+        var (x, y, index) = progressScatterPlot.GetPointNearestX(mouseX);
 
         // While the memo is open, the selection is frozen so that edits go to the capture the
         // popup was opened for.
