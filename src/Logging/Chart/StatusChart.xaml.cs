@@ -239,8 +239,8 @@ public partial class StatusChart : UserControl
 
     // With two signals the first is lifted by 2, so a 0/1 value sits at 2/3 above the second
     // signal's 0/1 band; the range -1 to 4 frames both.
-    double[] ys1_ = ItemsSource1.Select(y => (double)y + 2.0).ToArray();
-    DrawStatusLine(xs1, ys1_, 1);
+    double[] ys1Lifted = ItemsSource1.Select(y => (double)y + 2.0).ToArray();
+    DrawStatusLine(xs1, ys1Lifted, 1);
 
     double[] xs2 = TimeStamps2.Select(t => t.ToOADate()).ToArray();
     double[] ys2 = ItemsSource2.Select(y => (double)y + 0.0).ToArray();
