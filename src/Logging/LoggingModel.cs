@@ -61,12 +61,12 @@ namespace DDTool.UI.Logging
         /// <summary>
         /// Builds one feature item per feature of the sensor, keeping the source order.
         /// </summary>
-        internal LoggingTargetSensorItem(K6pmSensorSource features)
+        internal LoggingTargetSensorItem(K6pmSensorSource sensor)
         {
-            SensorName = features.Name;
+            SensorName = sensor.Name;
 
             ListSegment = new List<LoggingTargetFeatureItem>();
-            foreach (var f in features.ListFeature)
+            foreach (var f in sensor.ListFeature)
             {
                 ListSegment.Add(new LoggingTargetFeatureItem(f));
             }

@@ -749,7 +749,7 @@ namespace DDTool.UI.Logging
             }
             else if (this.deviceModel == Models.K6PM && this.targetK6pm is not null)
             {
-                foreach (K6pmSensorSource feature in this.targetK6pm.LoggingTargetFeaturesInfo)
+                foreach (K6pmSensorSource sensor in this.targetK6pm.LoggingTargetFeaturesInfo)
                 {
                     this.LoggingTargetSensorItems.Add(new(feature));
                 }
