@@ -445,7 +445,7 @@ namespace DDTool.UI.Logging
                 // slots, so at two shown items the limit is reached.
                 if (this.DeviceModel == Models.K6PM)
                 {
-                    int selectedSensors = 0;
+                    int shownSegmentCount = 0;
 
                     foreach (var sensor in this.LoggingTargetSensorItems)
                     {
@@ -453,12 +453,12 @@ namespace DDTool.UI.Logging
                         {
                             if (item.IsShown)
                             {
-                                selectedSensors++;
+                                shownSegmentCount++;
                             }
                         }
                     }
 
-                    return selectedSensors >= 2;
+                    return shownSegmentCount >= 2;
                 }
                 else
                 {
@@ -751,7 +751,7 @@ namespace DDTool.UI.Logging
             {
                 foreach (K6pmSensorSource sensor in this.targetK6pm.LoggingTargetFeaturesInfo)
                 {
-                    this.LoggingTargetSensorItems.Add(new(feature));
+                    this.LoggingTargetSensorItems.Add(new(sensor));
                 }
             }
         }
@@ -1602,10 +1602,10 @@ namespace DDTool.UI.Logging
         {
             try
             {
-                var statusNames = this.LoggingTargetStatusItems.Where(x => x.IsShown);
+                var shownStatuses = this.LoggingTargetStatusItems.Where(x => x.IsShown);
 
                 // With no shown statuses, the status chart keeps its current values.
-                if (statusNames == null || !statusNames.Any())
+                if (shownStatuses == null || !shownStatuses.Any())
                 {
                     return;
                 }
@@ -1620,12 +1620,12 @@ namespace DDTool.UI.Logging
 
                         // A missing second status gives a null name, and the values come from
                         // GetValues with a null name.
-                        this.LoggingChartViewModel.Status1.Name = statusNames.ElementAtOrDefault(0)?.Name;
-                        this.LoggingChartViewModel.Status1.Values = this.targetK7dd.K7ddStatuses.GetValues(statusNames.ElementAtOrDefault(0)?.Name).GetLimitedData(isLogging: this.IsLogging);
+                        this.LoggingChartViewModel.Status1.Name = shownStatuses.ElementAtOrDefault(0)?.Name;
+                        this.LoggingChartViewModel.Status1.Values = this.targetK7dd.K7ddStatuses.GetValues(shownStatuses.ElementAtOrDefault(0)?.Name).GetLimitedData(isLogging: this.IsLogging);
                         this.LoggingChartViewModel.Status1.TimeStamps = this.targetK7dd.TimeStamps.GetLimitedData(isLogging: this.IsLogging);
 
-                        this.LoggingChartViewModel.Status2.Name = statusNames.ElementAtOrDefault(1)?.Name;
-                        this.LoggingChartViewModel.Status2.Values = this.targetK7dd.K7ddStatuses.GetValues(statusNames.ElementAtOrDefault(1)?.Name).GetLimitedData(isLogging: this.IsLogging);
+                        this.LoggingChartViewModel.Status2.Name = shownStatuses.ElementAtOrDefault(1)?.Name;
+                        this.LoggingChartViewModel.Status2.Values = this.targetK7dd.K7ddStatuses.GetValues(shownStatuses.ElementAtOrDefault(1)?.Name).GetLimitedData(isLogging: this.IsLogging);
                         this.LoggingChartViewModel.Status2.TimeStamps = this.targetK7dd.TimeStamps.GetLimitedData(isLogging: this.IsLogging);
                         break;
 
@@ -1635,7 +1635,7 @@ namespace DDTool.UI.Logging
                             return;
                         }
 
-                        var status1 = statusNames.ElementAtOrDefault(0);
+                        var status1 = shownStatuses.ElementAtOrDefault(0);
                         if (status1 != null)
                         {
                             this.LoggingChartViewModel.Status1.Name = status1.Name;
@@ -1643,7 +1643,7 @@ namespace DDTool.UI.Logging
                             this.SetStatusTimeStampsAndValues(this.LoggingChartViewModel.Status1, this.targetK7tm?.TimeStamps, statusValue1.timeStampIndexes, statusValue1.values);
                         }
 
-                        var status2 = statusNames.ElementAtOrDefault(1);
+                        var status2 = shownStatuses.ElementAtOrDefault(1);
                         if (status2 != null)
                         {
                             this.LoggingChartViewModel.Status2.Name = status2.Name;
@@ -1659,22 +1659,22 @@ namespace DDTool.UI.Logging
                             return;
                         }
 
-                        this.LoggingChartViewModel.Status1.Name = statusNames.ElementAtOrDefault(0)?.Name;
-                        var status1value = this.targetK7ge.K7geStatuses.GetValues(statusNames.ElementAtOrDefault(0)?.Name);
+                        this.LoggingChartViewModel.Status1.Name = shownStatuses.ElementAtOrDefault(0)?.Name;
+                        var status1value = this.targetK7ge.K7geStatuses.GetValues(shownStatuses.ElementAtOrDefault(0)?.Name);
                         this.SetStatusTimeStampsAndValues(this.LoggingChartViewModel.Status1, this.targetK7ge?.TimeStamps, status1value.timeStampIndexes, status1value.values);
 
-                        this.LoggingChartViewModel.Status2.Name = statusNames.ElementAtOrDefault(1)?.Name;
-                        var status2value = this.targetK7ge.K7geStatuses.GetValues(statusNames.ElementAtOrDefault(1)?.Name);
+                        this.LoggingChartViewModel.Status2.Name = shownStatuses.ElementAtOrDefault(1)?.Name;
+                        var status2value = this.targetK7ge.K7geStatuses.GetValues(shownStatuses.ElementAtOrDefault(1)?.Name);
                         this.SetStatusTimeStampsAndValues(this.LoggingChartViewModel.Status2, this.targetK7ge?.TimeStamps, status2value.timeStampIndexes, status2value.values);
                         break;
 
                     case Models.K6CM:
-                        this.LoggingChartViewModel.Status1.Name = statusNames.ElementAtOrDefault(0)?.Name;
-                        this.LoggingChartViewModel.Status1.Values = this.targetK6cm?.K6cmStatuses.GetValues(statusNames.ElementAtOrDefault(0)?.Name).GetLimitedData(isLogging: this.IsLogging);
+                        this.LoggingChartViewModel.Status1.Name = shownStatuses.ElementAtOrDefault(0)?.Name;
+                        this.LoggingChartViewModel.Status1.Values = this.targetK6cm?.K6cmStatuses.GetValues(shownStatuses.ElementAtOrDefault(0)?.Name).GetLimitedData(isLogging: this.IsLogging);
                         this.LoggingChartViewModel.Status1.TimeStamps = this.targetK6cm?.TimeStamps.GetLimitedData(isLogging: this.IsLogging);
 
-                        this.LoggingChartViewModel.Status2.Name = statusNames.ElementAtOrDefault(1)?.Name;
-                        this.LoggingChartViewModel.Status2.Values = this.targetK6cm?.K6cmStatuses.GetValues(statusNames.ElementAtOrDefault(1)?.Name).GetLimitedData(isLogging: this.IsLogging);
+                        this.LoggingChartViewModel.Status2.Name = shownStatuses.ElementAtOrDefault(1)?.Name;
+                        this.LoggingChartViewModel.Status2.Values = this.targetK6cm?.K6cmStatuses.GetValues(shownStatuses.ElementAtOrDefault(1)?.Name).GetLimitedData(isLogging: this.IsLogging);
                         this.LoggingChartViewModel.Status2.TimeStamps = this.targetK6cm?.TimeStamps.GetLimitedData(isLogging: this.IsLogging);
                         break;
 
@@ -1684,13 +1684,13 @@ namespace DDTool.UI.Logging
                             return;
                         }
 
-                        this.LoggingChartViewModel.Status1.Name = statusNames.ElementAtOrDefault(0)?.Name;
-                        var status1value1 = this.targetK6pm.K6pmStatuses.GetValues(statusNames.ElementAtOrDefault(0)?.Name);
-                        this.SetStatusTimeStampsAndValues(this.LoggingChartViewModel.Status1, this.targetK6pm?.TimeStamps, status1value1.timeStampIndexes, status1value1.values);
+                        this.LoggingChartViewModel.Status1.Name = shownStatuses.ElementAtOrDefault(0)?.Name;
+                        var k6pmStatus1Value = this.targetK6pm.K6pmStatuses.GetValues(shownStatuses.ElementAtOrDefault(0)?.Name);
+                        this.SetStatusTimeStampsAndValues(this.LoggingChartViewModel.Status1, this.targetK6pm?.TimeStamps, k6pmStatus1Value.timeStampIndexes, k6pmStatus1Value.values);
 
-                        this.LoggingChartViewModel.Status2.Name = statusNames.ElementAtOrDefault(1)?.Name;
-                        var status2value1 = this.targetK6pm.K6pmStatuses.GetValues(statusNames.ElementAtOrDefault(1)?.Name);
-                        this.SetStatusTimeStampsAndValues(this.LoggingChartViewModel.Status2, this.targetK6pm?.TimeStamps, status2value1.timeStampIndexes, status2value1.values);
+                        this.LoggingChartViewModel.Status2.Name = shownStatuses.ElementAtOrDefault(1)?.Name;
+                        var k6pmStatus2Value = this.targetK6pm.K6pmStatuses.GetValues(shownStatuses.ElementAtOrDefault(1)?.Name);
+                        this.SetStatusTimeStampsAndValues(this.LoggingChartViewModel.Status2, this.targetK6pm?.TimeStamps, k6pmStatus2Value.timeStampIndexes, k6pmStatus2Value.values);
                         break;
                 }
             }
