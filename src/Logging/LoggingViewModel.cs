@@ -241,8 +241,7 @@ namespace DDTool.UI.Logging
                 this.targetK7dd.LoggingInterval = value;
                 if (this.loggingService.NeedLoggingIntervalPrecaution(this.targetK7dd.LoggingInterval))
                 {
-                    LoggingIntervalPrecautionViewModel viewModel = new();
-                    this.modalPopupService.ShowModalPopup(this, viewModel);
+                    this.modalPopupService.ShowModalPopup(this, new LoggingIntervalPrecautionViewModel());
                 }
 
                 this.RaisePropertyChanged(nameof(this.SelectedLoggingIntervalK7dd));
@@ -303,8 +302,7 @@ namespace DDTool.UI.Logging
                 this.targetK6cm.LoggingInterval = value;
                 if (this.loggingService.NeedLoggingIntervalPrecaution(this.targetK6cm.LoggingInterval))
                 {
-                    LoggingIntervalPrecautionViewModel viewModel = new();
-                    this.modalPopupService.ShowModalPopup(this, viewModel);
+                    this.modalPopupService.ShowModalPopup(this, new LoggingIntervalPrecautionViewModel());
                 }
 
                 this.RaisePropertyChanged(nameof(this.SelectedLoggingIntervalK6cm));
