@@ -30,7 +30,7 @@ internal class ThresholdAlarmSettingsViewModel : PropertyChangeNotifier
 
 	private readonly IK6pmCommunicationService k6pmCommunicationService;
 
-	private readonly Domain.MonitoringDevice.K6PM.K6pm k6pm;
+	private readonly K6pm k6pm;
 
 	private readonly CommunicationViewModel communicationViewModel;
 
@@ -237,7 +237,7 @@ internal class ThresholdAlarmSettingsViewModel : PropertyChangeNotifier
 	{
 		projectService = serviceContainer.GetItem<IProjectService>();
 		k6pmCommunicationService = serviceContainer.GetItem<IK6pmCommunicationService>();
-		Domain.MonitoringDevice.K6PM.K6pm k6pm = projectService.Project.MachineAndMonitoringDevices.GetItem(machineAndDeviceId)?.MonitoringDevice as Domain.MonitoringDevice.K6PM.K6pm;
+		K6pm k6pm = projectService.Project.MachineAndMonitoringDevices.GetItem(machineAndDeviceId)?.MonitoringDevice as K6pm;
 		if (k6pm == null)
 		{
 			throw new ArgumentNullException();
@@ -245,14 +245,14 @@ internal class ThresholdAlarmSettingsViewModel : PropertyChangeNotifier
 		this.k6pm = k6pm;
 		communicationViewModel = new CommunicationViewModel(serviceContainer, this.k6pm);
 		modalPopupService = serviceContainer.GetItem<IModalPopupService>();
-		ObservableCollection<ThresHold> observableCollection = new ObservableCollection<ThresHold>();
+		ObservableCollection<ThresHold> thresholds = new ObservableCollection<ThresHold>();
 		// Sixteen rows with ids "00" to "15"; these ids are the keys used to read and write each
 		// segment's thresholds.
 		for (int i = 0; i <= 15; i++)
 		{
-			observableCollection.Add(new ThresHold(i.ToString("D2")));
+			thresholds.Add(new ThresHold(i.ToString("D2")));
 		}
-		ListThreshold = observableCollection;
+		ListThreshold = thresholds;
 	}
 
 	private void OnTempResetClicked()
@@ -299,19 +299,19 @@ internal class ThresholdAlarmSettingsViewModel : PropertyChangeNotifier
 		SensorCautionThreshold data = new SensorCautionThreshold(k6pm.Id.ToString(), SensorInfo.No);
 		foreach (ThresHold threshold in ListThreshold)
 		{
-			Threshold threshold2 = new Threshold
+			Threshold tempThreshold = new Threshold
 			{
 				Warning = K6pmConstants.CnvDispValueToTemp(threshold.TempWarning),
 				Caution = K6pmConstants.CnvDispValueToTemp(threshold.TempCaution)
 			};
-			Threshold threshold3 = new Threshold
+			Threshold diffThreshold = new Threshold
 			{
 				Warning = K6pmConstants.CnvDispValueToTemp(threshold.TempDiffWarning),
 				Caution = K6pmConstants.CnvDispValueToTemp(threshold.TempDiffCaution)
 			};
 			// Each row's absolute thresholds and difference thresholds are stored under that row's
 			// sensor id.
-			data.SetSegThreshold(threshold?.SensorID ?? string.Empty, threshold2, threshold3);
+			data.SetSegThreshold(threshold?.SensorID ?? string.Empty, tempThreshold, diffThreshold);
 		}
 		data.SensorThreshold.Warning = K6pmConstants.CnvDispValueToTemp(TempThresHoldWarning);
 		data.SensorThreshold.Caution = K6pmConstants.CnvDispValueToTemp(TempThresHoldCaution);
@@ -334,13 +334,11 @@ internal class ThresholdAlarmSettingsViewModel : PropertyChangeNotifier
 		{
 			// Kept so that auto-calculation can use the latest maximum temperatures.
 			segmentTempInfo = segTemp;
-			int num = 0;
 			for (int i = 0; i <= 15; i++)
 			{
-				ThresHold obj = ListThreshold[i];
-				obj.CurrentTemp = K6pmConstants.CnvTempToDispValue(segTemp.SegCurTemp[num]);
-				obj.MaxTemp = K6pmConstants.CnvTempToDispValue(segTemp.SegMaxTemp[num]);
-				num++;
+				ThresHold threshold = ListThreshold[i];
+				threshold.CurrentTemp = K6pmConstants.CnvTempToDispValue(segTemp.SegCurTemp[i]);
+				threshold.MaxTemp = K6pmConstants.CnvTempToDispValue(segTemp.SegMaxTemp[i]);
 			}
 			InternalCurTemp = K6pmConstants.CnvTempToDispValue(segTemp.InternalCurTemp);
 			InternalMaxTemp = K6pmConstants.CnvTempToDispValue(segTemp.InternalMaxTemp);
