@@ -239,8 +239,8 @@ namespace DDTool.UI.Settings.AlarmSettings
                 // Segment values are applied before the cell read, so they update even when the
                 // cell read later fails.
                 this.currentDispatch?.BeginInvoke(new Action(() => { RefreshSegmentTemp(result.Option); }));
-                var r2 = await this.k6pmCommunicationService.ReadCellTempListKeepingConnection(this.k6pm, this.cancelIdForCyclicReading);
-                if (r2.IsAnyErrorOccured)
+                var cellListResult = await this.k6pmCommunicationService.ReadCellTempListKeepingConnection(this.k6pm, this.cancelIdForCyclicReading);
+                if (cellListResult.IsAnyErrorOccured)
                 {
                     this.currentDispatch?.BeginInvoke(new Action(() =>
                     {
@@ -250,7 +250,7 @@ namespace DDTool.UI.Settings.AlarmSettings
                     }));
                     return false;
                 }
-                var cellList = r2.Option;
+                var cellList = cellListResult.Option;
                 if (cellList != null && cellList.Result)
                 {
                     this.currentDispatch?.BeginInvoke(new Action(() =>
@@ -279,7 +279,7 @@ namespace DDTool.UI.Settings.AlarmSettings
 
             // Exactly 16 segments are read, labelled "00" to "15"; shorter arrays would throw
             // here.
-            for (var i = 0; i < 16; i++)
+            for (var i = 0; i < SegmentTemp.SegmentCount; i++)
             {
                 var segment = new SegmentData((i).ToString("D2"), segmentTemp.SegCurTemp[i], segmentTemp.SegMaxTemp[i]);
                 segCurTemp.Add(segment);
