@@ -36,17 +36,17 @@ namespace DDTool.UI.Settings.AlarmSettings
         /// Any value that differs from the current one clears the match flag before it is stored,
         /// so the page knows the device is out of date.
         /// </summary>
-        public void SetValueChange(QuantityParameter obj, double value)
+        public void SetValueChange(QuantityParameter parameter, double value)
         {
-            if (obj.ValueAsDecimal != value)
+            if (parameter.ValueAsDecimal != value)
                 this.settingsMatchToDevice = false;
-            obj.SetValue(value);
+            parameter.SetValue(value);
         }
-        public void SetValueChange(QuantityParameter obj, int value)
+        public void SetValueChange(QuantityParameter parameter, int value)
         {
-            if (obj.Value != value)
+            if (parameter.Value != value)
                 this.settingsMatchToDevice = false;
-            obj.SetValue(value);
+            parameter.SetValue(value);
         }
 
         public void PostExecuteOnGoHome()

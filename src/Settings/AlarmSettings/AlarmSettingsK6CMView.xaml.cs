@@ -21,13 +21,13 @@ namespace DDTool.UI.Settings.AlarmSettings
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
             TextBox text = ((TextBox)sender);
-            int Completion_Minutes = 0;
+            int inputValue = 0;
 
             if (text.Name == "txtMotorShaftDiameter")
             {
-                if (int.TryParse(text.Text, out Completion_Minutes) == true)
+                if (int.TryParse(text.Text, out inputValue) == true)
                 {
-                    if (Completion_Minutes > 1000 || Completion_Minutes < 0)
+                    if (inputValue > 1000 || inputValue < 0)
                     {
                         // An out-of-range value drops its last typed digit and the caret moves to
                         // the end, so typing 1001 leaves 100.
@@ -38,7 +38,7 @@ namespace DDTool.UI.Settings.AlarmSettings
                         }
                     }
                     // Zero or negative input is cleared outright, even after the digit is trimmed.
-                    if (Completion_Minutes <= 0)
+                    if (inputValue <= 0)
                     {
                         text.Text = "";
                     }
@@ -56,13 +56,13 @@ namespace DDTool.UI.Settings.AlarmSettings
                 ComboBox cmb = ((Grid)text.Parent).Children
                     .OfType<ComboBox>().First(i => i.Name == "cbRotataionOrDrive");
 
-                if (int.TryParse(text.Text, out Completion_Minutes) == true)
+                if (int.TryParse(text.Text, out inputValue) == true)
                 {
                     // Frequency input is capped below 999 and rotation below 60000; with no unit
                     // selected, only the zero and parse checks apply.
                     if ((cmb?.SelectedItem?.ToString() ?? "") == DDTool.Application.Properties.Resources.VBThComboFrequency)
                     {
-                        if (Completion_Minutes >= 999)
+                        if (inputValue >= 999)
                         {
                             if (text.Text.Length > 1)
                             {
@@ -73,7 +73,7 @@ namespace DDTool.UI.Settings.AlarmSettings
                     }
                     else if ((cmb?.SelectedItem?.ToString() ?? "") == DDTool.Application.Properties.Resources.VBThComboRoTation)
                     {
-                        if (Completion_Minutes >= 60000)
+                        if (inputValue >= 60000)
                         {
                             if (text.Text.Length > 1)
                             {
@@ -82,7 +82,7 @@ namespace DDTool.UI.Settings.AlarmSettings
                             }
                         }
                     }
-                    if (Completion_Minutes <= 0)
+                    if (inputValue <= 0)
                     {
                         text.Text = "";
                     }
@@ -103,13 +103,13 @@ namespace DDTool.UI.Settings.AlarmSettings
         private void txtMotorShaftDiameter_LostFocus(object sender, RoutedEventArgs e)
         {
             TextBox text = ((TextBox)sender);
-            int Completion_Minutes = 0;
+            int inputValue = 0;
 
             if (text.Name == "txtMotorShaftDiameter")
             {
-                if (int.TryParse(text.Text, out Completion_Minutes) == true)
+                if (int.TryParse(text.Text, out inputValue) == true)
                 {
-                    if (Completion_Minutes <= 0 || Completion_Minutes >= 1000)
+                    if (inputValue <= 0 || inputValue >= 1000)
                     {
                         text.Text = "";
                     }
