@@ -33,7 +33,7 @@ namespace DDTool.UI.Settings
 
             BasicSettings.ISettingPageByModel? settingPage = null;
             // Stays 0 when the device model is not one handled below.
-            Models currentModel = 0;
+            Models currentModel = Models.None;
             switch (this.monitoringDevice)
             {
                 case Domain.MonitoringDevice.K6PM.K6pm:
