@@ -125,22 +125,22 @@ internal class MachineDeviceAddViewModel : PopupViewModelBase
         // unmatched enum falls back to K7dd.
         IMonitoringDevice monitoringDevice = selectedModel switch
         {
-            K6pmModels => new DDTool.Domain.MonitoringDevice.K6PM.K6pm(K6pmModels.Model01),
+            K6pmModels => new K6pm(K6pmModels.Model01),
             K7tmModels => new K7tm(K7tmModels.Model01),
             K7geModels => new K7ge(K7geModels.Model01),
-            K6cmModels => new DDTool.Domain.MonitoringDevice.K6CM.K6cm((K6cmModels)selectedModel),
-            _ => new DDTool.Domain.MonitoringDevice.K7DD.K7dd(K7ddModels.Model01)
+            K6cmModels => new K6cm((K6cmModels)selectedModel),
+            _ => new K7dd(K7ddModels.Model01)
         };
 
         machineAndDeviceService.AddNewItem(MachineName, monitoringDevice);
         // The new entry is found by the device's Id, which must be unique among existing items.
-        var machineAndDevices = projectService.Project!.MachineAndMonitoringDevices.Items
+        var machineAndDevice = projectService.Project!.MachineAndMonitoringDevices.Items
             .FirstOrDefault(item => item.MonitoringDevice.Id == monitoringDevice.Id);
         // For all devices but K7dd, the models type of the new machine's abnormal conditions is
         // set to None.
         if (monitoringDevice is not K7dd)
         {
-            foreach (var item in machineAndDevices!.Machine.AbnormalConditions.Items)
+            foreach (var item in machineAndDevice!.Machine.AbnormalConditions.Items)
             {
                 item.ModelsType = Domain.MonitoringDevice.Models.None;
             }
