@@ -219,16 +219,16 @@ namespace DDTool.UI.Settings.BasicSettings
                 k7ge.CommunicationTestResult = CommunicationTestResult;
                 MonitoringDevice.IsCommunicationSettingsCompleted = false;
             }
-            else if (result.IsSucceeded && (result.Option.Item1 is null || result.Option.Item2 is null || result.Option.Item3 is null))
+            else if (result.IsSucceeded && (result.Option.ModelCode is null || result.Option.VersionMajor is null || result.Option.VersionMinor is null))
             {
                 CommunicationTestResult = "NG";
                 k7ge.CommunicationTestResult = CommunicationTestResult;
                 MonitoringDevice.IsCommunicationSettingsCompleted = false;
                 ShowCommunicationConfirmationNG(CommunicationConfirmContents.Completed);
             }
-            else if (result.Option.Item2 is uint ma && result.Option.Item3 is uint mi)
+            else if (result.Option.VersionMajor is uint major && result.Option.VersionMinor is uint minor)
             {
-                k7ge.SetVersion(ma, mi);
+                k7ge.SetVersion(major, minor);
                 // If the model has no description, the text still starts with "OK : ", so
                 // CanForward passes.
                 CommunicationTestResult = "OK : " + EnumHelper.GetAttributeOfType<System.ComponentModel.DescriptionAttribute>(k7ge.Model)?.Description + " Ver." + k7ge.Version;
@@ -255,17 +255,17 @@ namespace DDTool.UI.Settings.BasicSettings
         private void CheckDuplicateIP()
         {
             // Every other project entry is compared against this device's IP.
-            var machine = projectService.Project.MachineAndMonitoringDevices.Items.Where(p => p.Id != this.machineAndDeviceId);
-            var k7GE = this.k7ge.ModelName.ToString()[..2];
+            var others = projectService.Project.MachineAndMonitoringDevices.Items.Where(p => p.Id != this.machineAndDeviceId);
+            var modelPrefix = this.k7ge.ModelName.ToString()[..2];
 
-            foreach (var machineAndMonitoringDevice in machine)
+            foreach (var machineAndMonitoringDevice in others)
             {
-                var k7 = machineAndMonitoringDevice.MonitoringDevice.ModelName.ToString()[..2];
+                var otherModelPrefix = machineAndMonitoringDevice.MonitoringDevice.ModelName.ToString()[..2];
                 var ipAddress = new IPAddress(MonitoringDevice.IpAddress.GetAddressBytes());
 
                 // Pairs where both model names start with "K7" are skipped, so two K7 devices may
                 // share an IP without a warning.
-                if (k7GE.Contains("K7") && k7.Contains("K7"))
+                if (modelPrefix.Contains("K7") && otherModelPrefix.Contains("K7"))
                 {
                     continue;
                 }

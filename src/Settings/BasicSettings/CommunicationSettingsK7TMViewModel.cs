@@ -167,16 +167,16 @@ namespace DDTool.UI.Settings.BasicSettings
 
         private void CheckDuplicateIP()
         {
-            var machine = projectService.Project.MachineAndMonitoringDevices.Items.Where(p => p.Id != this.machineAndDeviceId);
-            var k7tm = this.device.ModelName.ToString()[..2];
+            var others = projectService.Project.MachineAndMonitoringDevices.Items.Where(p => p.Id != this.machineAndDeviceId);
+            var modelPrefix = this.device.ModelName.ToString()[..2];
 
-            foreach (var machineAndMonitoringDevice in machine)
+            foreach (var machineAndMonitoringDevice in others)
             {
-                var k7 = machineAndMonitoringDevice.MonitoringDevice.ModelName.ToString()[..2];
+                var otherModelPrefix = machineAndMonitoringDevice.MonitoringDevice.ModelName.ToString()[..2];
                 var ipAddress = new IPAddress(MonitoringDevice.IpAddress.GetAddressBytes());
 
                 // Two devices whose model names both start with "K7" are allowed to share an IP.
-                if (k7tm.Contains("K7") && k7.Contains("K7"))
+                if (modelPrefix.Contains("K7") && otherModelPrefix.Contains("K7"))
                 {
                     continue;
                 }
@@ -232,16 +232,16 @@ namespace DDTool.UI.Settings.BasicSettings
                 CommunicationTestResult = "Invalid Response";
                 MonitoringDevice.IsCommunicationSettingsCompleted = false;
             }
-            else if (result.IsSucceeded && (result.Option.Item1 is null || result.Option.Item2 is null || result.Option.Item3 is null))
+            else if (result.IsSucceeded && (result.Option.ModelCode is null || result.Option.VersionMajor is null || result.Option.VersionMinor is null))
             {
                 CommunicationTestResult = "NG";
                 MonitoringDevice.IsCommunicationSettingsCompleted = false;
                 MonitoringDevice.IsCommunicationSettingsCompleted = false;
                 ShowCommunicationConfirmationNG(CommunicationConfirmContents.Completed);
             }
-            else if (result.Option.Item2 is uint ma && result.Option.Item3 is uint mi)
+            else if (result.Option.VersionMajor is uint major && result.Option.VersionMinor is uint minor)
             {
-                device.SetVersion(ma, mi);
+                device.SetVersion(major, minor);
                 CommunicationTestResult = "OK : " + EnumHelper.GetAttributeOfType<System.ComponentModel.DescriptionAttribute>(device.Model)?.Description + " Ver." + device.Version;
             }
         }

@@ -263,9 +263,9 @@ namespace DDTool.UI.Settings.BasicSettings
 
             // 何かしらの要因で通信テスト出来なかったもの
             if (result.IsSucceeded
-                && (!result.Option.Item1.HasValue
-                || !result.Option.Item2.HasValue
-                || !result.Option.Item3.HasValue))
+                && (!result.Option.ModelCode.HasValue
+                || !result.Option.VersionMajor.HasValue
+                || !result.Option.VersionMinor.HasValue))
             {
                 CommunicationTestResult = "NG";
                 MonitoringDevice.IsCommunicationSettingsCompleted = false;
@@ -274,10 +274,10 @@ namespace DDTool.UI.Settings.BasicSettings
             }
 
             // 通信テスト成功の場合
-            if (result.Option.Item2.HasValue && result.Option.Item3.HasValue)
+            if (result.Option.VersionMajor.HasValue && result.Option.VersionMinor.HasValue)
             {
-                uint major = result.Option.Item2!.Value;
-                uint minor = result.Option.Item3!.Value;
+                uint major = result.Option.VersionMajor.Value;
+                uint minor = result.Option.VersionMinor.Value;
 
                 // The version is stored on the device before the text is built, so the result
                 // shows the newly read version.
