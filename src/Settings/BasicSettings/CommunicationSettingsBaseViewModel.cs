@@ -117,7 +117,7 @@ namespace DDTool.UI.Settings.BasicSettings
         /// </summary>
         public Task<bool> PreExecuteOnProgress()
         {
-            return Task.Run(() => true); ;
+            return Task.Run(() => true);
         }
 
         public void PostExecuteOnProgress()

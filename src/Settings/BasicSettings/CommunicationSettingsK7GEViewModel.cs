@@ -78,7 +78,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 // First() throws if the valid address list is empty. When the list does not start
                 // at 1 and the current address is 1, address 1 is shown as a duplicate.
-                if (machineAndMonitoringDevicesService.GetValidSlaveAddresses(ModbusRtuSlave).ToArray().AsQueryable().First() != 1)
+                if (machineAndMonitoringDevicesService.GetValidSlaveAddresses(ModbusRtuSlave).First() != 1)
                 {
                     if (ModbusRtuSlave.SlaveAddress.Value == 1)
                     {
@@ -138,34 +138,32 @@ namespace DDTool.UI.Settings.BasicSettings
         {
             // Throws if the id does not resolve to a K7ge device.
             var k7ge = projectService.Project.MachineAndMonitoringDevices.GetItem(this.machineAndDeviceId)?.MonitoringDevice as K7ge
-                ?? throw new ArgumentNullException();                
+                ?? throw new ArgumentNullException();
             this.k7ge = k7ge;
-                ModelType = k7ge.Model.GetEnumDescriptionAttributeValue();
-                communicationViewModel = new(serviceContainer, MonitoringDevice);
-                openCommunicationSettingsViewModel = new OpenCommunicationSettingsViewModel(Domain.MonitoringDevice.Models.Condition);
+            ModelType = k7ge.Model.GetEnumDescriptionAttributeValue();
+            communicationViewModel = new(serviceContainer, MonitoringDevice);
+            openCommunicationSettingsViewModel = new OpenCommunicationSettingsViewModel(Domain.MonitoringDevice.Models.Condition);
 
-                openCommunicationSettingsViewModel.CloseRequested += delegate (object s, PopupWindowCloseEvnetArgs e)
-                {
-                    // Closing the opening popup clears the popup flags so the duplicate IP
-                    // highlight can show again.
-                    UpdateIsIpAddressTextBox();
-                };
-                {
-                    k7geCommunicationService = serviceContainer.GetItem<Domain.Communication.IK7geCommunicationService>();
-                    if (!MonitoringDevice.IsCommunicationSettingsCompleted)
-                    {
-                        // Suppresses the duplicate IP highlight until the opening popup is closed.
-                        IsCheckShowPopup = true;
-                        modalPopupService.ShowModalPopup(this, openCommunicationSettingsViewModel);
-                    }
+            openCommunicationSettingsViewModel.CloseRequested += delegate (object s, PopupWindowCloseEvnetArgs e)
+            {
+                // Closing the opening popup clears the popup flags so the duplicate IP
+                // highlight can show again.
+                UpdateIsIpAddressTextBox();
+            };
+            k7geCommunicationService = serviceContainer.GetItem<Domain.Communication.IK7geCommunicationService>();
+            if (!MonitoringDevice.IsCommunicationSettingsCompleted)
+            {
+                // Suppresses the duplicate IP highlight until the opening popup is closed.
+                IsCheckShowPopup = true;
+                modalPopupService.ShowModalPopup(this, openCommunicationSettingsViewModel);
+            }
 
-                    // Restores the result of an earlier test so CanForward stays true when the
-                    // page is reopened.
-                    if (k7ge.CommunicationTestResult != string.Empty)
-                    {
-                        CommunicationTestResult = k7ge.CommunicationTestResult;
-                    }
-                }
+            // Restores the result of an earlier test so CanForward stays true when the
+            // page is reopened.
+            if (k7ge.CommunicationTestResult != string.Empty)
+            {
+                CommunicationTestResult = k7ge.CommunicationTestResult;
+            }
         }
         public override void UpdateIsIpAddressTextBox()
         {
@@ -256,11 +254,11 @@ namespace DDTool.UI.Settings.BasicSettings
         {
             // Every other project entry is compared against this device's IP.
             var others = projectService.Project.MachineAndMonitoringDevices.Items.Where(p => p.Id != this.machineAndDeviceId);
-            var modelPrefix = this.k7ge.ModelName.ToString()[..2];
+            var modelPrefix = this.k7ge.ModelName[..2];
 
             foreach (var machineAndMonitoringDevice in others)
             {
-                var otherModelPrefix = machineAndMonitoringDevice.MonitoringDevice.ModelName.ToString()[..2];
+                var otherModelPrefix = machineAndMonitoringDevice.MonitoringDevice.ModelName[..2];
                 var ipAddress = new IPAddress(MonitoringDevice.IpAddress.GetAddressBytes());
 
                 // Pairs where both model names start with "K7" are skipped, so two K7 devices may

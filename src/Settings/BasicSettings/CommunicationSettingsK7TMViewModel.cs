@@ -79,7 +79,7 @@ namespace DDTool.UI.Settings.BasicSettings
             {
                 // Throws if there are no valid addresses. Address 1 is flagged when the valid
                 // range does not start at 1.
-                if (machineAndMonitoringDevicesService.GetValidSlaveAddresses(ModbusRtuSlave).ToArray().AsQueryable().First() != 1)
+                if (machineAndMonitoringDevicesService.GetValidSlaveAddresses(ModbusRtuSlave).First() != 1)
                 {
                     if (ModbusRtuSlave.SlaveAddress.Value == 1)
                     {
@@ -168,11 +168,11 @@ namespace DDTool.UI.Settings.BasicSettings
         private void CheckDuplicateIP()
         {
             var others = projectService.Project.MachineAndMonitoringDevices.Items.Where(p => p.Id != this.machineAndDeviceId);
-            var modelPrefix = this.device.ModelName.ToString()[..2];
+            var modelPrefix = this.device.ModelName[..2];
 
             foreach (var machineAndMonitoringDevice in others)
             {
-                var otherModelPrefix = machineAndMonitoringDevice.MonitoringDevice.ModelName.ToString()[..2];
+                var otherModelPrefix = machineAndMonitoringDevice.MonitoringDevice.ModelName[..2];
                 var ipAddress = new IPAddress(MonitoringDevice.IpAddress.GetAddressBytes());
 
                 // Two devices whose model names both start with "K7" are allowed to share an IP.

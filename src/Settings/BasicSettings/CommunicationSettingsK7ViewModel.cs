@@ -80,7 +80,7 @@ namespace DDTool.UI.Settings.BasicSettings
             get
             {
                 // If the SlaveAddress is set to 1, the IpAddress will not be duplicated (Excluded)
-                if (SlaveAddresses.ToArray().AsQueryable().First() != 1)
+                if (SlaveAddresses.First() != 1)
                 {
                     if (ModbusRtuSlave.SlaveAddress.Value == 1)
                     {
@@ -180,12 +180,12 @@ namespace DDTool.UI.Settings.BasicSettings
                 .MachineAndMonitoringDevices.Items.Where(p => p.Id != this.machineAndDeviceId);
             // Only the first two characters of the model name are compared, so every model name
             // must have at least two characters.
-            string deviceModeName = k7dd.ModelName.ToString().Substring(0, 2);
+            string deviceModeName = k7dd.ModelName.Substring(0, 2);
 
             //　他デバイスのIpAddressと重複している場合
             foreach (var other in all)
             {
-                string otherDeviceModel = other.MonitoringDevice.ModelName.ToString().Substring(0, 2);
+                string otherDeviceModel = other.MonitoringDevice.ModelName.Substring(0, 2);
                 var ip = new IPAddress(MonitoringDevice.IpAddress.GetAddressBytes());
 
                 //K7間での重複は許可する
