@@ -29,7 +29,7 @@ namespace DDTool.UI.Settings.BasicSettings
     }
 
     /// <summary>
-    /// JWAXE-180 each item detail：External inputs trigger setting ②
+    /// External inputs trigger setting
     /// </summary>
     /// <seealso cref="DDTool.Infrastructure.Utilities.PropertyChangeNotifier" />
     internal class TriggerSettingsK6CMViewModel : PropertyChangeNotifier, ISettingsPageViewModel
@@ -269,15 +269,15 @@ namespace DDTool.UI.Settings.BasicSettings
             this.monitoringDeviceService = serviceContainer.GetItem<IMonitoringDeviceService>();
             this.k6cmCommunicationService = serviceContainer.GetItem<IK6cmCommunicationService>();
             this.machineAndDeviceId = machineAndDeviceId;
-            var md = this.projectService.Project.MachineAndMonitoringDevices.GetItem(this.machineAndDeviceId)?.MonitoringDevice;
-            if(md is not K6cm)
+            var monitoringDevice = this.projectService.Project.MachineAndMonitoringDevices.GetItem(this.machineAndDeviceId)?.MonitoringDevice;
+            if(monitoringDevice is not K6cm)
             {
                 throw new ArgumentNullException();
             }
-            this.k6cm = (K6cm)md;
+            this.k6cm = (K6cm)monitoringDevice;
             // Captured once at construction; later changes to the device's model are not reflected
             // here.
-            this.CurrentModel = ((K6cm)md).Model;
+            this.CurrentModel = ((K6cm)monitoringDevice).Model;
             this.communicationViewModel = new CommunicationViewModel(serviceContainer, this.k6cm);
         }
         void ISettingsPageViewModel.SetDefaultValues()
@@ -308,10 +308,10 @@ namespace DDTool.UI.Settings.BasicSettings
                 this.RaisePropertyChanged(nameof(this.CanForward));
                 return;
             }
-                // A successful read overwrites the model from the device, so every bound property
-                // is refreshed.
-                this.settingsMatchToDevice = true;
-                this.RaisePropertyChanged(null);
+            // A successful read overwrites the model from the device, so every bound property
+            // is refreshed.
+            this.settingsMatchToDevice = true;
+            this.RaisePropertyChanged(null);
         }
 
         async void ISettingsPageViewModel.OnWriteClicked()
@@ -327,9 +327,9 @@ namespace DDTool.UI.Settings.BasicSettings
                 return;
             }
 
-                this.settingsMatchToDevice = true;
-                this.RaisePropertyChanged(null);
-            }
+            this.settingsMatchToDevice = true;
+            this.RaisePropertyChanged(null);
+        }
         /// <summary>
         /// The property name and value are captured by the close handler, so the pending change
         /// survives until the user answers.

@@ -29,7 +29,7 @@ namespace DDTool.UI.Settings.BasicSettings
     }
 
     /// <summary>
-    /// JWAXE-255各工程詳細：トリガ設定、
+    /// トリガ設定
     /// </summary>
     /// <seealso cref="DDTool.Infrastructure.Utilities.PropertyChangeNotifier" />
     internal class TriggerSettingsK7GEViewModel : PropertyChangeNotifier, ISettingsPageViewModel
@@ -178,13 +178,13 @@ namespace DDTool.UI.Settings.BasicSettings
             this.monitoringDeviceService = serviceContainer.GetItem<IMonitoringDeviceService>();
             this.k7geCommunicationService = serviceContainer.GetItem<IK7geCommunicationService>();
             this.machineAndDeviceId = machineAndDeviceId;
-            var md = this.projectService.Project.MachineAndMonitoringDevices.GetItem(this.machineAndDeviceId)?.MonitoringDevice;
-            if (md is not K7ge)
+            var monitoringDevice = this.projectService.Project.MachineAndMonitoringDevices.GetItem(this.machineAndDeviceId)?.MonitoringDevice;
+            if (monitoringDevice is not K7ge)
             {
                 throw new ArgumentNullException();
             }
-            this.k7ge = (K7ge)md;
-            this.communicationViewModel = new CommunicationViewModel(serviceContainer, (IMonitoringDevice)md);
+            this.k7ge = (K7ge)monitoringDevice;
+            this.communicationViewModel = new CommunicationViewModel(serviceContainer, monitoringDevice);
         }
 
         void ISettingsPageViewModel.SetDefaultValues()

@@ -21,11 +21,10 @@ namespace DDTool.UI.Settings.BasicSettings
         public TriggerSettingsView()
         {
             this.InitializeComponent();
-            // JWAXE-432 begin refresh waveform chart when axis limits changed
+            // refresh waveform chart when axis limits changed
             this.triggerSourceChart.AxisLimitsChanged += OnAxisLimitsChanged;
             this.triggerSourceChart.TriggerLevelDraggedOnProtected += OnTriggerLevelDraggedOnProtected;
             this.forConfirmationChart.AxisLimitsChanged += OnAxisLimitsChanged;
-            // JWAXE-432 end refresh waveform chart when axis limits changed
         }
 
         /// <summary>
