@@ -86,16 +86,16 @@ namespace DDTool.UI.Settings.BasicSettings
 		private static void OnItemsSourceChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			var chart = obj as TriggerChart;
-			var oldValues = chart?.ItemsSource;
-			if (chart is null || oldValues is null) { return; }
-			if (!oldValues.Any())
+			var itemsSource = chart?.ItemsSource;
+			if (chart is null || itemsSource is null) { return; }
+			if (!itemsSource.Any())
 			{
 				chart.wpfPlot.Plot.Clear();
 				chart.plottables.Clear();
 			}
 			else
 			{
-				chart.RedrawAll(oldValues);
+				chart.RedrawAll(itemsSource);
 			}
 			chart.wpfPlot.Plot.AxisAuto();
 			chart.wpfPlot.Refresh(false);
@@ -126,9 +126,9 @@ namespace DDTool.UI.Settings.BasicSettings
 		private static void OnTriggerModeChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			var chart = obj as TriggerChart;
-			var oldValues = chart?.ItemsSource;
-			if (chart is null || oldValues is null || oldValues.Count == 0) { return; }
-			chart.RedrawAll(oldValues);
+			var itemsSource = chart?.ItemsSource;
+			if (chart is null || itemsSource is null || itemsSource.Count == 0) { return; }
+			chart.RedrawAll(itemsSource);
 			chart.wpfPlot.Refresh();
 		}
 
@@ -147,9 +147,9 @@ namespace DDTool.UI.Settings.BasicSettings
 		private static void OnTriggerClassificationChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			var chart = obj as TriggerChart;
-			var oldValues = chart?.ItemsSource;
-			if (chart is null || oldValues is null || oldValues.Count == 0) { return; }
-			chart.RedrawAll(oldValues);
+			var itemsSource = chart?.ItemsSource;
+			if (chart is null || itemsSource is null || itemsSource.Count == 0) { return; }
+			chart.RedrawAll(itemsSource);
 			chart.wpfPlot.Refresh();
 		}
 
@@ -168,9 +168,9 @@ namespace DDTool.UI.Settings.BasicSettings
 		private static void OnTriggerLevelChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			var chart = obj as TriggerChart;
-			var oldValues = chart?.ItemsSource;
-			if (chart is null || oldValues is null || oldValues.Count == 0) { return; }
-			chart.RedrawAll(oldValues);
+			var itemsSource = chart?.ItemsSource;
+			if (chart is null || itemsSource is null || itemsSource.Count == 0) { return; }
+			chart.RedrawAll(itemsSource);
 			chart.wpfPlot.Refresh();
 		}
 
@@ -190,9 +190,9 @@ namespace DDTool.UI.Settings.BasicSettings
 		private static void OnDelayCountChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			var chart = obj as TriggerChart;
-			var oldValues = chart?.ItemsSource;
-			if (chart is null || oldValues is null || oldValues.Count == 0) { return; }
-			chart.RedrawAll(oldValues);
+			var itemsSource = chart?.ItemsSource;
+			if (chart is null || itemsSource is null || itemsSource.Count == 0) { return; }
+			chart.RedrawAll(itemsSource);
 			chart.wpfPlot.Refresh();
 		}
 
@@ -211,9 +211,9 @@ namespace DDTool.UI.Settings.BasicSettings
 		private static void OnMeasureCountChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			var chart = obj as TriggerChart;
-			var oldValues = chart?.ItemsSource;
-			if (chart is null || oldValues is null || oldValues.Count == 0) { return; }
-			chart.RedrawAll(oldValues);
+			var itemsSource = chart?.ItemsSource;
+			if (chart is null || itemsSource is null || itemsSource.Count == 0) { return; }
+			chart.RedrawAll(itemsSource);
 			chart.wpfPlot.Refresh();
 		}
 
@@ -232,9 +232,9 @@ namespace DDTool.UI.Settings.BasicSettings
 		private static void OnHysteresisChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			var chart = obj as TriggerChart;
-			var oldValues = chart?.ItemsSource;
-			if (chart is null || oldValues is null || oldValues.Count == 0) { return; }
-			chart.RedrawAll(oldValues);
+			var itemsSource = chart?.ItemsSource;
+			if (chart is null || itemsSource is null || itemsSource.Count == 0) { return; }
+			chart.RedrawAll(itemsSource);
 			chart.wpfPlot.Refresh();
 		}
 
@@ -277,9 +277,9 @@ namespace DDTool.UI.Settings.BasicSettings
 		private static void OnMeasuredIndexesChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			var chart = obj as TriggerChart;
-			var oldValues = chart?.ItemsSource;
-			if (chart is null || oldValues is null || oldValues.Count == 0 || !chart.IsForOtherFeatures) { return; }
-			chart.RedrawAllForOtherFeatures(oldValues);
+			var itemsSource = chart?.ItemsSource;
+			if (chart is null || itemsSource is null || itemsSource.Count == 0 || !chart.IsForOtherFeatures) { return; }
+			chart.RedrawAllForOtherFeatures(itemsSource);
 			chart.wpfPlot.Refresh();
 		}
 
@@ -295,9 +295,9 @@ namespace DDTool.UI.Settings.BasicSettings
 		private static void OnMeasuredCountsOnLevelChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			var chart = obj as TriggerChart;
-			var oldValues = chart?.ItemsSource;
-			if (chart is null || oldValues is null || oldValues.Count == 0 || !chart.IsForOtherFeatures) { return; }
-			chart.RedrawAllForOtherFeatures(oldValues);
+			var itemsSource = chart?.ItemsSource;
+			if (chart is null || itemsSource is null || itemsSource.Count == 0 || !chart.IsForOtherFeatures) { return; }
+			chart.RedrawAllForOtherFeatures(itemsSource);
 			chart.wpfPlot.Refresh();
 		}
 
@@ -356,15 +356,15 @@ namespace DDTool.UI.Settings.BasicSettings
 			plt.RightClicked -= plt.DefaultRightClickEvent;
 			plt.RightClicked += (s, e) =>
 			{
-				MenuItem menuItem1 = new MenuItem() { Header = ZoomToFitDataText };
-				menuItem1.Click += (d, f) =>
+				MenuItem zoomToFitMenuItem = new MenuItem() { Header = ZoomToFitDataText };
+				zoomToFitMenuItem.Click += (d, f) =>
 				{
 					plt.Plot.AxisAuto();
 					plt.Refresh(false);
 				};
-				ContextMenu cm = new ContextMenu();
-				cm.Items.Add(menuItem1);
-				cm.IsOpen = true;
+				ContextMenu contextMenu = new ContextMenu();
+				contextMenu.Items.Add(zoomToFitMenuItem);
+				contextMenu.IsOpen = true;
 			};
 
 			plt.Plot.YAxis.Line(false);
@@ -434,10 +434,10 @@ namespace DDTool.UI.Settings.BasicSettings
 				DrawTriggerLevelLine();
 			}
 
-			var delayedValues = new List<List<double>>();
-			var delayedIndexes = new List<List<double>>();
-			var measuredValues = new List<List<double>>();
-			var measuredValuesEnds = new List<List<double>>();
+			var delayedXs = new List<List<double>>();
+			var delayedYs = new List<List<double>>();
+			var measuredXs = new List<List<double>>();
+			var measuredYs = new List<List<double>>();
 			var delayedIndexexesForOutput = new List<int>();
 			var measuredIndexesForOutput = new List<int>();
 			var measuredCountsOnLevelForOutput = new List<int>();
@@ -509,8 +509,8 @@ namespace DDTool.UI.Settings.BasicSettings
 					}
 				}
 
-				delayedValues.Add(new List<double>());
-				delayedIndexes.Add(new List<double>());
+				delayedXs.Add(new List<double>());
+				delayedYs.Add(new List<double>());
 				var j = i;
 				// The delayed part is drawn only when DelayCount is non-zero, and for EqualOrAbove
 				// only while measueCheck is still set.
@@ -523,20 +523,20 @@ namespace DDTool.UI.Settings.BasicSettings
 					for (; j < i + DelayCount; j++)
 					{
 						if (j >= itemsSource.Count) { break; }
-						delayedValues.LastOrDefault()?.Add(j * SamplingInterval / 1000d);
-						delayedIndexes.LastOrDefault()?.Add(itemsSource[j]);
+						delayedXs.LastOrDefault()?.Add(j * SamplingInterval / 1000d);
+						delayedYs.LastOrDefault()?.Add(itemsSource[j]);
 					}
 					// One extra point, the first measured sample, is added so the grey delayed
 					// line joins the blue measured line with no gap.
 					if (MeasureCount != 0 && j < itemsSource.Count)
 					{
-						delayedValues.LastOrDefault()?.Add(j * SamplingInterval / 1000d);
-						delayedIndexes.LastOrDefault()?.Add(itemsSource[j]);
+						delayedXs.LastOrDefault()?.Add(j * SamplingInterval / 1000d);
+						delayedYs.LastOrDefault()?.Add(itemsSource[j]);
 					}
 				}
 
-				measuredValues.Add(new List<double>());
-				measuredValuesEnds.Add(new List<double>());
+				measuredXs.Add(new List<double>());
+				measuredYs.Add(new List<double>());
 				// Measuring starts where the delay ended, so without a delay the trigger sample
 				// itself is the first measured one.
 				var k = j;
@@ -557,15 +557,15 @@ namespace DDTool.UI.Settings.BasicSettings
 							{
 								// A section that ends before any sample was added is removed
 								// again, so the lists hold only sections with points.
-								if (measuredValues.LastOrDefault()?.Any() == false || measuredValuesEnds.LastOrDefault()?.Any() == false)
+								if (measuredXs.LastOrDefault()?.Any() == false || measuredYs.LastOrDefault()?.Any() == false)
 								{
-									measuredValues.RemoveAt(measuredValues.Count - 1);
-									measuredValuesEnds.RemoveAt(measuredValuesEnds.Count - 1);
+									measuredXs.RemoveAt(measuredXs.Count - 1);
+									measuredYs.RemoveAt(measuredYs.Count - 1);
 								}
 								break;
 							}
-							measuredValues.LastOrDefault()?.Add(k * SamplingInterval / 1000d);
-							measuredValuesEnds.LastOrDefault()?.Add(itemsSource[k]);
+							measuredXs.LastOrDefault()?.Add(k * SamplingInterval / 1000d);
+							measuredYs.LastOrDefault()?.Add(itemsSource[k]);
 							measuredCountOnLevel++;
 						}
 					}
@@ -576,8 +576,8 @@ namespace DDTool.UI.Settings.BasicSettings
 							// In input mode the section lasts while the signal stays 1; Hysteresis
 							// plays no part here.
 							if (OuterTriggerSignal[k] == 0) { break; }
-							measuredValues.LastOrDefault()?.Add(k * SamplingInterval / 1000d);
-							measuredValuesEnds.LastOrDefault()?.Add(itemsSource[k]);
+							measuredXs.LastOrDefault()?.Add(k * SamplingInterval / 1000d);
+							measuredYs.LastOrDefault()?.Add(itemsSource[k]);
 							measuredCountOnLevel++;
 						}
 					}
@@ -589,8 +589,8 @@ namespace DDTool.UI.Settings.BasicSettings
 					for (; k < j + MeasureCount; k++)
 					{
 						if (k >= itemsSource.Count) { break; }
-						measuredValues.LastOrDefault()?.Add(k * SamplingInterval / 1000d);
-						measuredValuesEnds.LastOrDefault()?.Add(itemsSource[k]);
+						measuredXs.LastOrDefault()?.Add(k * SamplingInterval / 1000d);
+						measuredYs.LastOrDefault()?.Add(itemsSource[k]);
 					}
 				}
 				// Only the EqualOrAbove loops count samples, so edge modes always report 0 here.
@@ -607,25 +607,25 @@ namespace DDTool.UI.Settings.BasicSettings
 			MeasuredIndexes = new(measuredIndexesForOutput);
 			MeasuredCountsOnLevel = new(measuredCountsOnLevelForOutput);
 
-			for (int i = 0; i < delayedValues.Count; i++)
+			for (int i = 0; i < delayedXs.Count; i++)
 			{
-				if (delayedValues[i].Any())
+				if (delayedXs[i].Any())
 				{
-					plottables.Add(wpfPlot.Plot.AddScatter(delayedValues[i].ToArray(), delayedIndexes[i].ToArray(), frameGray, lineWidth: 2, markerSize: 4));
+					plottables.Add(wpfPlot.Plot.AddScatter(delayedXs[i].ToArray(), delayedYs[i].ToArray(), frameGray, lineWidth: 2, markerSize: 4));
 				}
 			}
-			for (int i = 0; i < measuredValues.Count; i++)
+			for (int i = 0; i < measuredXs.Count; i++)
 			{
-				if (measuredValues[i].Any())
+				if (measuredXs[i].Any())
 				{
-					plottables.Add(wpfPlot.Plot.AddScatter(measuredValues[i].ToArray(), measuredValuesEnds[i].ToArray(), measuredBlue, lineWidth: 2, markerSize: 4));
+					plottables.Add(wpfPlot.Plot.AddScatter(measuredXs[i].ToArray(), measuredYs[i].ToArray(), measuredBlue, lineWidth: 2, markerSize: 4));
 				}
 			}
 
-			if (measuredValuesEnds.Any(ys => ys.Any()))
+			if (measuredYs.Any(ys => ys.Any()))
 			{
-				var max = measuredValuesEnds.Where(ys => ys.Any()).Select(ys => ys.Max());
-				var min = measuredValuesEnds.Where(ys => ys.Any()).Select(ys => ys.Min());
+				var max = measuredYs.Where(ys => ys.Any()).Select(ys => ys.Max());
+				var min = measuredYs.Where(ys => ys.Any()).Select(ys => ys.Min());
 				if (max is not null && min is not null && max.Any() && min.Any())
 				{
 					MeasuredMax = max.Max().ToString($"N{DecimalPlace}");
@@ -672,7 +672,7 @@ namespace DDTool.UI.Settings.BasicSettings
 
 			DrawNotMeasuredPlot(itemsSource);
 
-			var measuredValuesEnds = new List<List<double>>();
+			var measuredYs = new List<List<double>>();
 			// The EqualOrAbove path takes section lengths from MeasuredCountsOnLevel and needs it
 			// to line up one to one with MeasuredIndexes; otherwise it falls back to the fixed
 			// DelayCount and MeasureCount lengths.
@@ -697,7 +697,7 @@ namespace DDTool.UI.Settings.BasicSettings
 					if (xs.Any())
 					{
 						plottables.Add(wpfPlot.Plot.AddScatter(xs.ToArray(), ys.ToArray(), measuredBlue, lineWidth: 2, markerSize: 4));
-						measuredValuesEnds.Add(ys.ToList());
+						measuredYs.Add(ys.ToList());
 					}
 				}
 			}
@@ -736,15 +736,15 @@ namespace DDTool.UI.Settings.BasicSettings
 					if (xs.Any())
 					{
 						plottables.Add(wpfPlot.Plot.AddScatter(xs.ToArray(), ys.ToArray(), measuredBlue, lineWidth: 2, markerSize: 4));
-						measuredValuesEnds.Add(ys.ToList());
+						measuredYs.Add(ys.ToList());
 					}
 				}
 			}
 
-			if (measuredValuesEnds.Any())
+			if (measuredYs.Any())
 			{
-				var max = measuredValuesEnds.Where(ys => ys.Any()).Select(ys => ys.Max());
-				var min = measuredValuesEnds.Where(ys => ys.Any()).Select(ys => ys.Min());
+				var max = measuredYs.Where(ys => ys.Any()).Select(ys => ys.Max());
+				var min = measuredYs.Where(ys => ys.Any()).Select(ys => ys.Min());
 				if (max is not null && min is not null && max.Any() && min.Any())
 				{
 					MeasuredMax = max.Max().ToString($"N{DecimalPlace}");
