@@ -70,18 +70,18 @@ namespace DDTool.UI.Settings.BasicSettings
                 // flag and is highlighted only when shownPage is that page.
                 list.Add(new NamePlate(ResourceManagers.GetApplicationString("CommunicationSettings"),
                     MonitoringDevice.IsCommunicationSettingsCompleted,
-                    shownPage is BasicSettingsPages pages && pages == BasicSettingsPages.Communication));
+                    shownPage is BasicSettingsPages.Communication));
                 list.Add(new NamePlate(ResourceManagers.GetApplicationString("InitialSettings"),
                     MonitoringDevice.IsInitialSettingsCompleted,
-                    shownPage is BasicSettingsPages basicSettingsPages && basicSettingsPages == BasicSettingsPages.Initial));
+                    shownPage is BasicSettingsPages.Initial));
                 list.Add(new NamePlate(ResourceManagers.GetApplicationString("TriggerSettings"),
                     MonitoringDevice.IsTriggerSettingsCompleted,
-                    shownPage is BasicSettingsPages basicSettingsPages2 && basicSettingsPages2 == BasicSettingsPages.Trigger));
+                    shownPage is BasicSettingsPages.Trigger));
             }
             else
             {
                 list.Add(new NamePlate(ResourceManagers.GetApplicationString("AlarmSettings"), MonitoringDevice.IsAlarmSettingsCompleted,
-                    shownPage is AlarmSettingsPages alarmSettingsPages && alarmSettingsPages == AlarmSettingsPages.AlarmSettings));
+                    shownPage is AlarmSettingsPages.AlarmSettings));
             }
 
             return list;
@@ -136,15 +136,15 @@ namespace DDTool.UI.Settings.BasicSettings
         {
             if (isBasicSettings)
             {
-                if (shownPage is BasicSettingsPages basicSettingsPages && basicSettingsPages == BasicSettingsPages.Communication)
+                if (shownPage is BasicSettingsPages.Communication)
                 {
                     return DicSettingPages[BasicSettingsPages.Communication];
                 }
-                else if (shownPage is BasicSettingsPages basicSettingsPages2 && basicSettingsPages2 == BasicSettingsPages.Initial)
+                else if (shownPage is BasicSettingsPages.Initial)
                 {
                     return DicSettingPages[BasicSettingsPages.Initial];
                 }
-                else if (shownPage is BasicSettingsPages basicSettingsPages3 && basicSettingsPages3 == BasicSettingsPages.Trigger)
+                else if (shownPage is BasicSettingsPages.Trigger)
                 {
                     return DicSettingPages[BasicSettingsPages.Trigger];
                 }
@@ -184,15 +184,15 @@ namespace DDTool.UI.Settings.BasicSettings
             // This only sets completion flags to true. Nothing here clears them.
             if (isBasicSettings)
             {
-                if (shownPage is BasicSettingsPages basicSettingsPages && basicSettingsPages == BasicSettingsPages.Communication)
+                if (shownPage is BasicSettingsPages.Communication)
                 {
                     MonitoringDevice.IsCommunicationSettingsCompleted = true;
                 }
-                else if (shownPage is BasicSettingsPages basicSettingsPages2 && basicSettingsPages2 == BasicSettingsPages.Initial)
+                else if (shownPage is BasicSettingsPages.Initial)
                 {
                     MonitoringDevice.IsInitialSettingsCompleted = true;
                 }
-                else if (shownPage is BasicSettingsPages basicSettingsPages3 && basicSettingsPages3 == BasicSettingsPages.Trigger)
+                else if (shownPage is BasicSettingsPages.Trigger)
                 {
                     MonitoringDevice.IsTriggerSettingsCompleted = true;
                 }

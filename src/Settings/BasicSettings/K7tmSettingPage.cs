@@ -50,20 +50,20 @@ namespace DDTool.UI.Settings.BasicSettings
                 // flag and is highlighted only when shownPage is that page.
                 list.Add(new NamePlate(ResourceManagers.GetApplicationString("CommunicationSettings"),
                     MonitoringDevice.IsCommunicationSettingsCompleted,
-                    shownPage is BasicSettingsPagesK7TM pages && pages == BasicSettingsPagesK7TM.Communication));
+                    shownPage is BasicSettingsPagesK7TM.Communication));
                 list.Add(new NamePlate(ResourceManagers.GetApplicationString("InitialSettings"),
                     MonitoringDevice.IsInitialSettingsCompleted,
-                    shownPage is BasicSettingsPagesK7TM basicSettingsPages && basicSettingsPages == BasicSettingsPagesK7TM.Initial));
+                    shownPage is BasicSettingsPagesK7TM.Initial));
                 // The reference resistance page reads and writes the device's trigger completion
                 // flag.
                 list.Add(new NamePlate(ResourceManagers.GetApplicationString("ReferenceResistanceSettings"),
                     MonitoringDevice.IsTriggerSettingsCompleted,
-                    shownPage is BasicSettingsPagesK7TM basicSettingsPages2 && basicSettingsPages2 == BasicSettingsPagesK7TM.ReferenceResistance));
+                    shownPage is BasicSettingsPagesK7TM.ReferenceResistance));
             }
             else
             {
                 list.Add(new NamePlate(ResourceManagers.GetApplicationString("AlarmSettings"), MonitoringDevice.IsAlarmSettingsCompleted,
-                    shownPage is AlarmSettingsPages alarmSettingsPages && alarmSettingsPages == AlarmSettingsPages.AlarmSettings));
+                    shownPage is AlarmSettingsPages.AlarmSettings));
             }
 
             return list;
@@ -93,15 +93,15 @@ namespace DDTool.UI.Settings.BasicSettings
         {
             if (isBasicSettings)
             {
-                if (shownPage is BasicSettingsPagesK7TM basicSettingsPages && basicSettingsPages == BasicSettingsPagesK7TM.Communication)
+                if (shownPage is BasicSettingsPagesK7TM.Communication)
                 {
                     return DicSettingPages[BasicSettingsPagesK7TM.Communication];
                 }
-                else if (shownPage is BasicSettingsPagesK7TM basicSettingsPages2 && basicSettingsPages2 == BasicSettingsPagesK7TM.Initial)
+                else if (shownPage is BasicSettingsPagesK7TM.Initial)
                 {
                     return DicSettingPages[BasicSettingsPagesK7TM.Initial];
                 }
-                else if (shownPage is BasicSettingsPagesK7TM basicSettingsPages3 && basicSettingsPages3 == BasicSettingsPagesK7TM.ReferenceResistance)
+                else if (shownPage is BasicSettingsPagesK7TM.ReferenceResistance)
                 {
                     return DicSettingPages[BasicSettingsPagesK7TM.ReferenceResistance];
                 }
@@ -141,15 +141,15 @@ namespace DDTool.UI.Settings.BasicSettings
             // This only sets completion flags to true. Nothing here clears them.
             if (isBasicSettings)
             {
-                if (shownPage is BasicSettingsPagesK7TM basicSettingsPages && basicSettingsPages == BasicSettingsPagesK7TM.Communication)
+                if (shownPage is BasicSettingsPagesK7TM.Communication)
                 {
                     MonitoringDevice.IsCommunicationSettingsCompleted = true;
                 }
-                else if (shownPage is BasicSettingsPagesK7TM basicSettingsPages2 && basicSettingsPages2 == BasicSettingsPagesK7TM.Initial)
+                else if (shownPage is BasicSettingsPagesK7TM.Initial)
                 {
                     MonitoringDevice.IsInitialSettingsCompleted = true;
                 }
-                else if (shownPage is BasicSettingsPagesK7TM basicSettingsPages3 && basicSettingsPages3 == BasicSettingsPagesK7TM.ReferenceResistance)
+                else if (shownPage is BasicSettingsPagesK7TM.ReferenceResistance)
                 {
                     // Completing the reference resistance page sets the trigger flag, the same
                     // flag shown on its name plate.
