@@ -80,7 +80,7 @@ namespace DDTool.UI.Settings.BasicSettings
             get
             {
                 // If the SlaveAddress is set to 1, the IpAddress will not be duplicated (Excluded)
-                if (SlaveAddresses.ToArray().AsQueryable().First() != 1)
+                if (SlaveAddresses.First() != 1)
                 {
                     if (ModbusRtuSlave.SlaveAddress.Value == 1)
                     {
@@ -180,12 +180,12 @@ namespace DDTool.UI.Settings.BasicSettings
                 .MachineAndMonitoringDevices.Items.Where(p => p.Id != this.machineAndDeviceId);
             // Only the first two characters of the model name are compared, so every model name
             // must have at least two characters.
-            string deviceModeName = k7dd.ModelName.ToString().Substring(0, 2);
+            string deviceModeName = k7dd.ModelName.Substring(0, 2);
 
             //　他デバイスのIpAddressと重複している場合
             foreach (var other in all)
             {
-                string otherDeviceModel = other.MonitoringDevice.ModelName.ToString().Substring(0, 2);
+                string otherDeviceModel = other.MonitoringDevice.ModelName.Substring(0, 2);
                 var ip = new IPAddress(MonitoringDevice.IpAddress.GetAddressBytes());
 
                 //K7間での重複は許可する
@@ -263,9 +263,9 @@ namespace DDTool.UI.Settings.BasicSettings
 
             // 何かしらの要因で通信テスト出来なかったもの
             if (result.IsSucceeded
-                && (!result.Option.Item1.HasValue
-                || !result.Option.Item2.HasValue
-                || !result.Option.Item3.HasValue))
+                && (!result.Option.ModelCode.HasValue
+                || !result.Option.VersionMajor.HasValue
+                || !result.Option.VersionMinor.HasValue))
             {
                 CommunicationTestResult = "NG";
                 MonitoringDevice.IsCommunicationSettingsCompleted = false;
@@ -274,10 +274,10 @@ namespace DDTool.UI.Settings.BasicSettings
             }
 
             // 通信テスト成功の場合
-            if (result.Option.Item2.HasValue && result.Option.Item3.HasValue)
+            if (result.Option.VersionMajor.HasValue && result.Option.VersionMinor.HasValue)
             {
-                uint major = result.Option.Item2!.Value;
-                uint minor = result.Option.Item3!.Value;
+                uint major = result.Option.VersionMajor.Value;
+                uint minor = result.Option.VersionMinor.Value;
 
                 // The version is stored on the device before the text is built, so the result
                 // shows the newly read version.
