@@ -51,11 +51,11 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
         /// </summary>
         public SensorInfo SensorInfo => k6pm.CurrentSensorInfo;
         public string PopupTitle => SensorInfo.Title;
-        private ImageSource? currentThImage = null;
-        public ImageSource? CurrentThImage
+        private ImageSource? currentOptImage = null;
+        public ImageSource? CurrentOptImage
         {
-            get { return currentThImage; }
-            set { currentThImage = value; RaisePropertyChanged(); }
+            get { return currentOptImage; }
+            set { currentOptImage = value; RaisePropertyChanged(); }
         }
 
         private bool isEnableRegistration = false;
@@ -152,7 +152,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
             ThermalImageViewModel.Initialize();
             ThermalImageViewModel.CurrentOptImagePath = string.Empty;
             ThermalImageViewModel.CurrentOptImage = null;
-            CurrentThImage = null;
+            CurrentOptImage = null;
 
             var folderPath = monitoringDeviceService.GetK6pmSensorFolderPath(k6pm, SensorInfo.NoInt);
             var filePath = SensorInfo.GetSensorImagePath(folderPath);
@@ -160,7 +160,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
             {
                 ThermalImageViewModel.CurrentOptImagePath = filePath;
                 ThermalImageViewModel.CurrentOptImage = ImageHelper.GetBitmapImage(filePath);
-                CurrentThImage = ThermalImageViewModel.CurrentOptImage;
+                CurrentOptImage = ThermalImageViewModel.CurrentOptImage;
             }
         }
         /// <summary>
@@ -284,7 +284,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
 
                         ThermalImageViewModel.CurrentOptImagePath = copyTargetFilePath;
                         SensorInfo.ImageFileName = Path.GetFileName(copyTargetFilePath);
-                        CurrentThImage = settingThermalImageView.CutoutOpticalImage;
+                        CurrentOptImage = settingThermalImageView.CutoutOpticalImage;
                         ThermalImageViewModel.CurrentOptImage = settingThermalImageView.CutoutOpticalImage;
                     }
 
