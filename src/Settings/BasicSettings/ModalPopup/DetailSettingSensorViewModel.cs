@@ -33,7 +33,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
         private readonly IMonitoringDeviceService monitoringDeviceService;
         private readonly IModbusCommunicationService modbusCommunicationService;
         private readonly IModalPopupService modalPopupService;
-        private readonly DDTool.Domain.MonitoringDevice.K6PM.K6pm k6pm;
+        private readonly K6pm k6pm;
         private ThermalImageViewModel thermalImageViewModel;
         /// <summary>
         /// Cancel id for the position-registration call, separate from the id used by cyclic
@@ -101,7 +101,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
             modbusCommunicationService = serviceContainer.GetItem<IModbusCommunicationService>();
             modalPopupService = serviceContainer.GetItem<IModalPopupService>();
             // Only K6PM devices are accepted; a missing id or another device type throws here.
-            var tgt = projectService.Project.MachineAndMonitoringDevices.GetItem(machineAndDeviceId)?.MonitoringDevice as DDTool.Domain.MonitoringDevice.K6PM.K6pm;
+            var tgt = projectService.Project.MachineAndMonitoringDevices.GetItem(machineAndDeviceId)?.MonitoringDevice as K6pm;
             if (tgt == null)
             {
                 throw new ArgumentNullException();

@@ -24,8 +24,8 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
         /// Animates the response text with dots while a request is pending.
         /// </summary>
         private readonly DispatcherTimer coffeecupTimer;
-        private Domain.MonitoringDevice.Models currentModel;
-        public Domain.MonitoringDevice.Models CurrentModel
+        private Models currentModel;
+        public Models CurrentModel
         {
             get => currentModel;
             set => SetProperty(ref currentModel, value);

@@ -16,7 +16,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
         /// <summary>
         /// Not set by the constructor, so it holds the enum default until a caller assigns it.
         /// </summary>
-        public DDTool.Domain.MonitoringDevice.Models ModelDevice { get; set; }
+        public Models ModelDevice { get; set; }
 
         public DelegateCommand CancelCommand
         {
