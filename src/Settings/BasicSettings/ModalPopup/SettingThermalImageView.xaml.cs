@@ -255,8 +255,8 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
 
                     // The Image lives inside the Thumb's template, so it can only be found through
                     // the template after the window has loaded.
-                    Image ThImageObject = (Image)this.OptImageBase.Template.FindName("OptImageObject", this.OptImageBase);
-                    ThImageObject.Source = this.opticalImageSource;
+                    Image _optImageObject = (Image)this.OptImageBase.Template.FindName("OptImageObject", this.OptImageBase);
+                    _optImageObject.Source = this.opticalImageSource;
                 }
 
                 if (this.thermalImageSource != null)
@@ -322,11 +322,11 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
             // The edge bands are divided by the scale because the mouse position is measured in
             // the thumb's unscaled coordinates; at ScaleX 2 a 15-unit screen band is 7.5 units
             // inside the thumb.
-            double _thisPadding = this.MyPadding / this.scaleTransformForImageBase.ScaleX; // 横边距设定
-            double _thatPadding = this.MyPadding / this.scaleTransformForImageBase.ScaleY; // 纵边距设定
+            double _horizontalPadding = this.MyPadding / this.scaleTransformForImageBase.ScaleX; // 横边距设定
+            double _verticalPadding = this.MyPadding / this.scaleTransformForImageBase.ScaleY; // 纵边距设定
 
             // 鼠标光标位于右下区域
-            if (_mousePos.X >= _imageBaseWidth - _thisPadding && _mousePos.Y >= _imageBaseHeight - _thatPadding)
+            if (_mousePos.X >= _imageBaseWidth - _horizontalPadding && _mousePos.Y >= _imageBaseHeight - _verticalPadding)
             {
                 this.setVisibility(this.verticalCursorPanel, Visibility.Hidden);
                 this.setVisibility(this.horizontalCursorPanel, Visibility.Hidden);
@@ -338,7 +338,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                 this.isLeftShift = false;
             }
             // 鼠标光标位于左上区域
-            else if (_mousePos.X <= _thisPadding && _mousePos.Y <= _thatPadding)
+            else if (_mousePos.X <= _horizontalPadding && _mousePos.Y <= _verticalPadding)
             {
                 this.setVisibility(this.verticalCursorPanel, Visibility.Hidden);
                 this.setVisibility(this.horizontalCursorPanel, Visibility.Hidden);
@@ -350,7 +350,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                 this.isLeftShift = true;
             }
             // 鼠标光标位于右中区域
-            else if (_mousePos.X > _imageBaseWidth - _thisPadding && _mousePos.Y > _thatPadding && _mousePos.Y < _imageBaseHeight - _thatPadding)
+            else if (_mousePos.X > _imageBaseWidth - _horizontalPadding && _mousePos.Y > _verticalPadding && _mousePos.Y < _imageBaseHeight - _verticalPadding)
             {
                 this.setVisibility(this.verticalCursorPanel, Visibility.Hidden);
                 this.setVisibility(this.horizontalCursorPanel, Visibility.Visible);
@@ -362,7 +362,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                 this.isLeftShift = false;
             }
             // 鼠标光标位于左中区域
-            else if (_mousePos.X < _thisPadding && _mousePos.Y > _thatPadding && _mousePos.Y < _imageBaseHeight - _thatPadding)
+            else if (_mousePos.X < _horizontalPadding && _mousePos.Y > _verticalPadding && _mousePos.Y < _imageBaseHeight - _verticalPadding)
             {
                 this.setVisibility(this.verticalCursorPanel, Visibility.Hidden);
                 this.setVisibility(this.horizontalCursorPanel, Visibility.Visible);
@@ -374,7 +374,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                 this.isLeftShift = true;
             }
             // 鼠标光标位于中下区域
-            else if (_mousePos.X > _thisPadding && _mousePos.X < _imageBaseWidth - _thisPadding && _mousePos.Y > _imageBaseHeight - _thatPadding)
+            else if (_mousePos.X > _horizontalPadding && _mousePos.X < _imageBaseWidth - _horizontalPadding && _mousePos.Y > _imageBaseHeight - _verticalPadding)
             {
                 this.setVisibility(this.verticalCursorPanel, Visibility.Visible);
                 this.setVisibility(this.horizontalCursorPanel, Visibility.Hidden);
@@ -386,7 +386,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                 this.isLeftShift = false;
             }
             // 鼠标光标位于中上区域
-            else if (_mousePos.X > _thisPadding && _mousePos.X < _imageBaseWidth - _thisPadding && _mousePos.Y < _thatPadding )
+            else if (_mousePos.X > _horizontalPadding && _mousePos.X < _imageBaseWidth - _horizontalPadding && _mousePos.Y < _verticalPadding )
             {
                 this.setVisibility(this.verticalCursorPanel, Visibility.Visible);
                 this.setVisibility(this.horizontalCursorPanel, Visibility.Hidden);
@@ -397,7 +397,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                 this.isLeftShift = false;
             }
             // 鼠标光标位于右上区域
-            else if (_mousePos.X >= _imageBaseWidth - _thisPadding && _mousePos.Y <= _thatPadding)
+            else if (_mousePos.X >= _imageBaseWidth - _horizontalPadding && _mousePos.Y <= _verticalPadding)
             {
                 this.setVisibility(this.verticalCursorPanel, Visibility.Hidden);
                 this.setVisibility(this.horizontalCursorPanel, Visibility.Hidden);
@@ -409,7 +409,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                 this.isLeftShift = false;
             }
             // 鼠标光标位于左下区域
-            else if (_mousePos.X <= _thisPadding && _mousePos.Y >= _imageBaseHeight - _thatPadding)
+            else if (_mousePos.X <= _horizontalPadding && _mousePos.Y >= _imageBaseHeight - _verticalPadding)
             {
                 this.setVisibility(this.verticalCursorPanel, Visibility.Hidden);
                 this.setVisibility(this.horizontalCursorPanel, Visibility.Hidden);
@@ -847,7 +847,7 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                     return true;
                 }
 
-                using (System.Drawing.Bitmap _bitmap = new System.Drawing.Bitmap(_cutWidth, _cutHeight, PixelFormat.Format24bppRgb))
+                using (Bitmap _bitmap = new Bitmap(_cutWidth, _cutHeight, PixelFormat.Format24bppRgb))
                 {
 
                     using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(_bitmap))
@@ -857,20 +857,20 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
                         g.CopyFromScreen(new System.Drawing.Point((int)_cutPointOnscreen.X, (int)_cutPointOnscreen.Y), new System.Drawing.Point(0, 0), _bitmap.Size);
 
                         // 附上亂数对照原图档名(为了避免控制项变化时会一起变更热显图的状况)
-                        string _inputFileFolderPath = System.IO.Path.GetDirectoryName(this.inputOticalImagePath);
-                        string _fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(this.inputOticalImagePath);
+                        string _inputFileFolderPath = Path.GetDirectoryName(this.inputOticalImagePath);
+                        string _fileNameWithoutExtension = Path.GetFileNameWithoutExtension(this.inputOticalImagePath);
                         // GetDirectoryName returns null for a root path; an empty folder makes
                         // Combine produce a path relative to the working directory.
                         if (_inputFileFolderPath == null) _inputFileFolderPath = string.Empty;
                         // A GUID is appended so each confirm writes a new file beside the original
                         // and never overwrites an earlier cut-out, e.g. "pump.jpg" becomes
                         // "pump3f2a...c1.png".
-                        string _imgName = System.IO.Path.Combine(_inputFileFolderPath, _fileNameWithoutExtension + Guid.NewGuid().ToString() + ".png");
+                        string _imgPath = Path.Combine(_inputFileFolderPath, _fileNameWithoutExtension + Guid.NewGuid().ToString() + ".png");
 
                         // Save with no format argument picks the encoder from the ".png"
                         // extension.
-                        _bitmap.Save(_imgName);
-                        this.CutoutOpticalImagePath = _imgName;
+                        _bitmap.Save(_imgPath);
+                        this.CutoutOpticalImagePath = _imgPath;
                         // The returned source is decoded from an in-memory copy, so it stays valid
                         // after the Bitmap is disposed.
                         this.CutoutOpticalImage = this.convertBitmapToBitmapSource(_bitmap);
@@ -916,10 +916,10 @@ namespace DDTool.UI.Settings.BasicSettings.ModalPopup
             double _scale = 0.05;
             // Each repeat multiplies the scale by 1.05 or 0.95; when one axis hits its clamp, the
             // comparison below lets the other axis follow the ratio.
-            double _now = _isExpand ? 1 + _scale : 1 - _scale;
+            double _multiplier = _isExpand ? 1 + _scale : 1 - _scale;
 
-            double _scaleX = this.scaleChangeLimitation(this.scaleTransformForImageBase.ScaleX * _now, scaleLimit);
-            double _scaleY = this.scaleChangeLimitation(this.scaleTransformForImageBase.ScaleY * _now, scaleLimit);
+            double _scaleX = this.scaleChangeLimitation(this.scaleTransformForImageBase.ScaleX * _multiplier, scaleLimit);
+            double _scaleY = this.scaleChangeLimitation(this.scaleTransformForImageBase.ScaleY * _multiplier, scaleLimit);
 
             if (_scaleX - this.scaleTransformForImageBase.ScaleX >= _scaleY - this.scaleTransformForImageBase.ScaleY)
             {
