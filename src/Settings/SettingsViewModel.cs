@@ -32,7 +32,7 @@ namespace DDTool.UI.Settings
             this.monitoringDevice = projectService.Project.MachineAndMonitoringDevices.GetItem(machineAndDeviceId)?.MonitoringDevice;
 
             BasicSettings.ISettingPageByModel? settingPage = null;
-            // Stays 0 when the device model is not one handled below.
+            // Stays None when the device model is not one handled below.
             Models currentModel = Models.None;
             switch (this.monitoringDevice)
             {
